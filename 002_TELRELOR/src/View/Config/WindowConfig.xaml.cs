@@ -1,0 +1,109 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using Vlc.DotNet.Wpf;
+using Vlc.DotNet.Wpf.Entity;
+using ServiceAccess.Api;
+using ServiceAccess.ServicesWCF;
+using ServiceVidyo;
+using ServiceAccess.Vidyo32;
+using System.Windows.Threading;
+using TELRELOR.ViewModel;
+using System.Timers;
+using TELRELOR.Model.WebLogin;
+using System.Windows.Navigation;
+using TELRELOR.Handler;
+using TELRELOR.Model;
+using TELRELOR.View.Login;
+using TELRELOR.Tool.WPFClass;
+
+namespace TELRELOR.View.Config
+{
+    /// <summary>
+    /// WindowConfig.xaml 的交互逻辑
+    /// </summary>
+    public partial class WindowConfig : Window
+    {
+        #region 字段
+        public readonly ConfigViewModel configVM;
+        #endregion
+
+        public WindowConfig()
+        {
+            InitializeComponent();
+            configVM = TELRELOR.ViewModel.ConfigViewModel.Instance(true);
+            this.DataContext = configVM;
+        }
+
+        /// <summary>
+        /// Closing by any route, including OK, restores OldLanguageIndex. Save updates
+        /// OldLanguageIndex first, so only an unsaved choice is discarded.
+        /// </summary>
+        private void BaseWindow_Closed(object sender, EventArgs e)
+        {
+            configVM.LanguageIndex = configVM.OldLanguageIndex;
+            configVM.EnableUpdateStatus = false;
+        }
+        /// <summary>
+        /// 取消
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void btnCancel_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+        /// <summary>
+        /// 确定
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void btnSave_Click(object sender, RoutedEventArgs e)
+        {
+            // The language is reloaded only when it actually changed. OldLanguageIndex is then
+            // advanced so the Closed handler keeps the new choice.
+            if (configVM.LanguageIndex != configVM.OldLanguageIndex)
+            {
+                App.LoadLanguage(configVM.LanguageIndex);
+                configVM.OldLanguageIndex = configVM.LanguageIndex;
+            }
+            this.Close();
+        }
+
+        private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
+        {
+            try
+            {
+                // The link is handed to the shell to open in the default handler. If that fails it
+                // is only logged, and the event stays unhandled.
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(e.Uri.AbsoluteUri));
+                e.Handled = true;
+            }
+            catch (Exception ex)
+            {
+                Tools.Log4Net.Warn("process start" + ex.Message, null);
+            }
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                IntPtr hwnd = new System.Windows.Interop.WindowInteropHelper(this).Handle;
+                System.Windows.Interop.HwndSource hs = System.Windows.Interop.HwndSource.FromHwnd(hwnd);
+                hs.AddHook(new System.Windows.Interop.HwndSourceHook(TELRELOR.BLL.HwndSourceHandler.WndProc));
+            }
+            catch (Exception ex)
+            {
+                Tools.Log4Net.Error("window load add hook ", ex);
+            }
+        }
+
+        private void btnConferenceStatu_Click(object sender, RoutedEventArgs e)
+        {
+            // Reuses the single statistics window. Clicking again while it is open shows the same
+            // instance.
+            ConferenceStatuWindow.Instance().Show();
+        }
+    }
+}
