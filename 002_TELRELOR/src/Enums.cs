@@ -56,6 +56,20 @@ namespace TELRELOR
         ServerReady,
 
         [System.ComponentModel.Description("")]
-        VidyoSuccess
+        VidyoSuccess,
+
+        // The login window's names for the same results.
+        NONE = None,
+        DOING = MessageLoading,
+        NULL_ERROR = ErrorTextFormat,
+        CANCEL = ErrorBeInterrupt,
+        SERVER_NULL_ERROR = ErrorWrongServerAddress,
+        CONNECT_ERROR = ErrorServerLink,
+        FAILD = ErrorVidyoNameOrPass,
+        SERVICE_ERROR = ErrorVidyoPortalAddress,
+        Resourceloader = MessageVidyoFinishAndWait,
+        Resourceerror = ErrorVidyoTimeOut,
+        Resourcesuccess = ServerReady,
+        SUCCESS = VidyoSuccess
     }
 }

@@ -69,6 +69,74 @@ namespace TELRELOR.Interface
 
         #endregion
 
+        #region 客户端
+        /// <summary>
+        /// The client's own registry key: the language index is written here, and the link
+        /// launcher reads it from the same place.
+        /// </summary>
+        public static string VIDYO_REG_DATA_PATH = "SOFTWARE\\Cloudzst\\data\\";
+        /// <summary>
+        /// The language dictionaries merged by App.xaml, in language-index order.
+        /// </summary>
+        public static List<string> LanguageResourceList = new List<string>
+        {
+            "Resources\\StringResource.SimplifiedChinese.xaml",
+            "Resources\\StringResource.TraditionalChinese.xaml",
+            "Resources\\StringResource.English.xaml"
+        };
+        public static int languageindex = 0;
+        public static bool CanAutoLogin = true;
+        public static bool IsAutoLogin = false;
+        public static bool isUnsealExternalContact = false;
+
+        /// <summary>
+        /// The text of a key in the language dictionary now in force; the key itself when no
+        /// dictionary holds it.
+        /// </summary>
+        public static string GetResource(string key)
+        {
+            return System.Windows.Application.Current?.TryFindResource(key) as string ?? key;
+        }
+
+        /// <summary>
+        /// Keys of the message-box texts in the language dictionaries.
+        /// </summary>
+        public static class WinMessgae
+        {
+            public const string LangWMAccountBeoverdue = "LangWMAccountBeoverdue";
+            public const string LangWMAllLinesInUse = "LangWMAllLinesInUse";
+            public const string LangWMConfirmAllExitConference = "LangWMConfirmAllExitConference";
+            public const string LangWMConfirmExitProgram = "LangWMConfirmExitProgram";
+            public const string LangWMExitCurrentAccount = "LangWMExitCurrentAccount";
+            public const string LangWMInLivePleaseExit = "LangWMInLivePleaseExit";
+            public const string LangWMInMeeetingPleaseExit = "LangWMInMeeetingPleaseExit";
+            public const string LangWMInMeetingConfirmExitCurrentWin = "LangWMInMeetingConfirmExitCurrentWin";
+            public const string LangWMTitleEndConference = "LangWMTitleEndConference";
+            public const string LangWMTitleExit = "LangWMTitleExit";
+            public const string LangWMTitleLogout = "LangWMTitleLogout";
+            public const string LangWMTitleUnableCall = "LangWMTitleUnableCall";
+            public const string LangWMUnableToConference = "LangWMUnableToConference";
+            public const string LangWMWrongPin2 = "LangWMWrongPin2";
+            public const string LangWMtTitlePrompt = "LangWMtTitlePrompt";
+        }
+
+        /// <summary>
+        /// Commands the clients of one meeting send each other; the number and the name travel
+        /// together.
+        /// </summary>
+        public enum ZendalixCommand
+        {
+            BlockSpeaker = 1,
+            BlockSpeakerStateOK,
+            UnBlockSpeaker,
+            UnBlockSpeakerStateOK,
+            RequestBlockSpeakerState,
+            Lecture,
+            Speaker,
+            NewIntermediary
+        }
+        #endregion
+
         #region Client连接会议室所用的提示
         /// <summary>
         /// Vidyo连接会议室线路全部占用
