@@ -1,14 +1,10 @@
 using System;
 using System.Linq;
 using System.Text;
-using ServiceAccessSample.VidyoPortalUser;
-using ServiceAccessSample.VidyoPortalTenant;
-using ServiceAccessSample.VidyoPortalRoom;
-using ServiceAccessSample.VidyoPortalUserGroup;
-using ServiceAccessSample.VidyoPortalGroups;
+using ServiceAccess.VidyoPortalUser;
 using TELRELOR.Tool;
 
-namespace ServiceAccessSample
+namespace ServiceAccess
 {
     /// <summary>
     /// Derived class to include authentication information
@@ -18,6 +14,15 @@ namespace ServiceAccessSample
 
         string _username = null;
         string _password = null;
+
+        /// <summary>The shared user service that ConfigVPUS set up (the same one MyVidyoPortalUserService hands out).</summary>
+        public static VidyoPortalUserServiceWithAuthentication VPUS => MyVidyoPortalUserService.myv;
+
+        /// <summary>Sets up the shared user service for this user at {http|https}://address/services/v1_1/VidyoPortalUserService/.</summary>
+        public static void ConfigVPUS(string user, string pass, string address, bool isHttps)
+        {
+            MyVidyoPortalUserService.GetMyVidyoPortalUserService(user, pass, address, isHttps);
+        }
 
         public VidyoPortalUserServiceWithAuthentication(string username, string password)
             : base()
@@ -60,7 +65,7 @@ namespace ServiceAccessSample
     /// </summary>
     public class MyVidyoPortalUserService
     {
-        private static VidyoPortalUserServiceWithAuthentication myv = null ; 
+        internal static VidyoPortalUserServiceWithAuthentication myv = null ; 
         public static VidyoPortalUserServiceWithAuthentication MYV
         {
             get
