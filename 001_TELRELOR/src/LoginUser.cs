@@ -183,6 +183,9 @@ namespace TELRELOR
         /// <summary>
         /// Current user private meeting (meeting information)
         /// </summary>
+        public Object MyContacts { get; set; }
+        public Object MyContactsAndMyRooms { get; set; }
+
         public Object MyRooms
         {
             // Typed as Object. Conference only detects its own rooms when this holds an Entity

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using TELRELOR.Interface;
 
 namespace TELRELOR
@@ -5,7 +6,7 @@ namespace TELRELOR
     /// <summary>
     /// Resource management class
     /// </summary>
-    public class Resources : IResources
+    public class Resources : IResources, ILanguage
     {
         /// <summary>
         /// Vidyo client is start
@@ -121,6 +122,17 @@ namespace TELRELOR
                 _logicStarted = value;
             }
         }
+        public ILive Live { get; } = new TELRELOR.Live();
+
+        public Dictionary<string, object> Observer { get; } = new Dictionary<string, object>();
+
+        /// <summary>
+        /// Texts of the language dictionary in force.
+        /// </summary>
+        public ILanguage Language => this;
+
+        public string this[string key] => Constant.GetResource(key);
+
         /// <summary>
         /// have message subscribe
         /// </summary>

@@ -8,12 +8,11 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using Tools;
-using Tools.WinAPI;
-using TELRELOR.Handler;
+using static Tools.WinAPI;
+using TELRELOR.Interface;
 using static TELRELOR.BO.Resource;
 using TELRELOR.View.Index;
 using TELRELOR.View.PublicWindow;
-using TELRELOR.View.UI.ControlUI;
 
 namespace TELRELOR
 {
@@ -72,6 +71,9 @@ namespace TELRELOR
             Log4Net.InstanceLogger(Constant.LOG4_FILE_PATH, false);
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
             Current.DispatcherUnhandledException += Current_DispatcherUnhandledException;
+            IApp.IResources = new Resources();
+            IApp.IVidyoFlow = new BLL.VidyoFlow.VidyoFlow();
+            IApp.IAppFlow = new BLL.AppFlow.AppFlow();
             //根据注册表判断当前语言并设置
             SettingAppLanguage();
             // SettingAppLanguage runs before the tray exists, so the null check in LoadLanguage

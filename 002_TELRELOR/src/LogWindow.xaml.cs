@@ -1,6 +1,6 @@
 namespace TELRELOR
 {
-    using ServiceAccessSample;
+    using ServiceAccess;
     using System;
     using System.IO;
     using System.Runtime.InteropServices;

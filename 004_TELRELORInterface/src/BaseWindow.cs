@@ -16,7 +16,7 @@ namespace TELRELOR.Interface
             Closed += (s, e) => Observers.Remove(this);
         }
 
-        public abstract void FillLanguageToObject(ILanguage Language);
+        public virtual void FillLanguageToObject(ILanguage Language) { }
 
         public void Interaction(string Cmd, params object[] param) => Observers.Call(Cmd, param);
     }
@@ -29,7 +29,7 @@ namespace TELRELOR.Interface
             Unloaded += (s, e) => Observers.Remove(this);
         }
 
-        public abstract void FillLanguageToObject(ILanguage Language);
+        public virtual void FillLanguageToObject(ILanguage Language) { }
 
         public void Interaction(string Cmd, params object[] param) => Observers.Call(Cmd, param);
     }

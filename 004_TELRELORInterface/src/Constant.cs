@@ -99,6 +99,16 @@ namespace TELRELOR.Interface
         }
 
         /// <summary>
+        /// The text an enum value carries in its Description attribute.
+        /// </summary>
+        public static string GetResource(Enum value)
+        {
+            var description = value.GetType().GetField(value.ToString())?
+                .GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), false);
+            return description?.Length > 0 ? ((System.ComponentModel.DescriptionAttribute)description[0]).Description : value.ToString();
+        }
+
+        /// <summary>
         /// Keys of the message-box texts in the language dictionaries.
         /// </summary>
         public static class WinMessgae

@@ -74,12 +74,10 @@ namespace TELRELOR.Interface
         Dictionary<string, Window> PrivateChatWinList { get; }
         Dictionary<string, IParticipant> DicParticipants { get; set; }
         List<IParticipant> ListParticipants { get; }
-        event System.EventHandler ParticipantChanged;
     }
 
     public interface IParticipant
     {
-        bool IsExsit { get; set; }
         string Name { get; }
         string Url { get; }
         string ParticipantID { get; }
@@ -95,6 +93,7 @@ namespace TELRELOR.Interface
         string ChatId { get; set; }
         ChatRoomType RoomType { get; set; }
         List<IMessage> Messages { get; }
+        void Add(string userName, string context);
         void Save();
         IChat Select(string chatId, ChatRoomType roomType);
         IChat CreateChat();
@@ -155,5 +154,23 @@ namespace TELRELOR.Interface
         VIRTUAL_ROOM_BASED,
         Me,
         OtherByName,
+    }
+}
+
+namespace TELRELOR.Interface.ClassCyrinix
+{
+    /// <summary>
+    /// One live broadcast of the live list.
+    /// </summary>
+    public class GetLiveListRequest
+    {
+        public string liveId { get; set; }
+        public string liveName { get; set; }
+        public string liveRemark { get; set; }
+        public string liveStart { get; set; }
+        public string liveEnd { get; set; }
+        public string[] liveImgs { get; set; }
+        public long timestamp { get; set; }
+        public string rtmpAddress { get; set; }
     }
 }

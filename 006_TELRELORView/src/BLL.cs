@@ -72,14 +72,14 @@ namespace TELRELOR.View
             int indexBegin, indexEnd;
 
             #region 获取ServicesAPIClass中的ServiceUser 如果为空则返回null
-            ServiceAccessSample.VidyoPortalUserServiceWithAuthentication servive = ServiceAccessSample.MyVidyoPortalUserService.GetMyVidyoPortalUserService();
+            ServiceAccess.VidyoPortalUserServiceWithAuthentication servive = ServiceAccess.MyVidyoPortalUserService.GetMyVidyoPortalUserService();
             if (servive == null)
                 return null;
             #endregion
 
             #region 建立PortalUser请求信息
-            ServiceAccessSample.VidyoPortalUser.GetInviteContentRequest getInviteContentRequest =
-                new ServiceAccessSample.VidyoPortalUser.GetInviteContentRequest();
+            ServiceAccess.VidyoPortalUser.GetInviteContentRequest getInviteContentRequest =
+                new ServiceAccess.VidyoPortalUser.GetInviteContentRequest();
             getInviteContentRequest.roomID = entityid;
             #endregion
 
@@ -88,7 +88,7 @@ namespace TELRELOR.View
             string emailconventContect = "";
             try
             {
-                ServiceAccessSample.VidyoPortalUser.GetInviteContentResponse getInviteContentResponse = servive.getInviteContent(getInviteContentRequest);
+                ServiceAccess.VidyoPortalUser.GetInviteContentResponse getInviteContentResponse = servive.getInviteContent(getInviteContentRequest);
                 emailconventContect = getInviteContentResponse.content;
             }
             catch

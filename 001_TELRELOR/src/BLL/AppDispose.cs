@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Tools;
-using Interface;
 using System.Diagnostics;
 using TELRELOR.View.UserControls;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Timers;
 using TELRELOR.Interface;
-using TELRELOR.Interface.IApp;
+using static TELRELOR.Interface.IApp;
 using TELRELOR.ViewModel;
 
 using ServiceAccess;

@@ -11,8 +11,7 @@ using TELRELOR.View;
 using TELRELOR.View.UserControls;
 using System.Windows;
 using TELRELOR.View.Index;
-using TELRELOR.Interface.IApp;
-using WPFToVidyoWindow;
+using static TELRELOR.Interface.IApp;
 using System.Windows.Controls;
 using System.Timers;
 

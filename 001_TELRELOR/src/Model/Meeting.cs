@@ -4,7 +4,6 @@ using TELRELOR.ViewModel;
 using static ServiceAccess.Vidyo32;
 using TELRELOR.View.Meeting;
 using Tools;
-using WPFToVidyoWindow;
 using System.Windows.Forms;
 using System.Windows;
 using System.Windows.Threading;

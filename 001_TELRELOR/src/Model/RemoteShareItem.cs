@@ -2,10 +2,7 @@ using static ServiceAccess.Vidyo32;
 using System;
 using System.Collections.Generic;
 using System.Windows.Media.Imaging;
-using Interface;
 using ServiceAccess;
-using ServiceAccess.VidyoPortalAdmin;
-using WPFToVidyoWindow;
 
 namespace TELRELOR.Model
 {

@@ -13,18 +13,15 @@ namespace TELRELOR.BLL
     using System.Windows.Interop;
     using System.Windows.Threading;
     using Tools;
-    using View.Conference;
     using View.Index;
-    using View.Setting;
     using View.UserControls;
-    using TELRELOR.BO.Resource;
+    using static TELRELOR.BO.Resource;
     using TELRELOR.View;
     using ZXing;
     using Action = System.Action;
     using Clipboard = System.Windows.Clipboard;
-    using Constant = global::TELRELOR.BO.Resource.Constant;
+    using Constant = TELRELOR.Interface.Constant;
     using DataFormats = System.Windows.DataFormats;
-    using MessageBox = UserControls.DesignWindow.MessageBox;
 
     public class HwndSourceHandler
     {

@@ -1,9 +1,10 @@
-using ServiceAccess.Vidyo32;
+using static ServiceAccess.Vidyo32;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
+using TELRELOR.Interface;
 
 namespace TELRELOR.Handler
 {

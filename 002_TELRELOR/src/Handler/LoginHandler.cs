@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Threading;
 using System.Windows;
 using TELRELOR.BO;
-using TELRELOR.Notice;
 using TELRELOR.View.Index;
 using TELRELOR.View.UserControls;
 using TELRELOR.ViewModel;

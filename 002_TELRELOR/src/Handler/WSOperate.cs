@@ -2,7 +2,7 @@ using ServiceAccess.VidyoPortalGuest;
 using ServiceAccess.VidyoPortalUser;
 using System;
 using Tools;
-using TELRELOR.BO.Resource;
+using static TELRELOR.BO.Resource;
 using TELRELOR.View.UserControls;
 using ResultCode = ServiceAccess.VidyoPortalUser.OK;
 using GuestResultCode = ServiceAccess.VidyoPortalGuest.OK;

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using TELRELOR.Interface;
-using ServiceAccessSample;
+using ServiceAccess;
 namespace TELRELOR.View.Chat
 {
     /// <summary>

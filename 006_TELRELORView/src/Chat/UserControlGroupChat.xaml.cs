@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows;
 using TELRELOR.Interface;
-using TELRELOR.ToolBLL;
 using System.Threading.Tasks;
 
 namespace TELRELOR.View.Chat
@@ -119,9 +118,9 @@ namespace TELRELOR.View.Chat
         //接收消息
         public void VIDYO_CLIENT_OUT_EVENT_GROUP_CHAT(IntPtr ptr)
         {
-            ServiceAccessSample.Vidyo32.VidyoClientOutEventGroupChat messageNotificationEvent =
-                (ServiceAccessSample.Vidyo32.VidyoClientOutEventGroupChat)Marshal.
-                PtrToStructure(ptr, typeof(ServiceAccessSample.Vidyo32.VidyoClientOutEventGroupChat));
+            ServiceAccess.Vidyo32.VidyoClientOutEventGroupChat messageNotificationEvent =
+                (ServiceAccess.Vidyo32.VidyoClientOutEventGroupChat)Marshal.
+                PtrToStructure(ptr, typeof(ServiceAccess.Vidyo32.VidyoClientOutEventGroupChat));
 
             IMessage imsg = IApp.IResources.ChatFactory.CreateMessage();
            // The message is added to the history before its name and text are filled in. Both
@@ -143,13 +142,13 @@ namespace TELRELOR.View.Chat
         //发送消息
         void SendGroupChatMSG(string str)
         {
-            ServiceAccessSample.Vidyo32.VidyoClientInEventGroupChat cle = new ServiceAccessSample.Vidyo32.VidyoClientInEventGroupChat();
+            ServiceAccess.Vidyo32.VidyoClientInEventGroupChat cle = new ServiceAccess.Vidyo32.VidyoClientInEventGroupChat();
             cle.StrToByteMSG(str);
             int size = Marshal.SizeOf(cle);
             IntPtr cle_ptr = Marshal.AllocCoTaskMem(size);
             Marshal.StructureToPtr(cle, cle_ptr, true);
-            ServiceAccessSample.Vidyo32.VidyoClientSendEvent(
-                ServiceAccessSample.Vidyo32.VidyoClientInEvent.CLIENT_IN_EVENT_GROUP_CHAT, cle_ptr, size);
+            ServiceAccess.Vidyo32.VidyoClientSendEvent(
+                ServiceAccess.Vidyo32.VidyoClientInEvent.CLIENT_IN_EVENT_GROUP_CHAT, cle_ptr, size);
         }
 
         #endregion

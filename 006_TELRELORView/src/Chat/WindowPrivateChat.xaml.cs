@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using ServiceAccessSample;
+using ServiceAccess;
 using TELRELOR.Interface;
 using TELRELOR.Tool;
 

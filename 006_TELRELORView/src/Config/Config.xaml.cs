@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using ServiceAccessSample;
+using ServiceAccess;
 using TELRELOR.View.UserControls;
 using TELRELOR.Interface;
 

@@ -1,4 +1,4 @@
-using ServiceAccessSample;
+using ServiceAccess;
 
 namespace TELRELOR.View.Config
 {

@@ -6,8 +6,6 @@ using System.Windows.Input;
 using System.Windows.Navigation;
 using TELRELOR.Interface;
 using TELRELOR.Tool.Initialization;
-using Application = TELRELOR.Interface.IApp.IResources;
-using TELRELOR.Tool.Tag;
 namespace TELRELOR.View.Config
 {
     public partial class UserControlConfigAbout : BaseUserControl
@@ -32,7 +30,7 @@ namespace TELRELOR.View.Config
         {
 
 
-            string url = Application.Language["OfficialWebsite"];
+            string url = IApp.IResources.Language["OfficialWebsite"];
             website.Inlines.Clear();
             website.Inlines.Add(url);
             // new Uri needs an absolute URI, so a bare host from the language table gets a scheme
@@ -40,10 +38,10 @@ namespace TELRELOR.View.Config
             if (!url.Contains("http://"))
                 url = "http://" + url;
             website.NavigateUri = new Uri(url);
-            labelVersions.Content = Application.Language["Versions"];
-            labeltelephone.Content = Application.Language["Telephone"];
-            labelEmail.Content = Application.Language["Email"];
-            labelCopyRight.Content = Application.Language["CopyRight"];
+            labelVersions.Content = IApp.IResources.Language["Versions"];
+            labeltelephone.Content = IApp.IResources.Language["Telephone"];
+            labelEmail.Content = IApp.IResources.Language["Email"];
+            labelCopyRight.Content = IApp.IResources.Language["CopyRight"];
 
         }
 
@@ -56,7 +54,7 @@ namespace TELRELOR.View.Config
             System.Threading.Tasks.Task.Factory.StartNew(() =>
                 {
                     bool NoUpdate = false;
-                    NoUpdate = Update.CheckUpdate(Application.Language["InsideVersions"]);
+                    NoUpdate = Update.CheckUpdate(IApp.IResources.Language["InsideVersions"]);
                     // Labels may only be touched on the UI thread, and the task runs on a pool
                     // thread. Invoke blocks the task until this runs.
                     this.Dispatcher.Invoke((Action)(() =>

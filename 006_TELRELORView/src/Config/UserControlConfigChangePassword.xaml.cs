@@ -3,12 +3,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using DazzleUI2.DzControlTools;
 using TELRELOR.Tool.Initialization;
-using Tool=TELRELOR.Tool.Initialization.Tool;
-using System.ServiceModel;
-using ServiceAccessSample;
-using ServiceAccessSample.VidyoPortalUser;
+using ServiceAccess;
+using ServiceAccess.VidyoPortalUser;
 using ServiceAccess;
 namespace TELRELOR.View.Config
 {
@@ -115,7 +112,7 @@ namespace TELRELOR.View.Config
             // The request carries only the new password.
             update.password = newstr;
             UpdatePasswordResponse setPassword = user.updatePassword(update);
-            return setPassword.OK == ServiceAccessSample.VidyoPortalUser.OK.OK ? true : false ;
+            return setPassword.OK == ServiceAccess.VidyoPortalUser.OK.OK ? true : false ;
         }
 
         private void UserControl_PreviewKeyDown(object sender, KeyEventArgs e)

@@ -8,7 +8,7 @@ namespace TELRELOR.View.Config
 {
     public partial class UserControlConfigDevice : BaseUserControl, IConfig
     {
-        ServiceAccessSample.Vidyo32.VidyoClientRequestConfiguration vidConfig;
+        ServiceAccess.Vidyo32.VidyoClientRequestConfiguration vidConfig;
         public UserControlConfigDevice()
         {
             InitializeComponent();
@@ -24,7 +24,7 @@ namespace TELRELOR.View.Config
         /// The setter stores the struct and fills the controls from it. The list and toggle
         /// handlers below write to Config.strucConfig, not to the value held here.
         /// </summary>
-        public ServiceAccessSample.Vidyo32.VidyoClientRequestConfiguration StrucConfig
+        public ServiceAccess.Vidyo32.VidyoClientRequestConfiguration StrucConfig
         {
             get
             {

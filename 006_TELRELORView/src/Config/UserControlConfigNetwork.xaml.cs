@@ -8,7 +8,7 @@ namespace TELRELOR.View.Config
 {
     public partial class UserControlConfigNetwork : BaseUserControl,IConfig
     {
-        ServiceAccessSample.Vidyo32.VidyoClientRequestConfiguration vidConfig;
+        ServiceAccess.Vidyo32.VidyoClientRequestConfiguration vidConfig;
         public UserControlConfigNetwork()
         {
             InitializeComponent();
@@ -20,7 +20,7 @@ namespace TELRELOR.View.Config
 
         #region IConfig 成员
 
-        public ServiceAccessSample.Vidyo32.VidyoClientRequestConfiguration StrucConfig
+        public ServiceAccess.Vidyo32.VidyoClientRequestConfiguration StrucConfig
         {
             get
             {

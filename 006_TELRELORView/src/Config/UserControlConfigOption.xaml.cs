@@ -7,7 +7,7 @@ namespace TELRELOR.View.Config
 {
     public partial class UserControlConfigOption : BaseUserControl, IConfig
     {
-        ServiceAccessSample.Vidyo32.VidyoClientRequestConfiguration vidConfig;
+        ServiceAccess.Vidyo32.VidyoClientRequestConfiguration vidConfig;
         public UserControlConfigOption()
         {
             InitializeComponent();
@@ -19,7 +19,7 @@ namespace TELRELOR.View.Config
 
         #region IConfig 成员
 
-        public ServiceAccessSample.Vidyo32.VidyoClientRequestConfiguration StrucConfig
+        public ServiceAccess.Vidyo32.VidyoClientRequestConfiguration StrucConfig
         {
             get
             {
@@ -31,7 +31,7 @@ namespace TELRELOR.View.Config
                 // The control's own IsEnabled serves as "true". When the control is enabled,
                 // VidyoBool.False unchecks and anything else checks. When the control is disabled,
                 // the result is reversed.
-                checkboxAutoAnswer.IsChecked = value.enableAutoAnswer==ServiceAccessSample.Vidyo32.VidyoBool.False ? !IsEnabled : IsEnabled;
+                checkboxAutoAnswer.IsChecked = value.enableAutoAnswer==ServiceAccess.Vidyo32.VidyoBool.False ? !IsEnabled : IsEnabled;
                 // Same rule as above, with 0 meaning off.
                 checkboxShowName.IsChecked = value.enableShowConfParticipantName==0 ? !IsEnabled : IsEnabled;
             }
@@ -43,7 +43,7 @@ namespace TELRELOR.View.Config
         {
             // Auto answer is stored as VidyoBool, unlike the show-name flag, which is stored as 1
             // or 0.
-            Config.strucConfig.enableAutoAnswer = (checkboxAutoAnswer.IsChecked ? ServiceAccessSample.Vidyo32.VidyoBool.True : ServiceAccessSample.Vidyo32.VidyoBool.False);
+            Config.strucConfig.enableAutoAnswer = (checkboxAutoAnswer.IsChecked ? ServiceAccess.Vidyo32.VidyoBool.True : ServiceAccess.Vidyo32.VidyoBool.False);
         }
 
         private void checkboxShowName_MouseUp(object sender, MouseButtonEventArgs e)

@@ -1,10 +1,10 @@
 using System;
 using System.Threading.Tasks;
 
-using static ServiceAccessSample.Vidyo32;
+using static ServiceAccess.Vidyo32;
 using System.Runtime.InteropServices;
 using System.IO;
-using TELRELOR.Interface.IApp;
+using static TELRELOR.Interface.IApp;
 using TELRELOR.Tool;
 using System.Windows.Threading;
 

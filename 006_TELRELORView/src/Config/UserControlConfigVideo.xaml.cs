@@ -7,7 +7,7 @@ namespace TELRELOR.View.Config
 {
     public partial class UserControlConfigVideo : BaseUserControl,IConfig
     {
-        ServiceAccessSample.Vidyo32.VidyoClientRequestConfiguration vidConfig;
+        ServiceAccess.Vidyo32.VidyoClientRequestConfiguration vidConfig;
 		
         public UserControlConfigVideo()
         {
@@ -20,7 +20,7 @@ namespace TELRELOR.View.Config
 
         #region IConfig 成员
 
-        public ServiceAccessSample.Vidyo32.VidyoClientRequestConfiguration StrucConfig
+        public ServiceAccess.Vidyo32.VidyoClientRequestConfiguration StrucConfig
         {
             get
             {
@@ -39,51 +39,51 @@ namespace TELRELOR.View.Config
         /// Checks the button that matches the stored preset and touches no other button. Presets
         /// with no button on this page, and unknown values, leave every button as it was.
         /// </summary>
-        private void GetVideoVideoPreferences(ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences a)
+        private void GetVideoVideoPreferences(ServiceAccess.Vidyo32.VidyoClientVideoPreferences a)
         {
             switch (a)
             {
-                case ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.highQuality:
+                case ServiceAccess.Vidyo32.VidyoClientVideoPreferences.highQuality:
                     // IsEnabled is the value assigned here, so a disabled control sets the
                     // matching button to unchecked instead of checked.
                     radiobuttonBEST_QUALITY.IsChecked = IsEnabled;
                     break;
-                case ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.highFrameRate:
+                case ServiceAccess.Vidyo32.VidyoClientVideoPreferences.highFrameRate:
                     raidobuttonBEST_FRAMERATE.IsChecked = IsEnabled;
                     break;
-                case ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.highSpatialResolution:
+                case ServiceAccess.Vidyo32.VidyoClientVideoPreferences.highSpatialResolution:
                     radiobuttonBEST_RESOLUTION.IsChecked = IsEnabled;
                     break;
-                case ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.limitedBandwidth:
+                case ServiceAccess.Vidyo32.VidyoClientVideoPreferences.limitedBandwidth:
                     radiobuttonLIMITED_BANDWIDTH.IsChecked = IsEnabled;
                     break;
-                case ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.resolution_360p_30fps:
+                case ServiceAccess.Vidyo32.VidyoClientVideoPreferences.resolution_360p_30fps:
                     radiobutton360p30.IsChecked = IsEnabled;
                     break;
-                case ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.resolution_720p_30fps:
+                case ServiceAccess.Vidyo32.VidyoClientVideoPreferences.resolution_720p_30fps:
                     radiobutton720p30.IsChecked = IsEnabled;
                     break;
-                case ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.resolution_450p_30fps:
+                case ServiceAccess.Vidyo32.VidyoClientVideoPreferences.resolution_450p_30fps:
                     radiobutton450p30.IsChecked = IsEnabled;
                     break;
-                case ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.resolution_1080p_30fps:
+                case ServiceAccess.Vidyo32.VidyoClientVideoPreferences.resolution_1080p_30fps:
                     radiobutton1080p30.IsChecked = IsEnabled;
                     break;
-                case ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.resolution_720p_15fps:
+                case ServiceAccess.Vidyo32.VidyoClientVideoPreferences.resolution_720p_15fps:
                     radiobutton720p15.IsChecked = IsEnabled;
                     break;
                 // customized and the 180p, 270p and 360p 15 fps presets have no button here.
-                case ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.customized:
+                case ServiceAccess.Vidyo32.VidyoClientVideoPreferences.customized:
                     break;
-                case ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.resolution_180p_30fps:
+                case ServiceAccess.Vidyo32.VidyoClientVideoPreferences.resolution_180p_30fps:
                     break;
-                case ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.resolution_270p_30fps:
+                case ServiceAccess.Vidyo32.VidyoClientVideoPreferences.resolution_270p_30fps:
                     break;
-                case ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.resolution_270p_15fps:
+                case ServiceAccess.Vidyo32.VidyoClientVideoPreferences.resolution_270p_15fps:
                     break;
-                case ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.resolution_180p_15fps:
+                case ServiceAccess.Vidyo32.VidyoClientVideoPreferences.resolution_180p_15fps:
                     break;
-                case ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.resolution_360p_15fps:
+                case ServiceAccess.Vidyo32.VidyoClientVideoPreferences.resolution_360p_15fps:
                     break;
                 default:
                     break;
@@ -133,35 +133,35 @@ namespace TELRELOR.View.Config
                 switch ((sender as UserControlLittleButton).Name)
                 {
                     case "radiobuttonBEST_QUALITY":
-                        Config.strucConfig.videoPreferences = ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.highQuality;
+                        Config.strucConfig.videoPreferences = ServiceAccess.Vidyo32.VidyoClientVideoPreferences.highQuality;
                         break;
                     case "raidobuttonBEST_FRAMERATE":
-                        Config.strucConfig.videoPreferences = ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.highFrameRate;
+                        Config.strucConfig.videoPreferences = ServiceAccess.Vidyo32.VidyoClientVideoPreferences.highFrameRate;
                         break;
                     case "radiobuttonBEST_RESOLUTION":
-                        Config.strucConfig.videoPreferences = ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.highSpatialResolution;
+                        Config.strucConfig.videoPreferences = ServiceAccess.Vidyo32.VidyoClientVideoPreferences.highSpatialResolution;
                         break;
                     case "radiobuttonLIMITED_BANDWIDTH":
-                        Config.strucConfig.videoPreferences = ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.limitedBandwidth;
+                        Config.strucConfig.videoPreferences = ServiceAccess.Vidyo32.VidyoClientVideoPreferences.limitedBandwidth;
                         break;
                     // Advance stores no preset. Its only effect is enabling the Group 2 buttons
                     // through radiobuttonAdvance_isCheckedChanged.
                     case "radiobuttonAdvance":
                         break;
                     case "radiobutton360p30":
-                        Config.strucConfig.videoPreferences = ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.resolution_360p_30fps;
+                        Config.strucConfig.videoPreferences = ServiceAccess.Vidyo32.VidyoClientVideoPreferences.resolution_360p_30fps;
                         break;
                     case "radiobutton720p30":
-                        Config.strucConfig.videoPreferences = ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.resolution_720p_30fps;
+                        Config.strucConfig.videoPreferences = ServiceAccess.Vidyo32.VidyoClientVideoPreferences.resolution_720p_30fps;
                         break;
                     case "radiobutton450p30":
-                        Config.strucConfig.videoPreferences = ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.resolution_450p_30fps;
+                        Config.strucConfig.videoPreferences = ServiceAccess.Vidyo32.VidyoClientVideoPreferences.resolution_450p_30fps;
                         break;
                     case "radiobutton1080p30":
-                        Config.strucConfig.videoPreferences = ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.resolution_1080p_30fps;
+                        Config.strucConfig.videoPreferences = ServiceAccess.Vidyo32.VidyoClientVideoPreferences.resolution_1080p_30fps;
                         break;
                     case "radiobutton720p15":
-                        Config.strucConfig.videoPreferences = ServiceAccessSample.Vidyo32.VidyoClientVideoPreferences.resolution_720p_15fps;
+                        Config.strucConfig.videoPreferences = ServiceAccess.Vidyo32.VidyoClientVideoPreferences.resolution_720p_15fps;
                         break;
                     default:
                         break;

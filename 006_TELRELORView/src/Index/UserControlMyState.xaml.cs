@@ -5,8 +5,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using TELRELOR.Interface;
-using ServiceAccessSample;
-using VidyoPortalUserService = ServiceAccessSample.VidyoPortalUser;
+using ServiceAccess;
+using VidyoPortalUserService = ServiceAccess.VidyoPortalUser;
 
 namespace TELRELOR.View.Index
 {

@@ -47,7 +47,7 @@ namespace TELRELOR.View.Index
             MemberOffline,//离线
         }
 
-        private ServiceAccessSample.VidyoPortalUser.Entity user;
+        private ServiceAccess.VidyoPortalUser.Entity user;
         private ItemTypeStatus itemtype_status;
         bool isAdd = false;
 
@@ -61,7 +61,7 @@ namespace TELRELOR.View.Index
         /// logged-in user's EntityId, the row is MyselfUser, and the icon priority is PIN, then in
         /// use, then idle. Other users follow MemberStatus. The room types are never assigned here.
         /// </summary>
-        public ServiceAccessSample.VidyoPortalUser.Entity User
+        public ServiceAccess.VidyoPortalUser.Entity User
         {
             get { return user; }
             set
@@ -77,7 +77,7 @@ namespace TELRELOR.View.Index
                         uri = new Uri(@"pack://Siteoforigin:,,,/Skin/YSPimage/Index/RoomSmallPin.png");
                     else
                     {
-                        if (value.RoomStatus != ServiceAccessSample.VidyoPortalUser.RoomStatus.NOT_IN_USE)
+                        if (value.RoomStatus != ServiceAccess.VidyoPortalUser.RoomStatus.NOT_IN_USE)
                             uri = new Uri(@"pack://Siteoforigin:,,,/Skin/YSPimage/Index/RoomSmallUsing.png");
                         else
                             uri = new Uri(@"pack://Siteoforigin:,,,/Skin/YSPimage/Index/RoomSmall.png");
@@ -87,11 +87,11 @@ namespace TELRELOR.View.Index
                 {
                     switch (value.MemberStatus)
                     {
-                        case ServiceAccessSample.VidyoPortalUser.MemberStatus.Online:
+                        case ServiceAccess.VidyoPortalUser.MemberStatus.Online:
                             uri = new Uri(@"pack://Siteoforigin:,,,/Skin/YSPimage/Index/OnlineSmall.png");
                             ItemType_Status = ItemTypeStatus.MemberOnLine;
                             break;
-                        case ServiceAccessSample.VidyoPortalUser.MemberStatus.Offline:
+                        case ServiceAccess.VidyoPortalUser.MemberStatus.Offline:
                             uri = new Uri(@"pack://Siteoforigin:,,,/Skin/YSPimage/Index/OfflineSmall.png");
                             ItemType_Status = ItemTypeStatus.MemberOffline;
                             break;
@@ -129,7 +129,7 @@ namespace TELRELOR.View.Index
                     StackPanelAdd.Visibility = Visibility.Visible;
                     //已经在好友列表中则隐藏添加按钮
                     if (user == null) throw new System.Exception("请为UserControlUserItem控件指定一个用户");
-                    ServiceAccessSample.VidyoPortalUser.Entity[] MyContactsAndMyRooms = (ServiceAccessSample.VidyoPortalUser.Entity[])Interface.IApp.IResources.User.MyContactsAndMyRooms;
+                    ServiceAccess.VidyoPortalUser.Entity[] MyContactsAndMyRooms = (ServiceAccess.VidyoPortalUser.Entity[])Interface.IApp.IResources.User.MyContactsAndMyRooms;
                     if (MyContactsAndMyRooms != null && MyContactsAndMyRooms.Length > 0)
                     {
                         foreach (var myUser in MyContactsAndMyRooms)
@@ -178,7 +178,7 @@ namespace TELRELOR.View.Index
             e.Handled = true;
             // Already added in this row.
             if (ImageAddSource == "pack://Siteoforigin:,,,/Skin/YSPimage/Index/ok.png") return;
-            ServiceAccessSample.VidyoPortalUser.Entity[] currentContacts = (ServiceAccessSample.VidyoPortalUser.Entity[])Interface.IApp.IResources.User.MyContactsAndMyRooms;
+            ServiceAccess.VidyoPortalUser.Entity[] currentContacts = (ServiceAccess.VidyoPortalUser.Entity[])Interface.IApp.IResources.User.MyContactsAndMyRooms;
             // Contacts and rooms share one array and count together toward the limit; 200 entries
             // refuses the add.
             if (currentContacts != null && currentContacts.Length >= 200)
@@ -186,13 +186,13 @@ namespace TELRELOR.View.Index
                 WindowMessage.ShowDialogOnlyYes("您的好友数量上限为200。", "提示");
                 return;
             }
-            ServiceAccessSample.VidyoPortalUserServiceWithAuthentication service = ServiceAccessSample.MyVidyoPortalUserService.GetMyVidyoPortalUserService();
+            ServiceAccess.VidyoPortalUserServiceWithAuthentication service = ServiceAccess.MyVidyoPortalUserService.GetMyVidyoPortalUserService();
             // With no service the click does nothing and shows no message.
             if (service != null)
             {
-                ServiceAccessSample.VidyoPortalUser.AddToMyContactsRequest request = new ServiceAccessSample.VidyoPortalUser.AddToMyContactsRequest();
+                ServiceAccess.VidyoPortalUser.AddToMyContactsRequest request = new ServiceAccess.VidyoPortalUser.AddToMyContactsRequest();
                 request.entityID = user.entityID;
-                ServiceAccessSample.VidyoPortalUser.AddToMyContactsResponse result;
+                ServiceAccess.VidyoPortalUser.AddToMyContactsResponse result;
                 try
                 {
                     result = service.addToMyContacts(request);
@@ -209,8 +209,8 @@ namespace TELRELOR.View.Index
                     // The cached array is replaced with a copy plus this user rather than
                     // re-fetched. The limit check and Isadd then see the new contact at once; for
                     // example, 199 entries become 200 and the next add is refused.
-                    ServiceAccessSample.VidyoPortalUser.Entity[] MyContactsAndMyRooms = (ServiceAccessSample.VidyoPortalUser.Entity[])Interface.IApp.IResources.User.MyContactsAndMyRooms;
-                    List<ServiceAccessSample.VidyoPortalUser.Entity> userList = MyContactsAndMyRooms == null ? new List<ServiceAccessSample.VidyoPortalUser.Entity>() : MyContactsAndMyRooms.ToList();
+                    ServiceAccess.VidyoPortalUser.Entity[] MyContactsAndMyRooms = (ServiceAccess.VidyoPortalUser.Entity[])Interface.IApp.IResources.User.MyContactsAndMyRooms;
+                    List<ServiceAccess.VidyoPortalUser.Entity> userList = MyContactsAndMyRooms == null ? new List<ServiceAccess.VidyoPortalUser.Entity>() : MyContactsAndMyRooms.ToList();
                     userList.Add(user);
                     Interface.IApp.IResources.User.MyContactsAndMyRooms = userList.ToArray();
                 }

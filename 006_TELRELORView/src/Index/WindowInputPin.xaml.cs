@@ -7,7 +7,8 @@ using System.Windows.Input;
 using TELRELOR.Interface;
 using System.Windows.Threading;
 using TELRELOR.View.UserControls;
-using ServiceAccessSample;
+using ServiceAccess;
+using VidyoPortalUser = ServiceAccess.VidyoPortalUser;
 
 #endregion
 

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using TELRELOR.Interface;
 using TELRELOR.Interface.ClassCyrinix;
-using TELRELOR.Interface.UserService;
 namespace TELRELOR.View.Index
 {
     /// <summary>

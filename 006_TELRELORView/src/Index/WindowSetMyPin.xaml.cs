@@ -3,8 +3,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Forms;
-using ServiceAccessSample;
+using ServiceAccess;
 using TELRELOR.Interface;
+using VidyoPortalUser = ServiceAccess.VidyoPortalUser;
 
 namespace TELRELOR.View.Index
 {
@@ -13,7 +14,7 @@ namespace TELRELOR.View.Index
     /// </summary>
     public partial class WindowSetMyPin : BaseWindow
     {
-        private ServiceAccessSample.VidyoPortalUser.Entity user;
+        private ServiceAccess.VidyoPortalUser.Entity user;
         public override void FillLanguageToObject(TELRELOR.Interface.ILanguage Language) { }
 
         public WindowSetMyPin()

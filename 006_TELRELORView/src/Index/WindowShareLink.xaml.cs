@@ -2,9 +2,10 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ServiceAccessSample;
+using ServiceAccess;
 using System.Windows.Threading;
 using TELRELOR.Interface;
+using VidyoPortalUser = ServiceAccess.VidyoPortalUser;
 namespace TELRELOR.View.Index
 {
     /// <summary>
@@ -12,7 +13,7 @@ namespace TELRELOR.View.Index
     /// </summary>
     public partial class WindowShareLink : Window
     {
-        private ServiceAccessSample.VidyoPortalUser.Entity user;
+        private ServiceAccess.VidyoPortalUser.Entity user;
         public WindowShareLink()
         {
             InitializeComponent();

@@ -6,10 +6,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Threading;
 using TELRELOR.Interface;
-using TELRELOR.LogView;
-using TELRELOR.Config;
 using System.Net;
-using ServiceAccessSample;
+using ServiceAccess;
 
 namespace TELRELOR.View.Index
 {
@@ -163,7 +161,7 @@ namespace TELRELOR.View.Index
                 if (portalAddress == IApp.IResources.User.Address)
                 {
                     //获取room
-                    VidyoPortalUserServiceWithAuthentication bs = ServiceAccessSample.MyVidyoPortalUserService.GetMyVidyoPortalUserService();
+                    VidyoPortalUserServiceWithAuthentication bs = ServiceAccess.MyVidyoPortalUserService.GetMyVidyoPortalUserService();
                     VidyoPortalUser.GetEntityByRoomKeyRequest roomReq = new VidyoPortalUser.GetEntityByRoomKeyRequest();
                     VidyoPortalUser.GetEntityByRoomKeyResponse resRoom = new VidyoPortalUser.GetEntityByRoomKeyResponse();
                     roomReq.roomKey = roomKey;

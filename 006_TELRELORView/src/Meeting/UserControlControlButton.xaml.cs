@@ -1,4 +1,4 @@
-using static ServiceAccessSample.Vidyo32;
+using static ServiceAccess.Vidyo32;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using TELRELOR.Interface;
-using static ServiceAccessSample.Vidyo32;
+using static ServiceAccess.Vidyo32;
 using System.Runtime.InteropServices;
 
 namespace TELRELOR.View.Meeting

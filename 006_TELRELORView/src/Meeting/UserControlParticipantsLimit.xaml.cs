@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using ServiceAccessSample;
+using ServiceAccess;
 using TELRELOR.Interface;
 using System.Runtime.InteropServices;
 

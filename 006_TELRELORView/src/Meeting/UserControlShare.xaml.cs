@@ -1,4 +1,4 @@
-using ServiceAccessSample;
+using ServiceAccess;
 using System;
 using System.Linq;
 using System.Text;
@@ -51,16 +51,16 @@ namespace TELRELOR.View.Meeting
         /// </summary>
         private void GetServerShare()
         {
-            ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares request = new ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares();
+            ServiceAccess.Vidyo32.VidyoClientRequestWindowShares request = new ServiceAccess.Vidyo32.VidyoClientRequestWindowShares();
             int nSize = System.Runtime.InteropServices.Marshal.SizeOf(request);
             IntPtr pBuf = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(nSize);
             // The native call reads and fills the same buffer, so the default request is
             // marshalled in first and read back out after a zero status.
             System.Runtime.InteropServices.Marshal.StructureToPtr(request, pBuf, true);
-            uint status = ServiceAccessSample.Vidyo32.VidyoClientSendRequest(ServiceAccessSample.Vidyo32.VidyoClientRequest.VidyoClientRequestGetWindowShares, pBuf, nSize);
+            uint status = ServiceAccess.Vidyo32.VidyoClientSendRequest(ServiceAccess.Vidyo32.VidyoClientRequest.VidyoClientRequestGetWindowShares, pBuf, nSize);
             if (status == 0)
             {
-                request = (ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares)System.Runtime.InteropServices.Marshal.PtrToStructure(pBuf, typeof(ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares));
+                request = (ServiceAccess.Vidyo32.VidyoClientRequestWindowShares)System.Runtime.InteropServices.Marshal.PtrToStructure(pBuf, typeof(ServiceAccess.Vidyo32.VidyoClientRequestWindowShares));
 
                 uint numberOfApps = request.shareList.numApp;
                 string[] appNames = request.shareList.GetShareUriList();
@@ -83,15 +83,15 @@ namespace TELRELOR.View.Meeting
         /// </summary>
         private void GetLocalShare()
         {
-            ServiceAccessSample.Vidyo32.VidyoClientRequestGetWindowsAndDesktops request = new ServiceAccessSample.Vidyo32.VidyoClientRequestGetWindowsAndDesktops();
+            ServiceAccess.Vidyo32.VidyoClientRequestGetWindowsAndDesktops request = new ServiceAccess.Vidyo32.VidyoClientRequestGetWindowsAndDesktops();
             int nSize = System.Runtime.InteropServices.Marshal.SizeOf(request);
             IntPtr pBuf = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(nSize);
             System.Runtime.InteropServices.Marshal.StructureToPtr(request, pBuf, true);
-            uint status = ServiceAccessSample.Vidyo32.VidyoClientSendRequest(ServiceAccessSample.Vidyo32.VidyoClientRequest.VidyoClientRequestGetWindowsAndDesktops, pBuf, nSize);
+            uint status = ServiceAccess.Vidyo32.VidyoClientSendRequest(ServiceAccess.Vidyo32.VidyoClientRequest.VidyoClientRequestGetWindowsAndDesktops, pBuf, nSize);
             if (status == 0)
             {
-                request = (ServiceAccessSample.Vidyo32.VidyoClientRequestGetWindowsAndDesktops)System.Runtime.InteropServices.Marshal.PtrToStructure(pBuf, typeof(ServiceAccessSample.Vidyo32.VidyoClientRequestGetWindowsAndDesktops));
-                foreach (ServiceAccessSample.Vidyo32.MAX_URI_LENAsString name in request.appWindowAppName)
+                request = (ServiceAccess.Vidyo32.VidyoClientRequestGetWindowsAndDesktops)System.Runtime.InteropServices.Marshal.PtrToStructure(pBuf, typeof(ServiceAccess.Vidyo32.VidyoClientRequestGetWindowsAndDesktops));
+                foreach (ServiceAccess.Vidyo32.MAX_URI_LENAsString name in request.appWindowAppName)
                 {
                     string s = name.ToString();
                 }
@@ -109,7 +109,7 @@ namespace TELRELOR.View.Meeting
                     //2.获取共享窗口
                     if (s != "" && !ids.Contains(request.appWindowId[i]))
                     {
-                        ServiceAccessSample.Vidyo32.RECT rect = new ServiceAccessSample.Vidyo32.RECT();
+                        ServiceAccess.Vidyo32.RECT rect = new ServiceAccess.Vidyo32.RECT();
                         rect.Left = (int)request.appWindowRect[i].xPos;
                         rect.Top = (int)request.appWindowRect[i].yPos;
                         rect.Right = (int)request.appWindowRect[i].width;
@@ -131,7 +131,7 @@ namespace TELRELOR.View.Meeting
                     string name = request.sysDesktopName[j].ToString();
                     if (name != "")
                     {
-                        ServiceAccessSample.Vidyo32.RECT rect = new ServiceAccessSample.Vidyo32.RECT();
+                        ServiceAccess.Vidyo32.RECT rect = new ServiceAccess.Vidyo32.RECT();
                         rect.Left = (int)request.sysDesktopRect[j].xPos;
                         rect.Top = (int)request.sysDesktopRect[j].yPos;
                         // Desktop items take their size from the primary screen, not from the size
@@ -166,32 +166,32 @@ namespace TELRELOR.View.Meeting
         {
             if (isServerShare)
             {
-                ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares request = new ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares();
+                ServiceAccess.Vidyo32.VidyoClientRequestWindowShares request = new ServiceAccess.Vidyo32.VidyoClientRequestWindowShares();
                 int nSize = System.Runtime.InteropServices.Marshal.SizeOf(request);
                 IntPtr pBuf = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(nSize);
                 System.Runtime.InteropServices.Marshal.StructureToPtr(request, pBuf, true);
                 // Reads the current share list first, so the unshare request carries the same list
                 // the client reported.
-                uint status = ServiceAccessSample.Vidyo32.VidyoClientSendRequest(ServiceAccessSample.Vidyo32.VidyoClientRequest.VidyoClientRequestGetWindowShares, pBuf, nSize);
+                uint status = ServiceAccess.Vidyo32.VidyoClientSendRequest(ServiceAccess.Vidyo32.VidyoClientRequest.VidyoClientRequestGetWindowShares, pBuf, nSize);
                 if (status == 0)
                 {
-                    request = (ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares)System.Runtime.InteropServices.Marshal.PtrToStructure(pBuf, typeof(ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares));
-                    request.shareReqType = ServiceAccessSample.Vidyo32.VidyoClientWindowShareRequestType.VidyoClientWindowShareRequestTypeUnShare;
+                    request = (ServiceAccess.Vidyo32.VidyoClientRequestWindowShares)System.Runtime.InteropServices.Marshal.PtrToStructure(pBuf, typeof(ServiceAccess.Vidyo32.VidyoClientRequestWindowShares));
+                    request.shareReqType = ServiceAccess.Vidyo32.VidyoClientWindowShareRequestType.VidyoClientWindowShareRequestTypeUnShare;
                     // newApp 0 is used here instead of an item's 1-based position, so the request
                     // names no single share.
                     request.shareList.newApp = 0;
                     IntPtr pBuf1 = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(nSize);
                     System.Runtime.InteropServices.Marshal.StructureToPtr(request, pBuf1, true);
-                    uint status1 = ServiceAccessSample.Vidyo32.VidyoClientSendRequest(ServiceAccessSample.Vidyo32.VidyoClientRequest.VidyoClientRequestSetWindowShares, pBuf1, nSize);
+                    uint status1 = ServiceAccess.Vidyo32.VidyoClientSendRequest(ServiceAccess.Vidyo32.VidyoClientRequest.VidyoClientRequestSetWindowShares, pBuf1, nSize);
                 }
             }
             else
             {
-                ServiceAccessSample.Vidyo32.VidyoClientInEventUnShare item = new ServiceAccessSample.Vidyo32.VidyoClientInEventUnShare();
+                ServiceAccess.Vidyo32.VidyoClientInEventUnShare item = new ServiceAccess.Vidyo32.VidyoClientInEventUnShare();
                 int nSize = System.Runtime.InteropServices.Marshal.SizeOf(item);
                 IntPtr pBuf = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(nSize);
                 System.Runtime.InteropServices.Marshal.StructureToPtr(item, pBuf, true);
-                ServiceAccessSample.Vidyo32.VidyoClientSendEvent(ServiceAccessSample.Vidyo32.VidyoClientInEvent.VidyoClientInEventUnShare, pBuf, nSize);
+                ServiceAccess.Vidyo32.VidyoClientSendEvent(ServiceAccess.Vidyo32.VidyoClientInEvent.VidyoClientInEventUnShare, pBuf, nSize);
             }
             this.Interaction("CloseWindowContainer", new object[] { sender });
         }

@@ -1,4 +1,4 @@
-using ServiceAccessSample;
+using ServiceAccess;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -20,9 +20,9 @@ namespace TELRELOR.View.Meeting
         /// Always left at its default, because the WindowSize setter stores nothing, so the share
         /// event sends an empty rectangle.
         /// </summary>
-        private ServiceAccessSample.Vidyo32.RECT windowSize;
+        private ServiceAccess.Vidyo32.RECT windowSize;
 
-        public ServiceAccessSample.Vidyo32.RECT WindowSize
+        public ServiceAccess.Vidyo32.RECT WindowSize
         {
             set
             {
@@ -58,7 +58,7 @@ namespace TELRELOR.View.Meeting
         {
             if (!isServerShare)
             {
-                ServiceAccessSample.Vidyo32.VidyoClientInEventShare request = new ServiceAccessSample.Vidyo32.VidyoClientInEventShare();
+                ServiceAccess.Vidyo32.VidyoClientInEventShare request = new ServiceAccess.Vidyo32.VidyoClientInEventShare();
                 // Tag holds the window handle for application windows and the 1-based desktop
                 // number for desktops.
                 request.window = new IntPtr(Convert.ToUInt32(this.Tag));
@@ -66,16 +66,16 @@ namespace TELRELOR.View.Meeting
                 // interaction is raised after the event is sent.
                 if (!string.IsNullOrEmpty(desktopId))
                 {
-                    request.shareType = ServiceAccessSample.Vidyo32.VidyoClientContentsShareType.VidyoClientContentsShareTypeDesktop;
+                    request.shareType = ServiceAccess.Vidyo32.VidyoClientContentsShareType.VidyoClientContentsShareTypeDesktop;
                     request.SetDesktopId(desktopId);
                 }
                 else
-                    request.shareType = ServiceAccessSample.Vidyo32.VidyoClientContentsShareType.VidyoClientContentsShareTypeLocalProc;
+                    request.shareType = ServiceAccess.Vidyo32.VidyoClientContentsShareType.VidyoClientContentsShareTypeLocalProc;
                 request.windowSize = windowSize;
                 int nSize = System.Runtime.InteropServices.Marshal.SizeOf(request);
                 IntPtr pBuf = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(nSize);
                 System.Runtime.InteropServices.Marshal.StructureToPtr(request, pBuf, true);
-                ServiceAccessSample.Vidyo32.VidyoClientSendEvent(ServiceAccessSample.Vidyo32.VidyoClientInEvent.VidyoClientInEventShare, pBuf, nSize);
+                ServiceAccess.Vidyo32.VidyoClientSendEvent(ServiceAccess.Vidyo32.VidyoClientInEvent.VidyoClientInEventShare, pBuf, nSize);
                 if (!string.IsNullOrEmpty(desktopId))
                     this.Interaction("ShareDeskTop", new object[] { request.window });
                 else
@@ -83,21 +83,21 @@ namespace TELRELOR.View.Meeting
             }
             else
             {
-                ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares request = new ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares();
+                ServiceAccess.Vidyo32.VidyoClientRequestWindowShares request = new ServiceAccess.Vidyo32.VidyoClientRequestWindowShares();
                 int nSize = System.Runtime.InteropServices.Marshal.SizeOf(request);
                 IntPtr pBuf = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(nSize);
                 System.Runtime.InteropServices.Marshal.StructureToPtr(request, pBuf, true);
-                uint status = ServiceAccessSample.Vidyo32.VidyoClientSendRequest(ServiceAccessSample.Vidyo32.VidyoClientRequest.VidyoClientRequestGetWindowShares, pBuf, nSize);
+                uint status = ServiceAccess.Vidyo32.VidyoClientSendRequest(ServiceAccess.Vidyo32.VidyoClientRequest.VidyoClientRequestGetWindowShares, pBuf, nSize);
                 if (status == 0)
                 {
-                    request = (ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares)System.Runtime.InteropServices.Marshal.PtrToStructure(pBuf, typeof(ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares));
+                    request = (ServiceAccess.Vidyo32.VidyoClientRequestWindowShares)System.Runtime.InteropServices.Marshal.PtrToStructure(pBuf, typeof(ServiceAccess.Vidyo32.VidyoClientRequestWindowShares));
                     // Tag here is the 1-based share position that the list assigned when it built
                     // the server items.
                     request.shareList.newApp = Convert.ToInt32(this.Tag);
-                    request.shareReqType = ServiceAccessSample.Vidyo32.VidyoClientWindowShareRequestType.VidyoClientWindowShareRequestTypeUnShare;
+                    request.shareReqType = ServiceAccess.Vidyo32.VidyoClientWindowShareRequestType.VidyoClientWindowShareRequestTypeUnShare;
                     IntPtr pBuf1 = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(nSize);
                     System.Runtime.InteropServices.Marshal.StructureToPtr(request, pBuf1, true);
-                    uint status1 = ServiceAccessSample.Vidyo32.VidyoClientSendRequest(ServiceAccessSample.Vidyo32.VidyoClientRequest.VidyoClientRequestSetWindowShares, pBuf1, nSize);
+                    uint status1 = ServiceAccess.Vidyo32.VidyoClientSendRequest(ServiceAccess.Vidyo32.VidyoClientRequest.VidyoClientRequestSetWindowShares, pBuf1, nSize);
                 }
             }
             this.Interaction("CloseWindowContainer", new object[] { sender });

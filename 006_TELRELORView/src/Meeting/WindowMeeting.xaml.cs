@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using TELRELOR.Interface;
-using TELRELOR.Interface.IApp;
+using static TELRELOR.Interface.IApp;
 using TELRELOR.Tool;
 using TELRELOR.View.UserControls;
 using System.Linq;
@@ -89,7 +89,7 @@ namespace TELRELOR.View.Meeting
         /// <summary>
         /// 预览类型
         /// </summary>
-        private ServiceAccessSample.Vidyo32.VidyoClientPreviewMode Preview = ServiceAccessSample.Vidyo32.VidyoClientPreviewMode.ON;
+        private ServiceAccess.Vidyo32.VidyoClientPreviewMode Preview = ServiceAccess.Vidyo32.VidyoClientPreviewMode.ON;
 
 
         /// <summary>
@@ -255,7 +255,7 @@ namespace TELRELOR.View.Meeting
         /// <param name="winMeeting"></param>
         static void EnterMeetingInit(WindowMeeting winMeeting)
         {
-            ServiceAccessSample.VidyoPortalUserServiceWithAuthentication vpus = ServiceAccessSample.MyVidyoPortalUserService.GetMyVidyoPortalUserService();
+            ServiceAccess.VidyoPortalUserServiceWithAuthentication vpus = ServiceAccess.MyVidyoPortalUserService.GetMyVidyoPortalUserService();
             // InMeeting is set before any SDK call, so a close during initialisation still prompts
             // the user and leaves the meeting.
             IResources.Conference.InMeeting = true;
@@ -272,7 +272,7 @@ namespace TELRELOR.View.Meeting
             // own conference ID only when none is set.
             if (string.IsNullOrEmpty(IResources.Conference.CurrentConferenceID))
             {
-                ServiceAccessSample.VidyoPortalUser.GetConferenceIDResponse response = vpus.getConferenceID(new ServiceAccessSample.VidyoPortalUser.GetConferenceIDRequest());
+                ServiceAccess.VidyoPortalUser.GetConferenceIDResponse response = vpus.getConferenceID(new ServiceAccess.VidyoPortalUser.GetConferenceIDRequest());
                 IResources.Conference.CurrentConferenceID = response.conferenceID;
             }
 
@@ -305,27 +305,27 @@ namespace TELRELOR.View.Meeting
             });
 
             //获取当前会议房间名称并保存到公共资源中去
-            ServiceAccessSample.Vidyo32.VidyoClientRequestSessionDisplayInfo req = new ServiceAccessSample.Vidyo32.VidyoClientRequestSessionDisplayInfo();
+            ServiceAccess.Vidyo32.VidyoClientRequestSessionDisplayInfo req = new ServiceAccess.Vidyo32.VidyoClientRequestSessionDisplayInfo();
             // The SDK fills the request struct in place, so the reply is read back from the same
             // unmanaged buffer after the call.
-            req.SessionDisplayContext = ServiceAccessSample.Vidyo32.VidyoClientSessionDisplayContext.Conference;
+            req.SessionDisplayContext = ServiceAccess.Vidyo32.VidyoClientSessionDisplayContext.Conference;
             int dataSize = Marshal.SizeOf(req);
             IntPtr dataPtr = Marshal.AllocCoTaskMem(dataSize);
             Marshal.StructureToPtr(req, dataPtr, true);
-            uint err = ServiceAccessSample.Vidyo32.VidyoClientSendRequest(ServiceAccessSample.Vidyo32.VidyoClientRequest.VIDYO_CLIENT_REQUEST_SESSION_DISPLAY_INFO, dataPtr, dataSize);
-            ServiceAccessSample.Vidyo32.VidyoClientRequestSessionDisplayInfo rsp = (ServiceAccessSample.Vidyo32.VidyoClientRequestSessionDisplayInfo)Marshal.PtrToStructure(dataPtr, typeof(ServiceAccessSample.Vidyo32.VidyoClientRequestSessionDisplayInfo));
+            uint err = ServiceAccess.Vidyo32.VidyoClientSendRequest(ServiceAccess.Vidyo32.VidyoClientRequest.VIDYO_CLIENT_REQUEST_SESSION_DISPLAY_INFO, dataPtr, dataSize);
+            ServiceAccess.Vidyo32.VidyoClientRequestSessionDisplayInfo rsp = (ServiceAccess.Vidyo32.VidyoClientRequestSessionDisplayInfo)Marshal.PtrToStructure(dataPtr, typeof(ServiceAccess.Vidyo32.VidyoClientRequestSessionDisplayInfo));
             // An empty conference name is stored as string.Empty.
             IResources.Conference.CurrentConferenceName = rsp.GetCurrentConference() != "" ? rsp.GetCurrentConference() : string.Empty;
 
-            ServiceAccessSample.Vidyo32.VidyoClientRequestSetLabel req12 = new ServiceAccessSample.Vidyo32.VidyoClientRequestSetLabel();
-            req12.labelID = ServiceAccessSample.Vidyo32.VidyoClientLabelType.LOCAL_PARTICIPANT_NAME;
+            ServiceAccess.Vidyo32.VidyoClientRequestSetLabel req12 = new ServiceAccess.Vidyo32.VidyoClientRequestSetLabel();
+            req12.labelID = ServiceAccess.Vidyo32.VidyoClientLabelType.LOCAL_PARTICIPANT_NAME;
             // Sets the label the SDK shows over the local participant's video.
             req12.SetLabel("我");
 
             int dataSize12 = Marshal.SizeOf(req12);
             IntPtr dataPtr12 = Marshal.AllocCoTaskMem(dataSize12);
             Marshal.StructureToPtr(req12, dataPtr12, true);
-            uint err12 = ServiceAccessSample.Vidyo32.VidyoClientSendRequest(ServiceAccessSample.Vidyo32.VidyoClientRequest.VIDYO_CLIENT_REQUEST_SET_LABEL, dataPtr12, dataSize12);
+            uint err12 = ServiceAccess.Vidyo32.VidyoClientSendRequest(ServiceAccess.Vidyo32.VidyoClientRequest.VIDYO_CLIENT_REQUEST_SET_LABEL, dataPtr12, dataSize12);
         }
 
         /// <summary>
@@ -335,7 +335,7 @@ namespace TELRELOR.View.Meeting
         static void LeaveMeetingDispose(Window winMeeting)
         {
             //退出会议
-            uint err = ServiceAccessSample.Vidyo32.VidyoClientSendEvent(ServiceAccessSample.Vidyo32.VidyoClientInEvent.DISCONNECT, IntPtr.Zero, 0);
+            uint err = ServiceAccess.Vidyo32.VidyoClientSendEvent(ServiceAccess.Vidyo32.VidyoClientInEvent.DISCONNECT, IntPtr.Zero, 0);
             // These steps run in order: disconnect, clear the flag, release the awake requirement,
             // then drop the singleton so a later GetMeeting builds a fresh window.
             IResources.Conference.InMeeting = false;
@@ -404,15 +404,15 @@ namespace TELRELOR.View.Meeting
         /// </summary>
         public void MuteVIDEO(object param)
         {
-            ServiceAccessSample.Vidyo32.VidyoClientInEventMute inevent = new ServiceAccessSample.Vidyo32.VidyoClientInEventMute();
-            inevent.isMuted = ServiceAccessSample.Vidyo32.VidyoBool.VIDYO_BOOL_FALSE;
+            ServiceAccess.Vidyo32.VidyoClientInEventMute inevent = new ServiceAccess.Vidyo32.VidyoClientInEventMute();
+            inevent.isMuted = ServiceAccess.Vidyo32.VidyoBool.VIDYO_BOOL_FALSE;
             // param must be a boxed bool; true mutes and false unmutes. Any other type throws.
             if ((bool)param)
-                inevent.isMuted = ServiceAccessSample.Vidyo32.VidyoBool.VIDYO_BOOL_TRUE;
+                inevent.isMuted = ServiceAccess.Vidyo32.VidyoBool.VIDYO_BOOL_TRUE;
             int dataSize = Marshal.SizeOf(inevent);
             IntPtr dataPtr = Marshal.AllocCoTaskMem(dataSize);
             Marshal.StructureToPtr(inevent, dataPtr, false);
-            uint err = ServiceAccessSample.Vidyo32.VidyoClientSendEvent(ServiceAccessSample.Vidyo32.VidyoClientInEvent.MUTE_CAMERA, dataPtr, dataSize);
+            uint err = ServiceAccess.Vidyo32.VidyoClientSendEvent(ServiceAccess.Vidyo32.VidyoClientInEvent.MUTE_CAMERA, dataPtr, dataSize);
         }
 
         /// <summary>
@@ -421,13 +421,13 @@ namespace TELRELOR.View.Meeting
         /// <param name="args"></param>
         public void ChangeVideoLayout(object param)
         {
-            ServiceAccessSample.Vidyo32.VidyoClientInEventLayout inevent = new ServiceAccessSample.Vidyo32.VidyoClientInEventLayout();
+            ServiceAccess.Vidyo32.VidyoClientInEventLayout inevent = new ServiceAccess.Vidyo32.VidyoClientInEventLayout();
             // param must be a bool; true sends layout 1 and false sends layout 0.
             inevent.layout_num = (uint)(((bool)param) ? 1 : 0);
             int dataSize = Marshal.SizeOf(inevent);
             IntPtr dataPtr = Marshal.AllocCoTaskMem(dataSize);
             Marshal.StructureToPtr(inevent, dataPtr, false);
-            uint err = ServiceAccessSample.Vidyo32.VidyoClientSendEvent(ServiceAccessSample.Vidyo32.VidyoClientInEvent.LAYOUT, dataPtr, dataSize);
+            uint err = ServiceAccess.Vidyo32.VidyoClientSendEvent(ServiceAccess.Vidyo32.VidyoClientInEvent.LAYOUT, dataPtr, dataSize);
         }
 
         /// <summary>
@@ -436,36 +436,36 @@ namespace TELRELOR.View.Meeting
         /// <param name="args"></param>
         public void MuteDock(object param)
         {
-            ServiceAccessSample.Vidyo32.VidyoClientInEventPreview inevent = new ServiceAccessSample.Vidyo32.VidyoClientInEventPreview();
+            ServiceAccess.Vidyo32.VidyoClientInEventPreview inevent = new ServiceAccess.Vidyo32.VidyoClientInEventPreview();
             //设置视频预览的开关
             //FROZEN=0:关闭，
             //ON=1:开启，　　
             //SHARE=2：桌面共享
             switch (Preview)
             {
-                case ServiceAccessSample.Vidyo32.VidyoClientPreviewMode.FROZEN://0
+                case ServiceAccess.Vidyo32.VidyoClientPreviewMode.FROZEN://0
                     {
-                        Preview = ServiceAccessSample.Vidyo32.VidyoClientPreviewMode.ON;
+                        Preview = ServiceAccess.Vidyo32.VidyoClientPreviewMode.ON;
                         break;
                     }
-                case ServiceAccessSample.Vidyo32.VidyoClientPreviewMode.ON://1
+                case ServiceAccess.Vidyo32.VidyoClientPreviewMode.ON://1
                     {
-                        Preview = ServiceAccessSample.Vidyo32.VidyoClientPreviewMode.SHARE;
+                        Preview = ServiceAccess.Vidyo32.VidyoClientPreviewMode.SHARE;
                         break;
                     }
                 default:
                     {
-                        Preview = ServiceAccessSample.Vidyo32.VidyoClientPreviewMode.FROZEN;
+                        Preview = ServiceAccess.Vidyo32.VidyoClientPreviewMode.FROZEN;
                         break;
                     }
             }
 
             inevent.PreviewMode = Preview;
-            inevent.primaryDisplay = ServiceAccessSample.Vidyo32.VidyoBool.VIDYO_BOOL_FALSE;
+            inevent.primaryDisplay = ServiceAccess.Vidyo32.VidyoBool.VIDYO_BOOL_FALSE;
             int dataSize = Marshal.SizeOf(inevent);
             IntPtr dataPtr = Marshal.AllocCoTaskMem(dataSize);
             Marshal.StructureToPtr(inevent, dataPtr, false);
-            uint err = ServiceAccessSample.Vidyo32.VidyoClientSendEvent(ServiceAccessSample.Vidyo32.VidyoClientInEvent.PREVIEW, dataPtr, dataSize);
+            uint err = ServiceAccess.Vidyo32.VidyoClientSendEvent(ServiceAccess.Vidyo32.VidyoClientInEvent.PREVIEW, dataPtr, dataSize);
         }
 
         /// <summary>
@@ -474,14 +474,14 @@ namespace TELRELOR.View.Meeting
         /// <param name="args"></param>
         public void MuteMicrophone(object param)
         {
-            ServiceAccessSample.Vidyo32.VidyoClientInEventMute inevent = new ServiceAccessSample.Vidyo32.VidyoClientInEventMute();
-            inevent.isMuted = ServiceAccessSample.Vidyo32.VidyoBool.VIDYO_BOOL_FALSE;
+            ServiceAccess.Vidyo32.VidyoClientInEventMute inevent = new ServiceAccess.Vidyo32.VidyoClientInEventMute();
+            inevent.isMuted = ServiceAccess.Vidyo32.VidyoBool.VIDYO_BOOL_FALSE;
             if ((bool)param)
-                inevent.isMuted = ServiceAccessSample.Vidyo32.VidyoBool.VIDYO_BOOL_TRUE;
+                inevent.isMuted = ServiceAccess.Vidyo32.VidyoBool.VIDYO_BOOL_TRUE;
             int dataSize = Marshal.SizeOf(inevent);
             IntPtr dataPtr = Marshal.AllocCoTaskMem(dataSize);
             Marshal.StructureToPtr(inevent, dataPtr, false);
-            uint err = ServiceAccessSample.Vidyo32.VidyoClientSendEvent(ServiceAccessSample.Vidyo32.VidyoClientInEvent.MUTE_MICROPHONE, dataPtr, dataSize);
+            uint err = ServiceAccess.Vidyo32.VidyoClientSendEvent(ServiceAccess.Vidyo32.VidyoClientInEvent.MUTE_MICROPHONE, dataPtr, dataSize);
         }
 
 
@@ -491,14 +491,14 @@ namespace TELRELOR.View.Meeting
         /// <param name="args"></param>
         public void MuteSpeaker(object param)
         {
-            ServiceAccessSample.Vidyo32.VidyoClientInEventMute inevent = new ServiceAccessSample.Vidyo32.VidyoClientInEventMute();
-            inevent.isMuted = ServiceAccessSample.Vidyo32.VidyoBool.VIDYO_BOOL_FALSE;
+            ServiceAccess.Vidyo32.VidyoClientInEventMute inevent = new ServiceAccess.Vidyo32.VidyoClientInEventMute();
+            inevent.isMuted = ServiceAccess.Vidyo32.VidyoBool.VIDYO_BOOL_FALSE;
             if ((bool)param)
-                inevent.isMuted = ServiceAccessSample.Vidyo32.VidyoBool.VIDYO_BOOL_TRUE;
+                inevent.isMuted = ServiceAccess.Vidyo32.VidyoBool.VIDYO_BOOL_TRUE;
             int dataSize = Marshal.SizeOf(inevent);
             IntPtr dataPtr = Marshal.AllocCoTaskMem(dataSize);
             Marshal.StructureToPtr(inevent, dataPtr, false);
-            uint err = ServiceAccessSample.Vidyo32.VidyoClientSendEvent(ServiceAccessSample.Vidyo32.VidyoClientInEvent.MUTE_SPEAKER, dataPtr, dataSize);
+            uint err = ServiceAccess.Vidyo32.VidyoClientSendEvent(ServiceAccess.Vidyo32.VidyoClientInEvent.MUTE_SPEAKER, dataPtr, dataSize);
         }
 
         /// <summary>
@@ -576,32 +576,32 @@ namespace TELRELOR.View.Meeting
         /// <param name="param"></param>
         public void VIDYO_CLIENT_OUT_EVENT_REMOVE_SHARE(object param)
         {
-            ServiceAccessSample.Vidyo32.VidyoClientOutEventRemoveShare ve = (ServiceAccessSample.Vidyo32.VidyoClientOutEventRemoveShare)Marshal.PtrToStructure((IntPtr)param, typeof(ServiceAccessSample.Vidyo32.VidyoClientOutEventRemoveShare));
+            ServiceAccess.Vidyo32.VidyoClientOutEventRemoveShare ve = (ServiceAccess.Vidyo32.VidyoClientOutEventRemoveShare)Marshal.PtrToStructure((IntPtr)param, typeof(ServiceAccess.Vidyo32.VidyoClientOutEventRemoveShare));
             string removedUri = ve.GetURI();
             // Only the removal of the share currently being followed matters; others are ignored.
             if (removedUri != MyRemoteShareUri)
             {
                 return;
             }
-            ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares vr;
-            vr = new ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares();
-            vr.shareReqType = ServiceAccessSample.Vidyo32.VidyoClientWindowShareRequestType.PRE_SELECT;
+            ServiceAccess.Vidyo32.VidyoClientRequestWindowShares vr;
+            vr = new ServiceAccess.Vidyo32.VidyoClientRequestWindowShares();
+            vr.shareReqType = ServiceAccess.Vidyo32.VidyoClientWindowShareRequestType.PRE_SELECT;
             int windowShareDataSize = Marshal.SizeOf(vr);
             IntPtr windowShareDataPtr = Marshal.AllocCoTaskMem(windowShareDataSize);
             Marshal.StructureToPtr(vr, windowShareDataPtr, true);
-            uint err = ServiceAccessSample.Vidyo32.VidyoClientSendRequest(ServiceAccessSample.Vidyo32.VidyoClientRequest.VIDYO_CLIENT_REQUEST_WINDOW_SHARES, windowShareDataPtr, windowShareDataSize);
+            uint err = ServiceAccess.Vidyo32.VidyoClientSendRequest(ServiceAccess.Vidyo32.VidyoClientRequest.VIDYO_CLIENT_REQUEST_WINDOW_SHARES, windowShareDataPtr, windowShareDataSize);
             if (err == 0)
             {
-                vr = (ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares)Marshal.PtrToStructure(windowShareDataPtr, typeof(ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares));
+                vr = (ServiceAccess.Vidyo32.VidyoClientRequestWindowShares)Marshal.PtrToStructure(windowShareDataPtr, typeof(ServiceAccess.Vidyo32.VidyoClientRequestWindowShares));
                 // If other shares remain, the list is requested again; if none remain, the
                 // followed URI is cleared.
                 if (vr.shareList.numApp > 0)
                 {
                     //re-query using current share
-                    vr.shareReqType = ServiceAccessSample.Vidyo32.VidyoClientWindowShareRequestType.SHARE_LIST;
+                    vr.shareReqType = ServiceAccess.Vidyo32.VidyoClientWindowShareRequestType.SHARE_LIST;
                     windowShareDataPtr = Marshal.AllocCoTaskMem(windowShareDataSize);
                     Marshal.StructureToPtr(vr, windowShareDataPtr, true);
-                    err = ServiceAccessSample.Vidyo32.VidyoClientSendRequest(ServiceAccessSample.Vidyo32.VidyoClientRequest.VIDYO_CLIENT_REQUEST_WINDOW_SHARES, windowShareDataPtr, windowShareDataSize);
+                    err = ServiceAccess.Vidyo32.VidyoClientSendRequest(ServiceAccess.Vidyo32.VidyoClientRequest.VIDYO_CLIENT_REQUEST_WINDOW_SHARES, windowShareDataPtr, windowShareDataSize);
                 }
                 else
                 {
@@ -617,17 +617,17 @@ namespace TELRELOR.View.Meeting
         /// <param name="args"></param>
         public void VIDYO_CLIENT_OUT_EVENT_ADD_SHARE(object param)
         {
-            ServiceAccessSample.Vidyo32.VidyoClientOutEventAddShare ve = (ServiceAccessSample.Vidyo32.VidyoClientOutEventAddShare)Marshal.PtrToStructure((IntPtr)param, typeof(ServiceAccessSample.Vidyo32.VidyoClientOutEventAddShare));
+            ServiceAccess.Vidyo32.VidyoClientOutEventAddShare ve = (ServiceAccess.Vidyo32.VidyoClientOutEventAddShare)Marshal.PtrToStructure((IntPtr)param, typeof(ServiceAccess.Vidyo32.VidyoClientOutEventAddShare));
             string addedUri = ve.GetURI();
 
-            ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares vr;
-            vr = new ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares();
-            vr.shareReqType = ServiceAccessSample.Vidyo32.VidyoClientWindowShareRequestType.PRE_SELECT;
+            ServiceAccess.Vidyo32.VidyoClientRequestWindowShares vr;
+            vr = new ServiceAccess.Vidyo32.VidyoClientRequestWindowShares();
+            vr.shareReqType = ServiceAccess.Vidyo32.VidyoClientWindowShareRequestType.PRE_SELECT;
             int windowShareDataSize = Marshal.SizeOf(vr);
             IntPtr windowShareDataPtr = Marshal.AllocCoTaskMem(windowShareDataSize);
             Marshal.StructureToPtr(vr, windowShareDataPtr, true);
-            uint err = ServiceAccessSample.Vidyo32.VidyoClientSendRequest(ServiceAccessSample.Vidyo32.VidyoClientRequest.VIDYO_CLIENT_REQUEST_WINDOW_SHARES, windowShareDataPtr, windowShareDataSize);
-            vr = (ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares)Marshal.PtrToStructure(windowShareDataPtr, typeof(ServiceAccessSample.Vidyo32.VidyoClientRequestWindowShares));
+            uint err = ServiceAccess.Vidyo32.VidyoClientSendRequest(ServiceAccess.Vidyo32.VidyoClientRequest.VIDYO_CLIENT_REQUEST_WINDOW_SHARES, windowShareDataPtr, windowShareDataSize);
+            vr = (ServiceAccess.Vidyo32.VidyoClientRequestWindowShares)Marshal.PtrToStructure(windowShareDataPtr, typeof(ServiceAccess.Vidyo32.VidyoClientRequestWindowShares));
             string[] shareArray = vr.shareList.GetShareUserUri();
             // Shares not found in the list are ignored, so MyRemoteShareUri changes only for a
             // known share.
@@ -639,10 +639,10 @@ namespace TELRELOR.View.Meeting
                     // newApp is 1-based, so a match at array index i selects share i+1. For
                     // example, index 0 gives share 1.
                     vr.shareList.newApp = i + 1;
-                    vr.shareReqType = ServiceAccessSample.Vidyo32.VidyoClientWindowShareRequestType.REMOTE_SHARE;
+                    vr.shareReqType = ServiceAccess.Vidyo32.VidyoClientWindowShareRequestType.REMOTE_SHARE;
                     windowShareDataPtr = Marshal.AllocCoTaskMem(windowShareDataSize);
                     Marshal.StructureToPtr(vr, windowShareDataPtr, true);
-                    err = ServiceAccessSample.Vidyo32.VidyoClientSendRequest(ServiceAccessSample.Vidyo32.VidyoClientRequest.VIDYO_CLIENT_REQUEST_WINDOW_SHARES, windowShareDataPtr, windowShareDataSize);
+                    err = ServiceAccess.Vidyo32.VidyoClientSendRequest(ServiceAccess.Vidyo32.VidyoClientRequest.VIDYO_CLIENT_REQUEST_WINDOW_SHARES, windowShareDataPtr, windowShareDataSize);
                     break;
                 }
             }

@@ -8,7 +8,7 @@ namespace TELRELOR.View.UserControls
     using System.Windows.Controls;
     using System.Windows.Input;
     using System.Windows.Media.Imaging;
-    using TELRELOR.Interface.IApp;
+    using static TELRELOR.Interface.IApp;
     using System.Linq;
     using System.Reflection;
 

@@ -5,13 +5,12 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using TELRELOR.View.UserControls;
-using TELRELOR.Interface.IApp;
+using static TELRELOR.Interface.IApp;
 using TELRELOR.Interface;
 using TELRELOR.View.Chat;
 using ServiceAccess;
 using System.Windows.Threading;
 using System.Windows.Interop;
-using TELRELOR.Interface.IApp.IVidyoPortal;
 using System.Windows.Controls.Primitives;
 
 namespace TELRELOR.View.Meeting

@@ -10,9 +10,6 @@ using System.Windows.Threading;
 using TELRELOR.View.UserControls;
 using TELRELOR.View.PublicWindow;
 using TELRELOR.View.Chat;
-using TELRELOR.View.Public;
-using Tools.HotKey;
-using Interface.Public;
 using Tools;
 
 namespace TELRELOR.View.Meeting

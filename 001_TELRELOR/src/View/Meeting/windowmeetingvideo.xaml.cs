@@ -1,6 +1,6 @@
 using System.Windows;
 using ServiceAccess.VidyoPortalUser;
-using TELRELOR.Interface.IApp;
+using static TELRELOR.Interface.IApp;
 using TELRELOR.View.UserControls;
 using ServiceAccess;
 using System;

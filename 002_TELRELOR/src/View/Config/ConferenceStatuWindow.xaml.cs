@@ -1,4 +1,4 @@
-using ServiceAccess.Vidyo32;
+using static ServiceAccess.Vidyo32;
 using System;
 using System.Collections.Generic;
 using System.Windows;

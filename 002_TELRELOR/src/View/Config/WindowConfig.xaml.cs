@@ -2,20 +2,13 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Vlc.DotNet.Wpf;
-using Vlc.DotNet.Wpf.Entity;
-using ServiceAccess.Api;
-using ServiceAccess.ServicesWCF;
-using ServiceVidyo;
-using ServiceAccess.Vidyo32;
+using static ServiceAccess.Vidyo32;
 using System.Windows.Threading;
 using TELRELOR.ViewModel;
 using System.Timers;
-using TELRELOR.Model.WebLogin;
 using System.Windows.Navigation;
 using TELRELOR.Handler;
 using TELRELOR.Model;
-using TELRELOR.View.Login;
-using TELRELOR.Tool.WPFClass;
 
 namespace TELRELOR.View.Config
 {

@@ -4,12 +4,10 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using HelpUtils;
 using ServiceAccess.VidyoPortalUser;
 using TELRELOR.BO;
-using TELRELOR.BO.Entity;
-using TELRELOR.Service;
 using TELRELOR.View.UserControls;
+using TELRELOR.Interface;
 
 namespace TELRELOR.View.Index
 {

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using System.Threading;
 using ServiceAccess;
 using ServiceAccess.VidyoPortalUser;
-using TELRELOR.BO.Resource;
+using static TELRELOR.BO.Resource;
 using TELRELOR.Handler;
 using TELRELOR.View.Main;
 using TELRELOR.ViewModel;
@@ -17,11 +17,9 @@ using TELRELOR.View.UserControls;
 using Tools;
 using TELRELOR.BO;
 using System.Web;
-using TELRELOR.ViewModel.VideoClient;
 using System.Runtime.InteropServices;
-using TELRELOR.ViewModel.Utils; 
-using TELRELOR.ViewModel.Plugins;
-using System.Web.Services.Description;
+using TELRELOR.Interface;
+using VidyoPortalUser = ServiceAccess.VidyoPortalUser;
 
 namespace TELRELOR.View.Index
 {

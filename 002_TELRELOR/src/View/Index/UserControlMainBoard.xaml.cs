@@ -6,15 +6,15 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
 using Tools;
 using TELRELOR.BO;
-using TELRELOR.BO.Resource;
+using static TELRELOR.BO.Resource;
 using TELRELOR.Handler;
 using TELRELOR.ViewModel;
 using System.Windows.Threading;
 using TELRELOR.View.Main;
 using System.Runtime.InteropServices;
-using TELRELOR.ViewModel.Plugins;
 using System.Windows.Interop;
 using CustomControl;
+using TELRELOR.Interface;
 
 namespace TELRELOR.View.Index
 {

@@ -5,13 +5,13 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using TELRELOR.BO.Resource;
+using static TELRELOR.BO.Resource;
 using ServiceAccess.VidyoPortalGuest;
 using ServiceAccess;
 using System.Runtime.InteropServices;
 using TELRELOR.Handler;
 using TELRELOR.View.PublicWindow;
-using TELRELOR.Helper;
+using TELRELOR.Interface;
 
 namespace TELRELOR.View.Index
 {

@@ -10,6 +10,7 @@ using System.Windows.Media;
 using System.Timers;
 using TELRELOR.View.Main;
 using System.Windows.Forms;
+using TELRELOR.Interface;
 
 namespace TELRELOR.View.Index
 {
@@ -45,7 +46,7 @@ namespace TELRELOR.View.Index
         {
         }
 
-        void WindowControlTitle_WindowModeChanged(object sender, WindowStateEventArgs e)
+        void WindowControlTitle_WindowModeChanged(object sender, EventArgs e)
         {
         }
 

@@ -7,6 +7,8 @@ using System.Xml.Serialization;
 using System.Threading;
 using System.Windows.Media.Animation;
 using ServiceAccess;
+using TELRELOR.Interface;
+using VidyoPortalUser = ServiceAccess.VidyoPortalUser;
 
 namespace TELRELOR.View.Index
 {

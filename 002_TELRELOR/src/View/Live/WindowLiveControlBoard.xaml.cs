@@ -7,19 +7,15 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Timers;
 
-using TELRELOR.BO.ClassEducation;
-using TELRELOR.BO.ClassYbolo;
-using TELRELOR.BO.ClassShare;
-using TELRELOR.BO.Enum;
-using TELRELOR.BO.Resource;
-using TELRELOR.BO.Tools;
+using static TELRELOR.BO.Resource;
 
 using TELRELOR.View.UserControls;
-using TELRELOR.View.WindowBox;
 using System.Windows.Threading;
 using Vlc.DotNet.Wpf;
 using Vlc.DotNet.Core;
 using WinApi = Tools.WinAPI;
+using TELRELOR.Interface;
+using TELRELOR.Interface.ClassCyrinix;
 
 namespace TELRELOR.View.Live
 {

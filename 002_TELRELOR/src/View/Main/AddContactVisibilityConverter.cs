@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Data;
 using ServiceAccess.VidyoPortalUser;
-using TELRELOR.BO.Resource;
+using static TELRELOR.BO.Resource;
 
 namespace TELRELOR.View.Main
 {

@@ -4,21 +4,13 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms.Integration;
 using Vlc.DotNet.Forms;
-using Vlc.DotNet.Core.Interops.Signatures;
-using Microsoft.Expression.Drawing.Core;
 using Vlc.DotNet.Core;
 using Tools;
 using CustomControl;
-using HttpHelper;
 using System.Threading;
 using ServiceAccess;
-using TELRELOR.View.Enterprise;
-using ServiceAccess.Utility;
-using Common;
 using Newtonsoft.Json;
-using TELRELOR.View.Generic;
 using TELRELOR.Handler;
-using TELRELOR.Manager;
 
 namespace TELRELOR.View.Meeting
 {

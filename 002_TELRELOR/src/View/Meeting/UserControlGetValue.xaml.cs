@@ -4,10 +4,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Tools;
 using static ServiceAccess.Vidyo32;
-using TELRELOR.ViewModel.Type;
 using System.Runtime.InteropServices;
-using TELRELOR.Manager;
 using TELRELOR.Handler;
+using TELRELOR.Interface;
 
 namespace TELRELOR.View.Meeting
 {

@@ -22,6 +22,7 @@ using TELRELOR.View.Main;
 using TELRELOR.View.UserControls;
 using System.Windows.Interop;
 using static ServiceAccess.Vidyo32;
+using TELRELOR.Interface;
 
 namespace TELRELOR.View.Meeting
 {

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using TELRELOR.BO;
+using TELRELOR.Interface;
 
 namespace TELRELOR.View.Meeting
 {

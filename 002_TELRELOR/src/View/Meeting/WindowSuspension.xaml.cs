@@ -3,12 +3,11 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
-using ServiceAccess.Vidyo32;
+using static ServiceAccess.Vidyo32;
 using Tools;
 using TELRELOR.BLL;
 using TELRELOR.BO;
-using TELRELOR.BO.Resource;
-using TELRELOR.BO.TELRELORMessages;
+using static TELRELOR.BO.Resource;
 using TELRELOR.Handler;
 using TELRELOR.View.UserControls;
 
