@@ -9,7 +9,7 @@ using System.Windows;
 using System.Windows.Threading;
 using Tools;
 using static Tools.WinAPI;
-using TELRELOR.Interface;
+using Constant = TELRELOR.Interface.Constant;
 using static TELRELOR.BO.Resource;
 using TELRELOR.View.Index;
 using TELRELOR.View.PublicWindow;
@@ -71,9 +71,9 @@ namespace TELRELOR
             Log4Net.InstanceLogger(Constant.LOG4_FILE_PATH, false);
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
             Current.DispatcherUnhandledException += Current_DispatcherUnhandledException;
-            IApp.IResources = new Resources();
-            IApp.IVidyoFlow = new BLL.VidyoFlow.VidyoFlow();
-            IApp.IAppFlow = new BLL.AppFlow.AppFlow();
+            Interface.IApp.IResources = new Resources();
+            Interface.IApp.IVidyoFlow = new BLL.VidyoFlow.VidyoFlow();
+            Interface.IApp.IAppFlow = new BLL.AppFlow.AppFlow();
             //根据注册表判断当前语言并设置
             SettingAppLanguage();
             // SettingAppLanguage runs before the tray exists, so the null check in LoadLanguage
@@ -124,7 +124,7 @@ namespace TELRELOR
                     System.Environment.Exit(0);
                 }
 
-                Conference.DicUrlParams = UriHelper.GetUrlParam(e.Args[0]);
+                BO.Resource.Conference.DicUrlParams = UriHelper.GetUrlParam(e.Args[0]);
 
 
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>

@@ -7,6 +7,25 @@ namespace TELRELOR
     {
         None = 0,
         Login = 1,
+        /// <summary>
+        /// Signed out by the engine while logged in; the login window comes back.
+        /// </summary>
+        Loginning = 2,
+        /// <summary>
+        /// Signing in again with a changed password, and its failure.
+        /// </summary>
+        lsOnlineing = 3,
+        lsLoginServerError = 4,
+
+        // Other names for the same states.
+        LoginSuccess = Login,
+        onLine = Login,
+        Online = Login,
+        StateOnline = Login,
+        Offline = None,
+        StateOffline = None,
+        Leave = None,
+        Logout = None,
     }
 
     /// <summary>

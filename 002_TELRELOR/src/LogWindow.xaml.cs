@@ -6,6 +6,7 @@ namespace TELRELOR
     using System.Runtime.InteropServices;
     using System.Windows;
     using TELRELOR.Interface;
+    using VidyoPortalUser = ServiceAccess.VidyoPortalUser;
 
     public partial class LogWindow : BaseWindow
     {

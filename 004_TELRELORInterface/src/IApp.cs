@@ -53,6 +53,8 @@ namespace TELRELOR.Interface
         int SharePeriod { get; set; }
         bool Play { get; set; }
         string Perlink { get; set; }
+        string PortalAddress { get; set; }
+        bool IsHttps { get; set; }
     }
 
     public interface IConference
@@ -83,6 +85,7 @@ namespace TELRELOR.Interface
         string ParticipantID { get; }
         ParticipantsOrderBy orderBy { get; set; }
         bool MuteAudioByServer { get; set; }
+        bool PrivateChatRecived { get; set; }
     }
 
     /// <summary>
@@ -130,7 +133,7 @@ namespace TELRELOR.Interface
         void VidyoStart(CallBackStartResult callbackresult);
         void VidyoExit(CallBackExitFinished callback);
         void VidyoLogout();
-        bool VidyoSignedIn { get; }
+        bool VidyoSignedIn { get; set; }
         bool VidyoStartValue { get; set; }
     }
 

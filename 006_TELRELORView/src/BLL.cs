@@ -114,7 +114,7 @@ namespace TELRELOR.View
             _portalAddress = emailconventContect.Substring(indexBegin + 13, indexEnd - indexBegin - 13);
             #endregion
             #region 获取完整平台URI
-            EmailURL = TELRELOR.Interface.IApp.IResources.TELRELORData.AddressFillName;
+            EmailURL = TELRELOR.Interface.IApp.IResources.LoginData.AddressFillName;
             #endregion
             #region 获取加密的portalkey
             // 4 is the length of "key=". The key runs to the end of its line and has all spaces
@@ -157,7 +157,7 @@ namespace TELRELOR.View
             // Every parameter, the first included, is joined to AddressFillName with '&'. This
             // replaces the value assigned to EmailURL above.
             EmailURL = string.Format("{0}&key={1}&portal={2}&pin={3}&period={4}"
-                , TELRELOR.Interface.IApp.IResources.TELRELORData.AddressFillName, _portalKey, _portalAddress, _pin, _period);
+                , TELRELOR.Interface.IApp.IResources.LoginData.AddressFillName, _portalKey, _portalAddress, _pin, _period);
             #endregion
 
             #endregion
@@ -253,8 +253,8 @@ namespace TELRELOR.View
                     TELRELOR.View.UserControls.WindowMessage.ShowDialogOnlyYes("没有聊天记录!", "提示");
                     return false;
                 }
-                string printString = chatNote.RoomType == TELRELOR.Interface.ChatRoomType.group ? "群聊_" : "私聊_";
-                printString += chatNote.RoomType == TELRELOR.Interface.ChatRoomType.group ? TELRELOR.Interface.IApp.IResources.Conference.ConferenceOwnerDisplayName
+                string printString = chatNote.RoomType == TELRELOR.Interface.ChatRoomType.GroupChat ? "群聊_" : "私聊_";
+                printString += chatNote.RoomType == TELRELOR.Interface.ChatRoomType.GroupChat ? TELRELOR.Interface.IApp.IResources.Conference.ConferenceOwnerDisplayName
                                                                                             : chatNote.ChatId;
                 printString += "_";
                 printString += System.DateTime.Now.ToShortDateString() + "_" + System.DateTime.Now.ToShortTimeString() + ".txt";

@@ -55,7 +55,7 @@ namespace TELRELOR.BLL
             // through the portal.
             if (IApp.IResources.User.State == UserState.Leave)
             {
-                WindowEnterMeeting.GetWindowEnterMeeting().Show();
+                WindowEnterMeeting.ShowWin();
                 if (WindowLogin.winLogin != null)
                 {
                     WindowLogin.CloseLogin();
@@ -181,7 +181,7 @@ namespace TELRELOR.BLL
 
             string baseUrl = string.Empty;
             Dictionary<string, string> dicValue = null;
-            UriHelper.ParseUrl(strQRCode, ref baseUrl, ref dicValue);
+            UriHelper.ParseUrl(strQRCode, out baseUrl, out dicValue);
             string paramMsg = EnumDescription.GetEnumDescription(checkParamFormat(dicValue));
             if (!string.IsNullOrEmpty(paramMsg))
             {

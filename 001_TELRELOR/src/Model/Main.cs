@@ -156,7 +156,7 @@ namespace TELRELOR.Model
                 WindowMessage.ShowDialogOnlyYes("请检查网络连接", "提示");
                 return;
             }
-            WindowSetMyPin windowSetMyPin = WindowSetMyPin.Single();
+            WindowSetMyPin windowSetMyPin = new WindowSetMyPin();
             windowSetMyPin.User = user;
             windowSetMyPin.ShowDialog();
         }

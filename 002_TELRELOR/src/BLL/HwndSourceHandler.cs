@@ -89,7 +89,7 @@ namespace TELRELOR.BLL
             }
 
             //登录匿名;
-            if (User.State == Constant.UserState.UnLogin)
+            if (User.State == UserState.None)
             {
                 WindowEnterMeeting.ShowWin();
                 if (WindowLogin.winLogin != null)

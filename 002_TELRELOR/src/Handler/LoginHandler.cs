@@ -9,6 +9,7 @@ using TELRELOR.View.UserControls;
 using TELRELOR.ViewModel;
 using ServiceAccess;
 using TELRELOR.DAO;
+using TELRELOR.Interface;
 
 namespace TELRELOR.Handler
 {
@@ -128,7 +129,7 @@ namespace TELRELOR.Handler
             var response = string.Empty;
             try
             {
-                Resource.User.IsHttpsAddress = isHttps;
+                Resource.User.IsHttps = isHttps;
                 loginThread = System.Threading.Thread.CurrentThread;
                 SetLoginFeedBack(LoginFeedback.MessageLoading);
                 var encodedAddress = Tools.Base64.StringToBase64(address);

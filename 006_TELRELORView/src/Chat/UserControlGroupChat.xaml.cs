@@ -49,8 +49,10 @@ namespace TELRELOR.View.Chat
             }
         }
 
+        public static UserControlGroupChat ucGroupChat;
         public UserControlGroupChat()
         {
+            ucGroupChat = this;
             InitializeComponent();
         }
 

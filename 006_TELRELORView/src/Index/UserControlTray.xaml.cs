@@ -84,6 +84,16 @@ namespace TELRELOR.View.Index
         }
 
         /// <summary>
+        /// Menu texts in the language now in force.
+        /// </summary>
+        public void UpdateLanguage()
+        {
+            open.Text = Interface.Constant.GetResource("LangTrayOpen");
+            logout.Text = Interface.Constant.GetResource("LangTrayLogout");
+            exit.Text = Interface.Constant.GetResource("LangTrayExit");
+        }
+
+        /// <summary>
         ///关闭、释放、隐藏图标
         /// </summary>
         public void CloseNotifyIcon()

@@ -45,6 +45,7 @@ namespace TELRELOR.View.Index
             MemberOnLine,//好友在线
             MemberBusy,//忙碌中
             MemberOffline,//离线
+            Anonymous,//匿名用户
         }
 
         private ServiceAccess.VidyoPortalUser.Entity user;

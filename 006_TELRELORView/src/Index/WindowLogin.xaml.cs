@@ -1,10 +1,10 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using TELRELOR.Interface;
-using TELRELOR.Interface.ClassCyrinix;
 namespace TELRELOR.View.Index
 {
     /// <summary>
@@ -61,10 +61,10 @@ namespace TELRELOR.View.Index
 
         private void BaseWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            IYSPData data = IApp.IResources.TELRELORData;
-            TextAddress.Values = data.TELRELORServerAddress;
+            ILoginData data = IApp.IResources.LoginData;
+            TextAddress.Values = data.LoginDomains?.ToArray();
             TextAddress.Text = data.SelectedAddress;
-            TextUserName.Values = data.UserNames;
+            TextUserName.Values = data.UserNames?.ToArray();
             TextUserName.Text = data.SelecdUserName;
         }
 

@@ -8,6 +8,8 @@ using System.Threading;
 using TELRELOR.Interface;
 using System.Net;
 using ServiceAccess;
+using VidyoPortalUser = ServiceAccess.VidyoPortalUser;
+using VidyoPortalGuest = ServiceAccess.VidyoPortalGuest;
 
 namespace TELRELOR.View.Index
 {

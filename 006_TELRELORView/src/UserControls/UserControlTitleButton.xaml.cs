@@ -21,7 +21,9 @@ namespace TELRELOR.View.UserControls
             redu,
             max,
             close,
-            save
+            save,
+            center,
+            minimized = min
         }
 
         public delegate void delegateClick(object sender, EventArgs e);

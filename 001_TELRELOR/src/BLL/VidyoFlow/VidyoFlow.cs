@@ -239,11 +239,11 @@ namespace TELRELOR.BLL.VidyoFlow
                         // open throughout the change.
                         foreach (Window w in Application.Current.Windows)
                         {
-                            if (w is WindowMain) continue;
+                            if (w is WindowMainBoard) continue;
                             w.Close();
                         }
                         WindowLogin.ShowLogin();
-                        WindowMain.windowMain?.Close();
+                        WindowMainBoard.winMainBoard?.Close();
                     }));
                 }
             }
@@ -254,9 +254,9 @@ namespace TELRELOR.BLL.VidyoFlow
                     IApp.IResources.User.State = UserState.Loginning;
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        // If the dialog returns None, the teardown is abandoned, although the
+                        // If the dialog is answered No, the teardown is abandoned, although the
                         // state has already been switched to Loginning above.
-                        if (WindowMessage.ShowDialog("与服务器断开连接，程序即将注销", "注意") == MessageBoxResult.None)
+                        if (WindowMessage.ShowDialog("与服务器断开连接，程序即将注销", "注意") == ButtonType.No)
                         {
                             return;
                         }
@@ -270,11 +270,11 @@ namespace TELRELOR.BLL.VidyoFlow
                         }
                         foreach (Window w in Application.Current.Windows)
                         {
-                            if (w is WindowMain) continue;
+                            if (w is WindowMainBoard) continue;
                             w.Close();
                         }
                         WindowLogin.ShowLogin();
-                        WindowMain.windowMain?.Close();
+                        WindowMainBoard.winMainBoard?.Close();
                     }));
                 }
             }
@@ -407,9 +407,9 @@ namespace TELRELOR.BLL.VidyoFlow
         {
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (WindowMain.windowMain != null)
+                if (WindowMainBoard.winMainBoard != null)
                 {
-                    WindowMain.windowMain.WindowState = WindowState.Normal;
+                    WindowMainBoard.winMainBoard.WindowState = WindowState.Normal;
                 }
             }));
             if (IApp.IResources.Conference.InMeeting)
@@ -427,7 +427,7 @@ namespace TELRELOR.BLL.VidyoFlow
                 VidyoClientSendEvent(VidyoClientInEvent.VIDYO_CLIENT_IN_EVENT_APP_EXIT, IntPtr.Zero, 0);
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    WindowEnterMeeting.GetWindowEnterMeeting().Show();
+                    WindowEnterMeeting.ShowWin();
                 }));
             }
         }
@@ -687,12 +687,12 @@ namespace TELRELOR.BLL.VidyoFlow
                 IApp.IResources.Conference.DicParticipants[uri].PrivateChatRecived = true;
             }
             catch (Exception) { }
-            var selectedChat = IApp.IResources.ChatFactory.Select(disname, ChatRoomType.TheOne);
+            var selectedChat = IApp.IResources.ChatFactory.Select(disname, ChatRoomType.Private);
             if (selectedChat == null)
             {
                 selectedChat = IApp.IResources.ChatFactory.CreateChat();
                 selectedChat.ChatId = disname;
-                selectedChat.RoomType = ChatRoomType.TheOne;
+                selectedChat.RoomType = ChatRoomType.Private;
             }
             selectedChat.Add(disname, sendmsg);
             selectedChat.Save();
@@ -803,10 +803,8 @@ namespace TELRELOR.BLL.VidyoFlow
                 VidyoClientSendEvent(VidyoClientInEvent.VIDYO_CLIENT_IN_EVENT_UNLINK, IntPtr.Zero, 0);
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    WindowEnterMeeting.GetWindowEnterMeeting().timer?.Stop();
-                    WindowEnterMeeting.GetWindowEnterMeeting().timer = null;
-                    WindowEnterMeeting.GetWindowEnterMeeting().loading?.Close();
-                    WindowEnterMeeting.GetWindowEnterMeeting().Show();
+                    WindowLoading.CloseWin();
+                    WindowEnterMeeting.ShowWin();
                     if (guestLink.error == VidyoClientError.VIDYO_CLIENT_ERROR_LINK_NOT_RUNNING)
                     {
                         WindowMessage.ShowDialogOnlyYes("暂时无法入会，请稍后重试！", "提示");
@@ -815,16 +813,14 @@ namespace TELRELOR.BLL.VidyoFlow
                     WindowMessage.ShowDialogOnlyYes(guestLink.error.ToString(), "提示");
                 }));
             }
-            // Only a validated link with no error stops the guest's loading timer and spinner; any
-            // other state leaves them running.
+            // Only a validated link with no error closes the guest's loading window; any other
+            // state leaves it open.
             if (guestLink.state == VidyoClientRoomLinkState.VIDYO_CLIENT_ROOM_LINK_STATE_VALIDATED &&
                 guestLink.error == VidyoClientError.VIDYO_CLIENT_ERROR_OK)
             {
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    WindowEnterMeeting.GetWindowEnterMeeting().timer?.Stop();
-                    WindowEnterMeeting.GetWindowEnterMeeting().timer = null;
-                    WindowEnterMeeting.GetWindowEnterMeeting().loading?.Close();
+                    WindowLoading.CloseWin();
                 }));
             }
         }

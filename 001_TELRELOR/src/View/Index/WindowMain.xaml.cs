@@ -156,7 +156,7 @@ namespace TELRELOR.View.Index
 
         private void bdQRCode_Drop(object sender, DragEventArgs e)
         {
-            bool bo = DisposeWinMeaage.DropQRCodeDispose(e);//处理拖动二维码登录
+            DisposeWinMeaage.DropQRCodeDispose(e);//处理拖动二维码登录
         }
 
         private void config_Click(object sender, RoutedEventArgs e)

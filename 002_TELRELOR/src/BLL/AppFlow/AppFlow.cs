@@ -1,5 +1,6 @@
 using System;
-using TELRELOR.BLL.VidyoFlow;
+using TELRELOR.Handler;
+using TELRELOR.Interface;
 using TELRELOR.View.Index;
 using TELRELOR.BO;
 using TELRELOR.View.UserControls;
@@ -18,7 +19,7 @@ namespace TELRELOR.BLL.AppFlow
         Updating = 3
     }
 
-    public class AppFlow
+    public class AppFlow : IAppFlow
     {
         public void AppStart()
         {
@@ -28,6 +29,21 @@ namespace TELRELOR.BLL.AppFlow
 
         private void StartResult(bool result)
         {
+        }
+
+        public void AppLogIn(string address, string userName, string password)
+        {
+            LoginHandler.Instance().LoginStart(address, userName, password);
+        }
+
+        public void AppLogInCancel()
+        {
+            LoginHandler.Instance().CancelLogin();
+        }
+
+        void IAppFlow.AppExit(bool needConfirm)
+        {
+            AppExit(needConfirm);
         }
 
         /// <summary>

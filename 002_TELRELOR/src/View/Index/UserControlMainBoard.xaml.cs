@@ -100,7 +100,7 @@ namespace TELRELOR.View.Index
         {
             try
             {
-                BLLHandler.SendEmail(User.EntityId);
+                BLL.SendEmail(User.EntityId);
             }
             catch (Exception ex)
             {

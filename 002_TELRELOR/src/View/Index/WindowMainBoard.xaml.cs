@@ -66,7 +66,7 @@ namespace TELRELOR.View.Index
 
         private void UserControlSearch_Loaded(object sender, RoutedEventArgs e)
         {
-            userControlSearch.SearchTextChange += new UserControlSearch.delegateTextChange(UserControlSearch_SearchTextChange);
+            userControlSearch.SearchTextChange += new Main.UserControlSearch.delegateTextChange(UserControlSearch_SearchTextChange);
         }
 
         private void UserControlSearch_SearchTextChange(object sender, string text)

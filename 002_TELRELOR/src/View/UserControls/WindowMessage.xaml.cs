@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
 using Tools;
+using TELRELOR.Interface;
 
 namespace TELRELOR.View.UserControls
 {
