@@ -1,6 +1,5 @@
 using System;
 using System.Timers;
-using TELRELOR.Interface;
 using static TELRELOR.Interface.IApp;
 using TELRELOR.ViewModel;
 
@@ -73,7 +72,7 @@ namespace TELRELOR.Model
 
             req.mediaLowPort = configViewModel.MediaLowPort;
             req.mediaHighPort = configViewModel.MediaHighPort;
-            req.proxySettings = (uint)(configViewModel.EnableForceProxy ? 1 : 0);
+            req.enableForceProxy = configViewModel.EnableForceProxy ? VidyoBool.VIDYO_TRUE : VidyoBool.VIDYO_FALSE;
 
             req.currentMicrophone = configViewModel.CurrentMicrophone;
             req.currentSpeaker = configViewModel.CurrentSpeaker;

@@ -115,7 +115,7 @@ namespace TELRELOR.ViewModel
         /// <summary>
         /// 语言索引
         /// </summary>
-        private int languageIndex;
+        private int languageIndex = Constant.languageindex;
 
         /// <summary>
         /// 旧密码
@@ -180,8 +180,9 @@ namespace TELRELOR.ViewModel
         /// <summary>
         /// Config
         /// </summary>
+        /// <param name="enableUpdateStatus">whether the status poll runs</param>
         /// <returns>Config</returns>
-        public static ConfigViewModel CreateConfigViewModel()
+        public static ConfigViewModel Instance(bool enableUpdateStatus)
         {
             if (configViewModel == null)
             {
@@ -193,7 +194,7 @@ namespace TELRELOR.ViewModel
                 configViewModel._config.UpdateConfigToUI();
             }
 
-            configViewModel.EnableUpdateStatus = true;
+            configViewModel.EnableUpdateStatus = enableUpdateStatus;
 
          
             return configViewModel;
@@ -679,6 +680,11 @@ namespace TELRELOR.ViewModel
         }
 
         /// <summary>
+        /// 已保存的语言索引
+        /// </summary>
+        public int OldLanguageIndex { get; set; } = Constant.languageindex;
+
+        /// <summary>
         /// 旧密码
         /// </summary>
         public string OldPassword
@@ -859,7 +865,7 @@ namespace TELRELOR.ViewModel
                 {
                     this._checkUpdateCommand = new RelayCommand(
 
-                                               param => this.CheckUpdate(),
+                                               param => CheckUpdate(false),
 
                                                param => this.CanCheckUpdate);
                 }
@@ -920,6 +926,7 @@ namespace TELRELOR.ViewModel
                 Main.main?.RefreshUserEntity(false);
                 WindowLogin.ShowLogin();
                 WindowMain.windowMain?.Close();
+                WindowMainBoard.winMainBoard?.Close();
                 WindowManager.ConfigWin?.Close();
 
             }
@@ -930,23 +937,39 @@ namespace TELRELOR.ViewModel
         }
 
         /// <summary>
+        /// 更新站点：App.config 的 VERSION_UPDATE_SITE，默认 Constant.VERSION_UPDATE_SITE
+        /// </summary>
+        private static string UpdateSite => System.Configuration.ConfigurationManager.AppSettings["VERSION_UPDATE_SITE"] ?? Constant.VERSION_UPDATE_SITE;
+
+        /// <summary>
+        /// 新版本的文件名和下载地址，没有新版本时都为 null
+        /// </summary>
+        public static (string name, string url) GetUpdateInfo()
+        {
+            var insideVersion = System.Windows.Application.Current.Resources["InsideVersions"].ToString();
+
+            var name = Tools.Update.CheckUpdate(UpdateSite, insideVersion);
+            return (name, name == null ? null : UpdateSite + name);
+        }
+
+        /// <summary>
         /// 检测更新
         /// </summary>
-        public void CheckUpdate()
+        /// <param name="silent">已是最新版本时不提示</param>
+        public static void CheckUpdate(bool silent)
         {
-            var insideVersion = System.Windows.Application.Current.Resources["InfoInsideVersion"].ToString();
-
-            var name = Tools.Update.CheckUpdate("http://203.0.113.10:8089/www/files/sht_pc/", insideVersion);
-            if (name == null)
+            var info = GetUpdateInfo();
+            if (info.name == null)
             {
-                WindowMessage.ShowDialogOnlyYes("当前版本已经是最新版本", "提示");
+                if (!silent)
+                    WindowMessage.ShowDialogOnlyYes("当前版本已经是最新版本", "提示");
             }
             else
             {
-                if (WindowMessage.ShowDialog(string.Format("有新版本：{0},是否下载并安装？", name), "提示") == ButtonType.Yes)
+                if (WindowMessage.ShowDialog(string.Format("有新版本：{0},是否下载并安装？", info.name), "提示") == ButtonType.Yes)
                 {
-                    System.Diagnostics.ProcessStartInfo info = new System.Diagnostics.ProcessStartInfo("http://203.0.113.10:8089/www/files/sht_pc/" + name);
-                    System.Diagnostics.Process.Start(info);
+                    System.Diagnostics.ProcessStartInfo info2 = new System.Diagnostics.ProcessStartInfo(info.url);
+                    System.Diagnostics.Process.Start(info2);
                 }
             }
         }
@@ -1095,9 +1118,7 @@ namespace TELRELOR.ViewModel
 
             Regex regex = new Regex("^[A-Za-z0-9]+$");
 
-            regex.IsMatch(passwd);
-
-            return true;
+            return regex.IsMatch(passwd);
         }
         #endregion
 

@@ -1,4 +1,3 @@
-using Microsoft.Expression.Shapes;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -274,7 +273,7 @@ namespace TELRELOR.View.Config
                     // The contact list and the main window may not exist, so each is checked for
                     // null before use.
                     if (TELRELOR.View.Index.UserControlListContacts.ucListContacts != null)
-                        TELRELOR.View.Index.UserControlListContacts.ucListContacts.TimerForListStart = false;
+                        TELRELOR.View.Index.UserControlListContacts.ucListContacts.SetUpdateTimerState(false);
                     TELRELOR.View.Index.WindowLogin.ShowLogin();
                     if (TELRELOR.View.Index.WindowMainBoard.winMainBoard != null)
                         TELRELOR.View.Index.WindowMainBoard.winMainBoard.Close();

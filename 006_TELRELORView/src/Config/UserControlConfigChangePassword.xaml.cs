@@ -3,10 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using TELRELOR.Tool.Initialization;
 using ServiceAccess;
 using ServiceAccess.VidyoPortalUser;
-using ServiceAccess;
 namespace TELRELOR.View.Config
 {
     public partial class UserControlConfigChangePassword : UserControl
@@ -81,7 +79,7 @@ namespace TELRELOR.View.Config
             {
                 // The user is marked offline before the call. Only the failure path sets them
                 // online again, so after success they stay offline.
-                TELRELOR.Interface.IApp.IResources.User.State = TELRELOR.Interface.UserState.StateOffline;
+                TELRELOR.Interface.IApp.IResources.User.State = TELRELOR.UserState.StateOffline;
                 bool success = WebChangePassword(this.pboxOld.Passwd, this.pboxNew1.Passwd);
 
                 if (success == true)
@@ -91,7 +89,7 @@ namespace TELRELOR.View.Config
                 }
                 else
                 {
-                    TELRELOR.Interface.IApp.IResources.User.State = TELRELOR.Interface.UserState.StateOnline;
+                    TELRELOR.Interface.IApp.IResources.User.State = TELRELOR.UserState.StateOnline;
                     labelNotice.Content = "密码修改失败，请重试！";
                     return false;
                 }

@@ -158,12 +158,12 @@ namespace TELRELOR.View.Config
         private void littlebuttonECHO_MouseUp(object sender, MouseButtonEventArgs e)
         {
             // Stored as 1 or 0, not as a bool.
-            Config.strucConfig.enableEchoCancellation = (uint)(littlebuttonECHO.IsChecked ? 1 : 0);
+            Config.strucConfig.enableEchoCancellation = (ServiceAccess.Vidyo32.VidyoBool)(littlebuttonECHO.IsChecked ? 1 : 0);
         }
 
         private void littlebuttonAGC_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            Config.strucConfig.enableAudioAGC = (uint)(littlebuttonAGC.IsChecked ? 1 : 0);
+            Config.strucConfig.enableAudioAGC = (ServiceAccess.Vidyo32.VidyoBool)(littlebuttonAGC.IsChecked ? 1 : 0);
         }
     }
 }

@@ -65,7 +65,7 @@ namespace TELRELOR.View.Config
 
         private void littlebuttonForceProxy_isCheckedChanged(object sender, EventArgs e)
         {
-            Config.strucConfig.proxySettings = (uint)(littlebuttonForceProxy.IsChecked ? 1 : 0);
+            Config.strucConfig.enableForceProxy = (ServiceAccess.Vidyo32.VidyoBool)(littlebuttonForceProxy.IsChecked ? 1 : 0);
         }
 
         private void textMediaLowPort_GotFocus(object sender, RoutedEventArgs e)

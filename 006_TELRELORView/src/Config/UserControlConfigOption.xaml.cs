@@ -48,7 +48,7 @@ namespace TELRELOR.View.Config
 
         private void checkboxShowName_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            Config.strucConfig.enableShowConfParticipantName = (uint)(checkboxShowName.IsChecked ? 1 : 0);
+            Config.strucConfig.enableShowConfParticipantName = (ServiceAccess.Vidyo32.VidyoBool)(checkboxShowName.IsChecked ? 1 : 0);
         }
     }
 }

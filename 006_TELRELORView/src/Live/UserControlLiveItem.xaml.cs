@@ -259,7 +259,7 @@ namespace TELRELOR.View.Live
                     ImageSizeAdjust(imagePreviewDown);
 
                     Storyboard sb = this.FindResource("PreviewChange") as Storyboard;
-                    if (sb != null) sb.Begin();
+                    if (sb != null) sb.Begin(this);
                 }
 
             }

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using CustomControl;
-using Microsoft.Win32;
 using System.Windows.Interop;
 using System.Timers;
 using TELRELOR.Model;
@@ -185,6 +183,7 @@ namespace TELRELOR.View.Config
             {
                 timer.Dispose();
             }
+            TELRELOR.Handler.ClientApiHandler.RequestStatisticsDisable();
             instance = null;
         }
         /// <summary>

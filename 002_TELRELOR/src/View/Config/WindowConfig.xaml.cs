@@ -1,14 +1,7 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
-using Vlc.DotNet.Wpf;
-using static ServiceAccess.Vidyo32;
-using System.Windows.Threading;
 using TELRELOR.ViewModel;
-using System.Timers;
 using System.Windows.Navigation;
-using TELRELOR.Handler;
-using TELRELOR.Model;
 
 namespace TELRELOR.View.Config
 {
@@ -90,6 +83,18 @@ namespace TELRELOR.View.Config
             {
                 Tools.Log4Net.Error("window load add hook ", ex);
             }
+        }
+
+        /// <summary>
+        /// 修改密码：三个密码框交给 configVM，由它检查并提交
+        /// </summary>
+        private void btnChangePassword_Click(object sender, RoutedEventArgs e)
+        {
+            configVM.OldPassword = pboxOld.Passwd;
+            configVM.NewPassword = pboxNew1.Passwd;
+            configVM.ConfirmPassword = pboxNew2.Passwd;
+            if (configVM.ChangePasswordCommand.CanExecute(null))
+                configVM.ChangePasswordCommand.Execute(null);
         }
 
         private void btnConferenceStatu_Click(object sender, RoutedEventArgs e)
