@@ -53,7 +53,7 @@ namespace TELRELOR
         /// <summary>
         /// member list
         /// </summary>
-        private List<IParticipant> listParticipants = new List<IParticipant>();
+        private List<ConferenceParticipant> listParticipants = new List<ConferenceParticipant>();
         /// <summary>
         /// conference has ended
         /// </summary>
@@ -70,8 +70,8 @@ namespace TELRELOR
             }
             set
             {
-                // Leaving a meeting clears its ID, name, PIN, owner, host flag, group-chat flag
-                // and all four mute flags, so the next meeting starts from defaults.
+                // Leaving a meeting clears its ID, name, PIN, owner, host flag, group-chat flag,
+                // all four mute flags and the lecture and speaker-block state, so the next meeting starts from defaults.
                 // IsMyConference is reset after CurrentConferenceID, so false is the final value
                 // whatever the ID setter did.
                 if (value == false)
@@ -86,6 +86,9 @@ namespace TELRELOR
                     this.MuteVideo = false;
                     this.muteAudioByserver = false;
                     this.muteVideoByServer = false;
+                    this.IsLectureMode = false;
+                    this.PresenteParticipantID = string.Empty;
+                    this.BlockSpeakerAll = false;
                 }
                 this.inMeeting = value;
                 // CanLinkConference is always the inverse of InMeeting. It is skipped while
@@ -350,7 +353,7 @@ namespace TELRELOR
                 #endregion
                 // Goes through the property so that ListParticipants change notification is
                 // raised.
-                this.ListParticipants = dicParticipants.Values.ToList();
+                this.ListParticipants = dicParticipants.Values.Cast<ConferenceParticipant>().ToList();
                 // This reads the conference registered in IApp.IResources, not necessarily this
                 // instance. The query is lazy and is re-run for each window.
                 var participantIDs = from c in TELRELOR.Interface.IApp.IResources.Conference.DicParticipants
@@ -366,7 +369,7 @@ namespace TELRELOR
         /// <summary>
         /// conference participants list
         /// </summary>
-        public List<IParticipant> ListParticipants
+        public List<ConferenceParticipant> ListParticipants
         {
             get { return listParticipants; }
             set { 
@@ -374,6 +377,8 @@ namespace TELRELOR
                 this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("ListParticipants"));
             }
         }
+
+        List<IParticipant> IConference.ListParticipants => listParticipants.Cast<IParticipant>().ToList();
 
         /// <summary>
         /// Conference has ended
@@ -390,5 +395,46 @@ namespace TELRELOR
                 this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("ConferenceEnd"));
             }
         }
+
+        private bool isLectureMode;
+        private bool blockSpeakerAll;
+
+        /// <summary>
+        /// lecture mode is on (the presenter alone is shown)
+        /// </summary>
+        public bool IsLectureMode
+        {
+            get { return isLectureMode; }
+            set { isLectureMode = value; this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsLectureMode")); }
+        }
+
+        /// <summary>
+        /// participant ID of the presenter
+        /// </summary>
+        public string PresenteParticipantID { get; set; } = string.Empty;
+
+        /// <summary>
+        /// every participant's speaker is blocked
+        /// </summary>
+        public bool BlockSpeakerAll
+        {
+            get { return blockSpeakerAll; }
+            set { blockSpeakerAll = value; this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("BlockSpeakerAll")); }
+        }
+
+        /// <summary>
+        /// this client may block the others' speakers (the host's room)
+        /// </summary>
+        public bool SilenceSpeakerRole { get; set; }
+
+        /// <summary>
+        /// guest ID the portal gave a guest login
+        /// </summary>
+        public int GuestID { get; set; }
+
+        /// <summary>
+        /// the local user's URI in the participant list
+        /// </summary>
+        public string MyParticipantUrl => listParticipants.FirstOrDefault(p => p.orderBy == ParticipantsOrderBy.Me)?.Url;
     }
 }

@@ -114,6 +114,42 @@ namespace TELRELOR
             }
         }
 
+        private bool blockSpeaker;
+        private bool isPresente;
+        private bool muteVideoByServer;
+
+        /// <summary>
+        /// participant is a room system that takes camera control (FECC)
+        /// </summary>
+        public bool IsTerminal { get; set; }
+
+        /// <summary>
+        /// participant's speaker is blocked by the host
+        /// </summary>
+        public bool BlockSpeaker
+        {
+            get { return blockSpeaker; }
+            set { blockSpeaker = value; this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("BlockSpeaker")); }
+        }
+
+        /// <summary>
+        /// participant is the presenter
+        /// </summary>
+        public bool IsPresente
+        {
+            get { return isPresente; }
+            set { isPresente = value; this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsPresente")); }
+        }
+
+        /// <summary>
+        /// participant's video is stopped by the server
+        /// </summary>
+        public bool MuteVideoByServer
+        {
+            get { return muteVideoByServer; }
+            set { muteVideoByServer = value; this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("MuteVideoByServer")); }
+        }
+
         public event PropertyChangedEventHandler PropertyChanged;
     }
 }

@@ -83,6 +83,8 @@ namespace TELRELOR.Interface
         string ParticipantID { get; }
         ParticipantsOrderBy orderBy { get; set; }
         bool MuteAudioByServer { get; set; }
+        string EntityID { get; }
+        bool PrivateChatRecived { get; set; }
     }
 
     /// <summary>

@@ -84,7 +84,7 @@ namespace TELRELOR.Model
         }
         public void ApiMuteSpeaker(bool mute)
         {
-            meetingViewModel.IsMuteSpeaker = mute;
+            meetingViewModel.SetSpeakerMuted(mute);
         }
         public void ApiMuteMicrophone(bool mute)
         {
@@ -99,34 +99,9 @@ namespace TELRELOR.Model
             meetingViewModel.EnableMicrophone = !mute;
         }
         /// <summary>
-        /// 扬声器音量
-        /// </summary>
-        public double AudioIn
-        {
-            get
-            {
-                VidyoClientRequestVolume request = new VidyoClientRequestVolume();
-                int SizeOfObj = 0;
-                IntPtr Ptr = MarshalConvert.InstanceToPtr(request, out SizeOfObj);
-                uint obj = Vidyo32.VidyoClientSendRequest(VidyoClientRequest.REQUEST_SELECTED_SPEAKER_VOLUME, Ptr, SizeOfObj);
-                if (obj != 0)
-                    return 0;
-                request = MarshalConvert.PtrToInstance<VidyoClientRequestVolume>(Ptr);
-                return request.volume;
-            }
-            set
-            {
-                VidyoClientRequestVolume request = new VidyoClientRequestVolume();
-                request.volume = (uint)value;
-                int SizeOfObj = 0;
-                IntPtr Ptr = MarshalConvert.InstanceToPtr(request, out SizeOfObj);
-                Vidyo32.VidyoClientSendRequest(VidyoClientRequest.SET_SELECTED_SPEAKER_VOLUME, Ptr, SizeOfObj);
-            }
-        }
-        /// <summary>
         /// 麦克风音量
         /// </summary>
-        public double AudioOut
+        public double AudioIn
         {
             get
             {
@@ -146,6 +121,31 @@ namespace TELRELOR.Model
                 int SizeOfObj = 0;
                 IntPtr Ptr = MarshalConvert.InstanceToPtr(request, out SizeOfObj);
                 Vidyo32.VidyoClientSendRequest(VidyoClientRequest.SET_SELECTED_MICROPHONE_VOLUME, Ptr, SizeOfObj);
+            }
+        }
+        /// <summary>
+        /// 扬声器音量
+        /// </summary>
+        public double AudioOut
+        {
+            get
+            {
+                VidyoClientRequestVolume request = new VidyoClientRequestVolume();
+                int SizeOfObj = 0;
+                IntPtr Ptr = MarshalConvert.InstanceToPtr(request, out SizeOfObj);
+                uint obj = Vidyo32.VidyoClientSendRequest(VidyoClientRequest.REQUEST_SELECTED_SPEAKER_VOLUME, Ptr, SizeOfObj);
+                if (obj != 0)
+                    return 0;
+                request = MarshalConvert.PtrToInstance<VidyoClientRequestVolume>(Ptr);
+                return request.volume;
+            }
+            set
+            {
+                VidyoClientRequestVolume request = new VidyoClientRequestVolume();
+                request.volume = (uint)value;
+                int SizeOfObj = 0;
+                IntPtr Ptr = MarshalConvert.InstanceToPtr(request, out SizeOfObj);
+                Vidyo32.VidyoClientSendRequest(VidyoClientRequest.SET_SELECTED_SPEAKER_VOLUME, Ptr, SizeOfObj);
             }
         }
 
@@ -323,6 +323,22 @@ namespace TELRELOR.Model
                 IntPtr Ptr = MarshalConvert.InstanceToPtr(iVEPL, out SizeOfObj);
                 Vidyo32.VidyoClientSendEvent(VidyoClientInEvent.SET_PARTICIPANT_LIMIT, Ptr, SizeOfObj);
             }
+        }
+        /// <summary>
+        /// 主持人禁言（或解除）本机喇叭：禁言时喇叭静音且不可操作
+        /// </summary>
+        public void BlockSpeaker(bool block)
+        {
+            MuteSpeaker(block);
+            ApiMuteSpeaker(block);
+            meetingViewModel.EnableSpeaker = !block;
+        }
+        /// <summary>
+        /// 隐藏消息提示时，忘记它显示的是谁的消息
+        /// </summary>
+        public void IsShowMsgContent(bool show)
+        {
+            if (!show) meetingViewModel.MsgContentTagUri = string.Empty;
         }
         /// <summary>
         /// 收到群聊消息时

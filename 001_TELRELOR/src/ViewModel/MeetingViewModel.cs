@@ -187,6 +187,26 @@ namespace TELRELOR.ViewModel
             }
         }
 
+        private bool enableSpeaker = true;
+        public bool EnableSpeaker
+        {
+            get
+            {
+                return enableSpeaker;
+            }
+            set
+            {
+                if (enableSpeaker == value) return;
+                enableSpeaker = value;
+                OnPropertyChanged("EnableSpeaker");
+            }
+        }
+
+        /// <summary>
+        /// URI of the participant whose message the meeting view shows.
+        /// </summary>
+        public string MsgContentTagUri { get; set; }
+
         private bool CanShowLocalShare { get; set; } = true;    /* 是否可以显示本地共享的窗口 */
         private bool CanShowRemoteShare { get; set; } = true;   /* 是否可以显示远程共享的窗口 */
         private bool splitScreenMode;
@@ -545,6 +565,14 @@ namespace TELRELOR.ViewModel
             return meetingViewModel;
         }
 
+        /// <summary>
+        /// The single instance; with create false it is not built when missing.
+        /// </summary>
+        public static MeetingViewModel Instance(bool create = true)
+        {
+            return create ? CreateMeetingViewModel() : meetingViewModel;
+        }
+
         #endregion
 
         #region 构造方法
@@ -559,6 +587,16 @@ namespace TELRELOR.ViewModel
         #endregion
 
         #region 成员方法
+
+        /// <summary>
+        /// The speaker's mute state as the library reports it: no confirmation and no resend.
+        /// </summary>
+        public void SetSpeakerMuted(bool mute)
+        {
+            if (isMuteSpeaker == mute) return;
+            isMuteSpeaker = mute;
+            OnPropertyChanged("IsMuteSpeaker");
+        }
 
         public void ShowSpeakerVolume()
         {

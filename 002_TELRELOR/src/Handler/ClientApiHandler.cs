@@ -1136,7 +1136,7 @@ namespace TELRELOR.Handler
         {
             statisticsAt = new VidyoClientRequestParticipantStatisticsAt();
             // The index picks which participant's statistics the SDK writes into this struct.
-            statisticsAt.index = index;
+            statisticsAt.index = (uint)index;
             int length;
             var ptr = Tools.MarshalConvert.InstanceToPtr(statisticsAt, out length);
             var result = VidyoClientSendRequest(VidyoClientRequest.VIDYO_CLIENTREQUEST_PARTICIPANT_STATISTICS_AT, ptr, length);

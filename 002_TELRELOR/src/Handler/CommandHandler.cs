@@ -85,7 +85,7 @@ namespace TELRELOR.Handler
             {
                 // The participant lookup only feeds the log line; the message is sent even when
                 // the target is not in the participant list.
-                var target = Tools.Json.Clone<List<BO.ConferenceParticipant>>(BO.Resource.Conference.ListParticipants)?.Where(x => x.Url == TargetUri).LastOrDefault();
+                var target = Tools.Json.Clone<List<ConferenceParticipant>>(BO.Resource.Conference.ListParticipants)?.Where(x => x.Url == TargetUri).LastOrDefault();
                 ClientApiHandler.SendPrivateChatMSG(TargetUri, comm);
                 Tools.Log4Net.Debug(string.Format("single comm:{0} {1}", target == null ? TargetUri : target.Name, comm), null);
             }
@@ -174,10 +174,10 @@ namespace TELRELOR.Handler
                     case Constant.ZendalixCommand.RequestBlockSpeakerState:
                         if (Model.Meeting.meeting != null)
                         {
-                            // The reply reflects the local EnableSpeaker flag, sent back as a
-                            // Block or UnBlock command rather than as a state answer.
+                            // The reply is the local speaker's block state (EnableSpeaker is false
+                            // while blocked), answered as the matching StateOK.
                             SendZSTCommand(uri, ViewModel.MeetingViewModel.Instance(false).EnableSpeaker
-                                    ? Constant.ZendalixCommand.BlockSpeaker : Constant.ZendalixCommand.UnBlockSpeaker);
+                                    ? Constant.ZendalixCommand.UnBlockSpeakerStateOK : Constant.ZendalixCommand.BlockSpeakerStateOK);
                         }
                         break;
                     #endregion
@@ -584,7 +584,7 @@ namespace TELRELOR.Handler
         {
             try
             {
-                var allParticipants = Tools.Json.Clone<List<BO.ConferenceParticipant>>(BO.Resource.Conference.ListParticipants);
+                var allParticipants = Tools.Json.Clone<List<ConferenceParticipant>>(BO.Resource.Conference.ListParticipants);
                 //find the lecture 
                 var lecture = allParticipants.Where(p => p.ParticipantID == xmppCmd.lecture).FirstOrDefault();
 

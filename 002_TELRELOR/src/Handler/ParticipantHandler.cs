@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using TELRELOR.BO;
+using TELRELOR.Interface;
 using PortalUser = ServiceAccess.VidyoPortalUser;
 
 

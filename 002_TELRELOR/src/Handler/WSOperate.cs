@@ -2,13 +2,15 @@ using ServiceAccess.VidyoPortalGuest;
 using ServiceAccess.VidyoPortalUser;
 using System;
 using Tools;
-using static TELRELOR.BO.Resource;
+using TELRELOR.Interface;
 using TELRELOR.View.UserControls;
 using ResultCode = ServiceAccess.VidyoPortalUser.OK;
 using GuestResultCode = ServiceAccess.VidyoPortalGuest.OK;
 
 namespace TELRELOR.Handler
 {
+    using static TELRELOR.BO.Resource;
+
     public class WSOperate
     {
         #region  Operation Lecture Mode

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using TELRELOR.View.UserControls;
-using static TELRELOR.Interface.IApp;
 using TELRELOR.Interface;
 using TELRELOR.View.Chat;
 using ServiceAccess;
@@ -48,7 +47,7 @@ namespace TELRELOR.View.Meeting
             InitializeComponent();
             ucMeetingUser = this;
             // The list and buttons bind to the conference, so ListParticipants feeds the ListBox.
-            gridList.DataContext = IResources.Conference;
+            gridList.DataContext = IApp.IResources.Conference;
         }
 
         #region 点击事件
@@ -61,13 +60,13 @@ namespace TELRELOR.View.Meeting
                 if (vp.muteAudioServerAll(
                                     new ServiceAccess.VidyoPortalUser.muteAudioServerAllRequest()
                                     {
-                                        conferenceID = IResources.Conference.CurrentConferenceID,
+                                        conferenceID = IApp.IResources.Conference.CurrentConferenceID,
                                         muteState = false
                                     }).OK == ServiceAccess.VidyoPortalUser.OK.True)
                 {
                     // Local flags are cleared only when the server reports success; on failure or
                     // exception the list is left unchanged.
-                    foreach (IParticipant item in IResources.Conference.ListParticipants)
+                    foreach (IParticipant item in IApp.IResources.Conference.ListParticipants)
                     {
                         item.MuteAudioByServer = false;
                     }
@@ -87,21 +86,21 @@ namespace TELRELOR.View.Meeting
                 var d = vp.muteAudioServerAll(
                                     new ServiceAccess.VidyoPortalUser.muteAudioServerAllRequest()
                                     {
-                                        conferenceID = IResources.Conference.CurrentConferenceID,
+                                        conferenceID = IApp.IResources.Conference.CurrentConferenceID,
                                         muteState = true
                                     }).OK;
                 //自己解除静音
                 if (vp.unmuteAudio(new ServiceAccess.VidyoPortalUser.UnmuteAudioRequest()
                 {
-                    conferenceID = IResources.Conference.CurrentConferenceID,
-                    participantID = IResources.Conference.ListParticipants.First().ParticipantID,
+                    conferenceID = IApp.IResources.Conference.CurrentConferenceID,
+                    participantID = IApp.IResources.Conference.ListParticipants.First().ParticipantID,
                 }).OK == ServiceAccess.VidyoPortalUser.OK.True)
                 {
-                    foreach (IParticipant item in IResources.Conference.ListParticipants)
+                    foreach (IParticipant item in IApp.IResources.Conference.ListParticipants)
                     {
                         // Everyone except the local user, matched by entity ID, is marked
                         // server-muted.
-                        item.MuteAudioByServer = item.EntityID != IResources.User.EntityId;
+                        item.MuteAudioByServer = item.EntityID != IApp.IResources.User.EntityId;
                     }
                 }
             }
@@ -115,7 +114,7 @@ namespace TELRELOR.View.Meeting
             if (vp == null) { return; }
             //邀请临时用户入会
             ServiceAccess.VidyoPortalUser.SearchByEntityIDRequest searchByEntityIDBody = new ServiceAccess.VidyoPortalUser.SearchByEntityIDRequest();
-            searchByEntityIDBody.entityID = IResources.User.EntityId;
+            searchByEntityIDBody.entityID = IApp.IResources.User.EntityId;
             ServiceAccess.VidyoPortalUser.SearchByEntityIDResponse r = new ServiceAccess.VidyoPortalUser.SearchByEntityIDResponse();
 
 
@@ -144,7 +143,7 @@ namespace TELRELOR.View.Meeting
                 {
                     var d = vp.disconnectConferenceAll(new ServiceAccess.VidyoPortalUser.disconnectConferenceAllRequest()
                     {
-                        conferenceID = IResources.Conference.CurrentConferenceID
+                        conferenceID = IApp.IResources.Conference.CurrentConferenceID
                     }).OK;
                 }
                 catch
@@ -171,7 +170,7 @@ namespace TELRELOR.View.Meeting
             {
                 vp.muteAudio(new ServiceAccess.VidyoPortalUser.MuteAudioRequest()
                 {
-                    conferenceID = IResources.Conference.CurrentConferenceID,
+                    conferenceID = IApp.IResources.Conference.CurrentConferenceID,
                     participantID = participant.ParticipantID,
                 });
             }
@@ -188,7 +187,7 @@ namespace TELRELOR.View.Meeting
             {
                 vp.unmuteAudio(new ServiceAccess.VidyoPortalUser.UnmuteAudioRequest()
                 {
-                    conferenceID = IResources.Conference.CurrentConferenceID,
+                    conferenceID = IApp.IResources.Conference.CurrentConferenceID,
                     participantID = participant.ParticipantID,
                 });
             }
@@ -208,9 +207,9 @@ namespace TELRELOR.View.Meeting
             IParticipant participant = image.DataContext as IParticipant;
             // Private chat windows are keyed by participant name, so two participants sharing a
             // name share one window.
-            if (IResources.Conference.PrivateChatWinList.ContainsKey(participant.Name))
+            if (IApp.IResources.Conference.PrivateChatWinList.ContainsKey(participant.Name))
             {
-                WindowPrivateChat window = (WindowPrivateChat)IResources.Conference.PrivateChatWinList[participant.Name];
+                WindowPrivateChat window = (WindowPrivateChat)IApp.IResources.Conference.PrivateChatWinList[participant.Name];
                 window.WindowState = WindowState.Normal;
                 //最前
                 IntPtr hWnd = new WindowInteropHelper(window).Handle;
@@ -221,7 +220,7 @@ namespace TELRELOR.View.Meeting
             {
                 // Only the first click creates a window; later clicks bring the existing one
                 // forward.
-                IResources.Conference.PrivateChatWinList.Add(participant.Name, WindowPrivateChat.ShowNewWinPrivateChat(participant.Url, participant.Name));
+                IApp.IResources.Conference.PrivateChatWinList.Add(participant.Name, WindowPrivateChat.ShowNewWinPrivateChat(participant.Url, participant.Name));
             }
         }
 
@@ -233,9 +232,9 @@ namespace TELRELOR.View.Meeting
             // Clearing the unread flag happens before the window check, so it is cleared even when
             // the chat is already open.
             participant.PrivateChatRecived = false;
-            if (!IResources.Conference.PrivateChatWinList.ContainsKey(participant.Name))
+            if (!IApp.IResources.Conference.PrivateChatWinList.ContainsKey(participant.Name))
             {
-                IResources.Conference.PrivateChatWinList.Add(participant.Name, WindowPrivateChat.ShowNewWinPrivateChat(participant.Url, participant.Name));
+                IApp.IResources.Conference.PrivateChatWinList.Add(participant.Name, WindowPrivateChat.ShowNewWinPrivateChat(participant.Url, participant.Name));
             }
         }
     }

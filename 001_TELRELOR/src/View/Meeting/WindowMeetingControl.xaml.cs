@@ -70,7 +70,7 @@ namespace TELRELOR.View.Meeting
         #region 鼠标事件
         private void gridTitle_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            DragMoveWindow();
+            DragMove();
         }
         #endregion
 

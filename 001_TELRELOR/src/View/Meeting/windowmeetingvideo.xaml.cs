@@ -188,7 +188,7 @@ namespace TELRELOR.View.Meeting
             // before calling Close, that path closes without asking.
             if (IResources.Conference.InMeeting)
             {
-                if (WindowMessage.ShowDialog("会议正在进行中，是否继续关闭当前窗体？", "退出会议") == MessageBoxResult.No)
+                if (WindowMessage.ShowDialog("会议正在进行中，是否继续关闭当前窗体？", "退出会议") == ButtonType.No)
                 {
                     e.Cancel = true;
                     return;
@@ -208,6 +208,18 @@ namespace TELRELOR.View.Meeting
             }
             return myMeeting;
         }
+        public static WindowMeetingVideo Instance() => GetMeeting();
+
+        /// <summary>
+        /// the meeting window exists
+        /// </summary>
+        public static bool IsHasSingle => myMeeting != null;
+
+        /// <summary>
+        /// leaves the meeting and closes its window, if there is one
+        /// </summary>
+        public static void CloseWindow() => myMeeting?.MeetingClose(null);
+
         public void MeetingClose(object sender)
         {
             LeaveMeetingDispose(this);

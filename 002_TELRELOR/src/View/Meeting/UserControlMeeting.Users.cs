@@ -739,7 +739,7 @@ namespace TELRELOR.View.Meeting
         {
             // The command is sent with an empty address, whereas the single-participant handlers
             // pass the participant's Url.
-            if (CommandHandler.SendPELBERIACommand("", Constant.ZendalixCommand.BlockSpeaker))
+            if (CommandHandler.SendZSTCommand("", Constant.ZendalixCommand.BlockSpeaker))
             {
                 Resource.Conference.BlockSpeakerAll = true;
             }
@@ -749,7 +749,7 @@ namespace TELRELOR.View.Meeting
         /// </summary>
         private void buttonUnBlockAll_Click(object sender, RoutedEventArgs e)
         {
-            if (CommandHandler.SendPELBERIACommand("", Constant.ZendalixCommand.UnBlockSpeaker))
+            if (CommandHandler.SendZSTCommand("", Constant.ZendalixCommand.UnBlockSpeaker))
             {
                 Resource.Conference.BlockSpeakerAll = false;
             }
@@ -769,7 +769,7 @@ namespace TELRELOR.View.Meeting
                 ConferenceParticipant ipt = img.DataContext as ConferenceParticipant;
                 // This icon is shown while BlockSpeaker is true and sends UnBlockSpeaker. The flag
                 // is cleared only when the command reports success.
-                ipt.BlockSpeaker = CommandHandler.SendPELBERIACommand(ipt.Url, Constant.ZendalixCommand.UnBlockSpeaker) ? false : true;
+                ipt.BlockSpeaker = CommandHandler.SendZSTCommand(ipt.Url, Constant.ZendalixCommand.UnBlockSpeaker) ? false : true;
             }
             catch (Exception)
             {
@@ -790,7 +790,7 @@ namespace TELRELOR.View.Meeting
                 ConferenceParticipant ipt = img.DataContext as ConferenceParticipant;
                 // This icon is shown while BlockSpeaker is false and sends BlockSpeaker. The flag
                 // is set only when the command reports success.
-                ipt.BlockSpeaker = CommandHandler.SendPELBERIACommand(ipt.Url, Constant.ZendalixCommand.BlockSpeaker) ? true : false;
+                ipt.BlockSpeaker = CommandHandler.SendZSTCommand(ipt.Url, Constant.ZendalixCommand.BlockSpeaker) ? true : false;
             }
             catch (Exception)
             {

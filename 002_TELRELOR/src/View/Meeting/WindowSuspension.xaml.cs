@@ -6,12 +6,13 @@ using System.Windows.Interop;
 using static ServiceAccess.Vidyo32;
 using Tools;
 using TELRELOR.BLL;
-using TELRELOR.BO;
-using static TELRELOR.BO.Resource;
+using TELRELOR.Interface;
 using TELRELOR.Handler;
 using TELRELOR.View.UserControls;
 
 namespace TELRELOR.View.Meeting {
+    using static TELRELOR.BO.Resource;
+
     /// <summary>
     /// WindowSuspension.xaml 的交互逻辑
     /// </summary>
@@ -105,7 +106,7 @@ namespace TELRELOR.View.Meeting {
             // The exit prompt appears only while in a meeting, when this window is shown and the
             // main meeting window exists. Otherwise the window just closes.
             if (Conference.InMeeting && IsVisible && WindowMeetingVideo.IsHasSingle) {
-                if (WindowMessage.ShowDialog(Constant.GetResource(Constant.WinMessgae.LangWMInMeetingConfirmExitCurrentWin), Constant.GetResource(Constant.WinMessgae.LangWMTitleEndConference)) == false) {
+                if (WindowMessage.ShowDialog(Constant.GetResource(Constant.WinMessgae.LangWMInMeetingConfirmExitCurrentWin), Constant.GetResource(Constant.WinMessgae.LangWMTitleEndConference)) == ButtonType.No) {
                     e.Cancel = true;
                 } else {
                     // IsClosing is set before the main window is closed so that code can tell this
