@@ -27,7 +27,7 @@ namespace TELRELOR.Chat
 
         public string ChatId { get; set; }
         public ChatRoomType RoomType { get; set; }
-        public List<IMessage> Messages { get; } = new List<IMessage>();
+        public List<IMessage> Messages { get; set; } = new List<IMessage>();
 
         public IChat Select(string chatId, ChatRoomType roomType)
         {

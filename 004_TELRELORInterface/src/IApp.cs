@@ -94,7 +94,7 @@ namespace TELRELOR.Interface
     {
         string ChatId { get; set; }
         ChatRoomType RoomType { get; set; }
-        List<IMessage> Messages { get; }
+        List<IMessage> Messages { get; set; }
         void Add(string userName, string context);
         void Save();
         IChat Select(string chatId, ChatRoomType roomType);

@@ -208,7 +208,7 @@ namespace TELRELOR.View.Chat
         //保存聊天记录
         private void ButtonSave_Click(object sender, RoutedEventArgs e)
         {
-            TELRELOR.ToolBLL.BLL.ExportChatNote(ChatNote);
+            BLL.ExportChatNote(ChatNote);
         }
 
         private void richTextBox_Loaded(object sender, RoutedEventArgs e)

@@ -45,7 +45,7 @@ namespace TELRELOR.View.Meeting
             else if (_type == ContainerType.Microphone)
             {
                 this.IsChanged = IApp.IResources.Conference.MuteAudio;
-                this.Enabled = !IApp.IResources.Conference.MuteAudioByserver;
+                this.Enabled = !IApp.IResources.Conference.MuteAudioByServer;
             }
         }
 

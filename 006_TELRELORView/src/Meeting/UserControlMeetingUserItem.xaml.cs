@@ -64,7 +64,7 @@ namespace TELRELOR.View.Meeting
 
                 // Only the owner of the current conference sees the mute state; for other users
                 // this setter does nothing.
-                if (IResources.Conference.IsMyConference)
+                if (IApp.IResources.Conference.IsMyConference)
                 {
                     imageUnMuteAudio.Visibility = value ? Visibility.Hidden : Visibility.Visible;
                     imageMuteAudio.Visibility = value ? Visibility.Visible : Visibility.Hidden;
@@ -84,7 +84,7 @@ namespace TELRELOR.View.Meeting
                 LabelMyFriendName.Content = value;
                 // Chat icons are collapsed on the current user's own row, since there is no
                 // private chat with oneself.
-                if (user == IResources.User.CurrentUserDisplay)
+                if (user == IApp.IResources.User.CurrentUserDisplay)
                 {
                     imageReceveChat.Visibility = Visibility.Collapsed;
                     imageOpenChat.Visibility = Visibility.Collapsed;
@@ -109,9 +109,9 @@ namespace TELRELOR.View.Meeting
                 uri = value;
                 // The chat window list is keyed by user name, so UserName must be set before URI
                 // for an open window to get the new URI.
-                if (IResources.Conference.PrivateChatWinList.ContainsKey(user))
+                if (IApp.IResources.Conference.PrivateChatWinList.ContainsKey(user))
                 {
-                    ((WindowPrivateChat)IResources.Conference.PrivateChatWinList[user]).Uri = value;
+                    ((WindowPrivateChat)IApp.IResources.Conference.PrivateChatWinList[user]).Uri = value;
                 }
             }
         }
@@ -126,7 +126,7 @@ namespace TELRELOR.View.Meeting
             {
                 message = value;
                 List<string> openPrivateChatNames = new List<string>();
-                foreach (KeyValuePair<string, Window> item in IResources.Conference.PrivateChatWinList)
+                foreach (KeyValuePair<string, Window> item in IApp.IResources.Conference.PrivateChatWinList)
                 {
                     WindowPrivateChat WindowPrivateChat = item.Value as WindowPrivateChat;
                     if (WindowPrivateChat != null)
@@ -136,18 +136,18 @@ namespace TELRELOR.View.Meeting
                 // the next line. The two must be equal, or the cast lookup fails.
                 if (openPrivateChatNames.Contains(user))
                 {
-                    WindowPrivateChat window = (WindowPrivateChat)IResources.Conference.PrivateChatWinList[user];
+                    WindowPrivateChat window = (WindowPrivateChat)IApp.IResources.Conference.PrivateChatWinList[user];
                     window.Uri = uri;
                     window.StrMessage = value;
                 }
                 else
                 {
                     imageReceveChat.Visibility = Visibility.Visible;
-                    IChat chat = IResources.ChatFactory.Select(user, ChatRoomType.Private);
+                    IChat chat = IApp.IResources.ChatFactory.Select(user, ChatRoomType.Private);
                     // Creates the private chat record on the first message from this user.
                     if (chat == null)
                     {
-                        chat = IResources.ChatFactory.CreateChat();
+                        chat = IApp.IResources.ChatFactory.CreateChat();
                         chat.ChatId = user;
                         chat.RoomType = ChatRoomType.Private;
                     }
@@ -193,15 +193,15 @@ namespace TELRELOR.View.Meeting
             // Clears the unread marker. A window is opened only when none is already registered
             // for this user.
             imageReceveChat.Visibility = Visibility.Hidden;
-            if (!IResources.Conference.PrivateChatWinList.ContainsKey(user))
-                IResources.Conference.PrivateChatWinList.Add(user, WindowPrivateChat.ShowNewWinPrivateChat(uri, user));
+            if (!IApp.IResources.Conference.PrivateChatWinList.ContainsKey(user))
+                IApp.IResources.Conference.PrivateChatWinList.Add(user, WindowPrivateChat.ShowNewWinPrivateChat(uri, user));
         }
 
         private void imageOpenChat_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if (IResources.Conference.PrivateChatWinList.ContainsKey(user))
+            if (IApp.IResources.Conference.PrivateChatWinList.ContainsKey(user))
             {
-                 WindowPrivateChat myPrivateChat=(WindowPrivateChat)IResources.Conference.PrivateChatWinList[user];
+                 WindowPrivateChat myPrivateChat=(WindowPrivateChat)IApp.IResources.Conference.PrivateChatWinList[user];
                  ((Window)myPrivateChat).WindowState = WindowState.Normal;
                  IntPtr WinHandle4 = new WindowInteropHelper(myPrivateChat).Handle;
                  // Minimizing and then restoring the window brings an existing chat window to the
@@ -210,7 +210,7 @@ namespace TELRELOR.View.Meeting
                  WinAPI.ShowWindow(WinHandle4, 1);
             }
             else
-                IResources.Conference.PrivateChatWinList.Add(user, WindowPrivateChat.ShowNewWinPrivateChat(uri, user));
+                IApp.IResources.Conference.PrivateChatWinList.Add(user, WindowPrivateChat.ShowNewWinPrivateChat(uri, user));
         }
         
         /// <summary>
@@ -226,7 +226,7 @@ namespace TELRELOR.View.Meeting
             {
                 vidyoPortalUserService.unmuteAudio(new UnmuteAudioRequest()
                 {
-                    conferenceID = IResources.Conference.CurrentConferenceID,
+                    conferenceID = IApp.IResources.Conference.CurrentConferenceID,
                     participantID = participantID
                 });
             }
@@ -249,7 +249,7 @@ namespace TELRELOR.View.Meeting
             {
                 vidyoPortalUserService.muteAudio(new MuteAudioRequest()
                 {
-                    conferenceID = IResources.Conference.CurrentConferenceID,
+                    conferenceID = IApp.IResources.Conference.CurrentConferenceID,
                     participantID = participantID
                 });
             }

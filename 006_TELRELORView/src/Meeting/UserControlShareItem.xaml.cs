@@ -152,7 +152,7 @@ namespace TELRELOR.View.Meeting
                 {
                     // Icon bitmaps are written to a temp folder under the user's documents. The
                     // folder name includes the localized product name.
-                    string userFileDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + IResources.Language["ProductName"] + " Files\\";
+                    string userFileDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + IApp.IResources.Language["ProductName"] + " Files\\";
                     int t = 0;
                     // Tries the class small icon, then the class icon, then the window's
                     // WM_GETICON reply, and stops at the first nonzero handle.

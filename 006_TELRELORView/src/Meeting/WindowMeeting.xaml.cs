@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using TELRELOR.Interface;
-using static TELRELOR.Interface.IApp;
 using TELRELOR.Tool;
 using TELRELOR.View.UserControls;
 using System.Linq;
@@ -151,7 +150,7 @@ namespace TELRELOR.View.Meeting
         {
             // The confirmation prompt appears only while a meeting is in progress; otherwise the
             // window closes without leaving anything.
-            if (IResources.Conference.InMeeting)
+            if (IApp.IResources.Conference.InMeeting)
             {
                 object showResult = WindowMessage.ShowDialog("会议正在进行中，是否继续关闭当前窗体？", "退出会议");
                 // A dialog result of 0 cancels the close; any other result leaves the meeting
@@ -258,7 +257,7 @@ namespace TELRELOR.View.Meeting
             ServiceAccess.VidyoPortalUserServiceWithAuthentication vpus = ServiceAccess.MyVidyoPortalUserService.GetMyVidyoPortalUserService();
             // InMeeting is set before any SDK call, so a close during initialisation still prompts
             // the user and leaves the meeting.
-            IResources.Conference.InMeeting = true;
+            IApp.IResources.Conference.InMeeting = true;
 
             IntPtr handle = new WindowInteropHelper(winMeeting).Handle;
             WinAPI.SetWindowNoBorder(handle);
@@ -266,18 +265,18 @@ namespace TELRELOR.View.Meeting
             // resets it by passing ES_CONTINUOUS alone.
             uint status = WinAPI.SetThreadExecutionState(ES_CONTINUOUS | ES_SYSTEM_REQUIRED | ES_DISPLAY_REQUIRED);
 
-            IResources.Conference.ConferenceStartTime = DateTime.Now;
+            IApp.IResources.Conference.ConferenceStartTime = DateTime.Now;
 
             // A conference ID that is already set is reused; the portal is asked for the user's
             // own conference ID only when none is set.
-            if (string.IsNullOrEmpty(IResources.Conference.CurrentConferenceID))
+            if (string.IsNullOrEmpty(IApp.IResources.Conference.CurrentConferenceID))
             {
                 ServiceAccess.VidyoPortalUser.GetConferenceIDResponse response = vpus.getConferenceID(new ServiceAccess.VidyoPortalUser.GetConferenceIDRequest());
-                IResources.Conference.CurrentConferenceID = response.conferenceID;
+                IApp.IResources.Conference.CurrentConferenceID = response.conferenceID;
             }
 
             //显示邀请按钮(由于当前用户是房间拥有者,可以进行邀请操作，所以显示邀请按钮)
-            if (IResources.Conference.IsMyConference)
+            if (IApp.IResources.Conference.IsMyConference)
                 winMeeting.userControlMeetingUser.EnableInviteButton = true;
 
 
@@ -288,19 +287,19 @@ namespace TELRELOR.View.Meeting
             {
                 try
                 {
-                    var entityResult = vpus.getEntityByEntityID(new string[] { IResources.Conference.CurrentConferenceID });
+                    var entityResult = vpus.getEntityByEntityID(new string[] { IApp.IResources.Conference.CurrentConferenceID });
                     // An empty result leaves the earlier owner name in place, and the check below
                     // still uses that name.
                     if (entityResult.Entity.Length > 0)
-                        IResources.Conference.ConferenceOwnerDisplayName = entityResult.Entity[0].displayName;
+                        IApp.IResources.Conference.ConferenceOwnerDisplayName = entityResult.Entity[0].displayName;
                 }
                 catch
                 {
                 }
-                if (!string.IsNullOrEmpty(IResources.Conference.ConferenceOwnerDisplayName))
+                if (!string.IsNullOrEmpty(IApp.IResources.Conference.ConferenceOwnerDisplayName))
                     winMeeting.Dispatcher.BeginInvoke((Action)(() =>
                     {
-                        winMeeting.MeetingTitle = IResources.Conference.ConferenceOwnerDisplayName;
+                        winMeeting.MeetingTitle = IApp.IResources.Conference.ConferenceOwnerDisplayName;
                     }));
             });
 
@@ -315,7 +314,7 @@ namespace TELRELOR.View.Meeting
             uint err = ServiceAccess.Vidyo32.VidyoClientSendRequest(ServiceAccess.Vidyo32.VidyoClientRequest.VIDYO_CLIENT_REQUEST_SESSION_DISPLAY_INFO, dataPtr, dataSize);
             ServiceAccess.Vidyo32.VidyoClientRequestSessionDisplayInfo rsp = (ServiceAccess.Vidyo32.VidyoClientRequestSessionDisplayInfo)Marshal.PtrToStructure(dataPtr, typeof(ServiceAccess.Vidyo32.VidyoClientRequestSessionDisplayInfo));
             // An empty conference name is stored as string.Empty.
-            IResources.Conference.CurrentConferenceName = rsp.GetCurrentConference() != "" ? rsp.GetCurrentConference() : string.Empty;
+            IApp.IResources.Conference.CurrentConferenceName = rsp.GetCurrentConference() != "" ? rsp.GetCurrentConference() : string.Empty;
 
             ServiceAccess.Vidyo32.VidyoClientRequestSetLabel req12 = new ServiceAccess.Vidyo32.VidyoClientRequestSetLabel();
             req12.labelID = ServiceAccess.Vidyo32.VidyoClientLabelType.LOCAL_PARTICIPANT_NAME;
@@ -338,12 +337,12 @@ namespace TELRELOR.View.Meeting
             uint err = ServiceAccess.Vidyo32.VidyoClientSendEvent(ServiceAccess.Vidyo32.VidyoClientInEvent.DISCONNECT, IntPtr.Zero, 0);
             // These steps run in order: disconnect, clear the flag, release the awake requirement,
             // then drop the singleton so a later GetMeeting builds a fresh window.
-            IResources.Conference.InMeeting = false;
+            IApp.IResources.Conference.InMeeting = false;
             WinAPI.SetThreadExecutionState(ES_CONTINUOUS);
             myMeeting = null;
 
             //关闭群聊和私聊的相关窗口
-            Window[] windws = IResources.Conference.PrivateChatWinList.Values.ToArray();
+            Window[] windws = IApp.IResources.Conference.PrivateChatWinList.Values.ToArray();
             // The list is copied to an array first, because closing a chat window may remove it
             // from PrivateChatWinList while the loop runs.
             foreach (var v in windws)
@@ -666,11 +665,11 @@ namespace TELRELOR.View.Meeting
                 // shown, 0 when neither is. The width is clamped at 0. For example, a 400-wide
                 // panel with both shown gets width 0.
                 if (this.userControlMeetingUser.ShowParticipant && this.userControlGroupChat.IsShowGroupChat)
-                    this.userControlFormsHost.RectFormsHost = new Rect(0, 0, this.DockPanelMeeting.ActualWidth - 480 < 0 ? 0 : this.DockPanelMeeting.ActualWidth - 480, this.DockPanelMeeting.ActualHeight);
+                    this.userControlFormsHost.SizeFormsHost = new Size(this.DockPanelMeeting.ActualWidth - 480 < 0 ? 0 : this.DockPanelMeeting.ActualWidth - 480, this.DockPanelMeeting.ActualHeight);
                 else if ((!this.userControlMeetingUser.ShowParticipant) && (!this.userControlGroupChat.IsShowGroupChat))
-                    this.userControlFormsHost.RectFormsHost = new Rect(0, 0, this.DockPanelMeeting.ActualWidth, this.DockPanelMeeting.ActualHeight);
+                    this.userControlFormsHost.SizeFormsHost = new Size(this.DockPanelMeeting.ActualWidth, this.DockPanelMeeting.ActualHeight);
                 else
-                    this.userControlFormsHost.RectFormsHost = new Rect(0, 0, this.DockPanelMeeting.ActualWidth - 240 < 0 ? 0 : this.DockPanelMeeting.ActualWidth - 240, this.DockPanelMeeting.ActualHeight);
+                    this.userControlFormsHost.SizeFormsHost = new Size(this.DockPanelMeeting.ActualWidth - 240 < 0 ? 0 : this.DockPanelMeeting.ActualWidth - 240, this.DockPanelMeeting.ActualHeight);
             }));
         }
 

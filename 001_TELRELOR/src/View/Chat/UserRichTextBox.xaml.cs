@@ -20,7 +20,7 @@ namespace TELRELOR.View.Chat
                 imgAllWidth = (mc.Count / 2) * 25;
                 // imgAllWidth must be set before Document is replaced, because the resulting text
                 // change resizes the box and reads it.
-                this.Document = TextHelper.StrToFlwoDoc(value);
+                this.Document = BLL.StrToFlwoDoc(value);
             }
         }
 

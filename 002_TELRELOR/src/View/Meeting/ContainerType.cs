@@ -16,7 +16,8 @@ namespace TELRELOR.View.Meeting
         FullScreen,
         MuteDock,
         Config,
-        MeetingClose
+        MeetingClose,
+        Null
     }
 
 }

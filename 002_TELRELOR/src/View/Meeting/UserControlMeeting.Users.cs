@@ -127,6 +127,14 @@ namespace TELRELOR.View.Meeting
         }
 
         /// <summary>
+        /// 邀请按钮是否可用
+        /// </summary>
+        public bool EnableInviteButton
+        {
+            set { buttonOpenInvite.IsEnabled = value; }
+        }
+
+        /// <summary>
         /// 解除全场禁言
         /// </summary>
         private void buttonUnMuteAll_Click(object sender, RoutedEventArgs e)
