@@ -49,9 +49,12 @@ namespace TELRELOR.View.Chat
             }
         }
 
+        public static UserControlGroupChat ucGroupChat;
+
         public UserControlGroupChat()
         {
             InitializeComponent();
+            ucGroupChat = this;
         }
 
         private void BaseUserControl_Loaded(object sender, RoutedEventArgs e)
@@ -121,6 +124,19 @@ namespace TELRELOR.View.Chat
             ServiceAccess.Vidyo32.VidyoClientOutEventGroupChat messageNotificationEvent =
                 (ServiceAccess.Vidyo32.VidyoClientOutEventGroupChat)Marshal.
                 PtrToStructure(ptr, typeof(ServiceAccess.Vidyo32.VidyoClientOutEventGroupChat));
+            // Commands between clients, and the room controller's JSON commands, travel as
+            // group-chat text; they are carried out and not shown.
+            string text = messageNotificationEvent.GetMessage();
+            if (Handler.CommandHandler.CheckCommand(messageNotificationEvent.uri, text))
+            {
+                Handler.CommandHandler.ReceiveZSTCommand(messageNotificationEvent.uri, text, true);
+                return;
+            }
+            if (text.StartsWith("{") && text.Contains("\"type\""))
+            {
+                Handler.CommandHandler.ReceveXMPPCommand(text);
+                return;
+            }
 
             IMessage imsg = IApp.IResources.ChatFactory.CreateMessage();
            // The message is added to the history before its name and text are filled in. Both
