@@ -29,6 +29,24 @@ namespace TELRELOR.BLL
         private const int WM_HOTKEY = 0x0312;
         private const int PasteHotKeyId = 104;
 
+        [DllImport("user32.dll")]
+        private static extern bool RegisterHotKey(IntPtr hWnd, int id, uint fsModifiers, uint vk);
+
+        [DllImport("user32.dll")]
+        private static extern bool UnregisterHotKey(IntPtr hWnd, int id);
+
+        /// <summary>
+        /// Lets a window take the links the launcher sends and the QR hot key (Ctrl+Alt+V: the
+        /// image file copied to the clipboard) while it is open.
+        /// </summary>
+        public static void AddHook(Window window)
+        {
+            HwndSource source = (HwndSource)PresentationSource.FromVisual(window);
+            source.AddHook(WndProc);
+            RegisterHotKey(source.Handle, PasteHotKeyId, 0x0001 | 0x0002, 0x56);
+            window.Closed += (s, e) => UnregisterHotKey(source.Handle, PasteHotKeyId);
+        }
+
         private static bool isResponse = false;
         private static List<string> paramKeyList = new List<string> { "key", "period", "portal", "pin" };
         public enum ParamType

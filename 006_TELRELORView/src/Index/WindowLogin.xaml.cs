@@ -66,6 +66,7 @@ namespace TELRELOR.View.Index
             TextAddress.Text = data.SelectedAddress;
             TextUserName.Values = data.UserNames?.ToArray();
             TextUserName.Text = data.SelecdUserName;
+            TELRELOR.BLL.HwndSourceHandler.AddHook(this);
         }
 
         private void LabelLogin_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)

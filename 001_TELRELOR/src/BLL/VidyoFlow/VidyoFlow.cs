@@ -63,6 +63,7 @@ namespace TELRELOR.BLL.VidyoFlow
         {
             VidyoClientOutEventLogIn msg = (VidyoClientOutEventLogIn)Marshal.PtrToStructure(param, typeof(VidyoClientOutEventLogIn));
             loginError = (int)msg.error;
+            Handler.LoginHandler.Instance().ClientOutEventlogin(msg.error);
         }
         /// <summary>
         /// 未知
@@ -102,6 +103,7 @@ namespace TELRELOR.BLL.VidyoFlow
             // Set before the UI work is queued, so VidyoExit's wait loop sees the signed-in state
             // as soon as this event fires.
             TELRELOR.Interface.IApp.IVidyoFlow.VidyoSignedIn = true;
+            Handler.LoginHandler.Instance().ClientOutEventSignedIn();
             Application.Current.Dispatcher.BeginInvoke((Action)(() =>
             {
                 VidyoClientRequestCurrentUser request = new VidyoClientRequestCurrentUser();

@@ -92,6 +92,7 @@ namespace TELRELOR.View.Index
             this.Left = (SystemParameters.PrimaryScreenWidth - this.ActualWidth - 70);
             userControlMainBoard.LabelMeetingName = BO.Resource.User.CurrentUserDisplay;
             TELRELOR.BO.Resource.Live.StartGetLiveList(true);
+            TELRELOR.BLL.HwndSourceHandler.AddHook(this);
         }
         /// <summary>
         /// 选择退出
