@@ -234,6 +234,13 @@ namespace TELRELOR.View.Index
         }
 
         /// <summary>
+        /// The names the PIN and contact windows ask for through Interaction.
+        /// </summary>
+        public void LoadMyselfRoomList(string param) => loadMyRoom();
+
+        public void LoadContactsList(string param) => loadMyContacts();
+
+        /// <summary>
         /// 更新时钟运行状态
         /// </summary>
         public void SetUpdateTimerState(bool start)
