@@ -53,6 +53,8 @@ namespace TELRELOR.Interface
         int SharePeriod { get; set; }
         bool Play { get; set; }
         string Perlink { get; set; }
+        string PortalAddress { get; set; }
+        bool IsHttps { get; set; }
     }
 
     public interface IConference
@@ -132,7 +134,7 @@ namespace TELRELOR.Interface
         void VidyoStart(CallBackStartResult callbackresult);
         void VidyoExit(CallBackExitFinished callback);
         void VidyoLogout();
-        bool VidyoSignedIn { get; }
+        bool VidyoSignedIn { get; set; }
         bool VidyoStartValue { get; set; }
     }
 

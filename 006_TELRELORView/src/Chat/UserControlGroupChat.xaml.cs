@@ -50,11 +50,10 @@ namespace TELRELOR.View.Chat
         }
 
         public static UserControlGroupChat ucGroupChat;
-
         public UserControlGroupChat()
         {
-            InitializeComponent();
             ucGroupChat = this;
+            InitializeComponent();
         }
 
         private void BaseUserControl_Loaded(object sender, RoutedEventArgs e)

@@ -66,7 +66,7 @@ namespace TELRELOR.View.Index
 
         private void UserControlSearch_Loaded(object sender, RoutedEventArgs e)
         {
-            userControlSearch.SearchTextChange += new UserControlSearch.delegateTextChange(UserControlSearch_SearchTextChange);
+            userControlSearch.SearchTextChange += new Main.UserControlSearch.delegateTextChange(UserControlSearch_SearchTextChange);
         }
 
         private void UserControlSearch_SearchTextChange(object sender, string text)
@@ -92,6 +92,7 @@ namespace TELRELOR.View.Index
             this.Left = (SystemParameters.PrimaryScreenWidth - this.ActualWidth - 70);
             userControlMainBoard.LabelMeetingName = BO.Resource.User.CurrentUserDisplay;
             TELRELOR.BO.Resource.Live.StartGetLiveList(true);
+            TELRELOR.BLL.HwndSourceHandler.AddHook(this);
         }
         /// <summary>
         /// 选择退出
