@@ -85,6 +85,7 @@ namespace TELRELOR.Interface
         string ParticipantID { get; }
         ParticipantsOrderBy orderBy { get; set; }
         bool MuteAudioByServer { get; set; }
+        string EntityID { get; }
         bool PrivateChatRecived { get; set; }
     }
 
@@ -95,7 +96,7 @@ namespace TELRELOR.Interface
     {
         string ChatId { get; set; }
         ChatRoomType RoomType { get; set; }
-        List<IMessage> Messages { get; }
+        List<IMessage> Messages { get; set; }
         void Add(string userName, string context);
         void Save();
         IChat Select(string chatId, ChatRoomType roomType);

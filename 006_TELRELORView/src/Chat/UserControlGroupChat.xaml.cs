@@ -123,6 +123,19 @@ namespace TELRELOR.View.Chat
             ServiceAccess.Vidyo32.VidyoClientOutEventGroupChat messageNotificationEvent =
                 (ServiceAccess.Vidyo32.VidyoClientOutEventGroupChat)Marshal.
                 PtrToStructure(ptr, typeof(ServiceAccess.Vidyo32.VidyoClientOutEventGroupChat));
+            // Commands between clients, and the room controller's JSON commands, travel as
+            // group-chat text; they are carried out and not shown.
+            string text = messageNotificationEvent.GetMessage();
+            if (Handler.CommandHandler.CheckCommand(messageNotificationEvent.uri, text))
+            {
+                Handler.CommandHandler.ReceiveZSTCommand(messageNotificationEvent.uri, text, true);
+                return;
+            }
+            if (text.StartsWith("{") && text.Contains("\"type\""))
+            {
+                Handler.CommandHandler.ReceveXMPPCommand(text);
+                return;
+            }
 
             IMessage imsg = IApp.IResources.ChatFactory.CreateMessage();
            // The message is added to the history before its name and text are filled in. Both
@@ -210,7 +223,7 @@ namespace TELRELOR.View.Chat
         //保存聊天记录
         private void ButtonSave_Click(object sender, RoutedEventArgs e)
         {
-            TELRELOR.ToolBLL.BLL.ExportChatNote(ChatNote);
+            BLL.ExportChatNote(ChatNote);
         }
 
         private void richTextBox_Loaded(object sender, RoutedEventArgs e)
