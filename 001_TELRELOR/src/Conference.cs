@@ -351,9 +351,6 @@ namespace TELRELOR
                 }
                 dicParticipants = dicNew;
                 #endregion
-                // Goes through the property so that ListParticipants change notification is
-                // raised.
-                this.ListParticipants = dicParticipants.Values.Cast<ConferenceParticipant>().ToList();
                 // This reads the conference registered in IApp.IResources, not necessarily this
                 // instance. The query is lazy and is re-run for each window.
                 var participantIDs = from c in TELRELOR.Interface.IApp.IResources.Conference.DicParticipants

@@ -524,6 +524,9 @@ namespace TELRELOR.BLL.VidyoFlow
                 }
             }
             IApp.IResources.Conference.DicParticipants = newDic;
+            // The participant list the meeting shows, with terminals, server mute and speaker
+            // block state.
+            Handler.ParticipantHandler.ParticipantChange(parmsg.participantCount);
         }
         /// <summary>
         /// 收到邀请
@@ -637,9 +640,6 @@ namespace TELRELOR.BLL.VidyoFlow
         public void VIDYO_CLIENT_OUT_EVENT_MUTED_AUDIO_OUT(IntPtr ptr)
         {
             bool mute = MarshalConvert.PtrToInstance<VidyoClientOutEventMuted>(ptr).isMuted == 1 ? true : false;
-            // Speaker mute writes the same MuteAudio flag as microphone mute, so the later of the
-            // two events decides its value.
-            IApp.IResources.Conference.MuteAudio = mute;
             Meeting.meeting?.ApiMuteSpeaker(mute);
         }
         /// <summary>
@@ -779,15 +779,12 @@ namespace TELRELOR.BLL.VidyoFlow
         /// </summary>
         public void VIDYO_CLIENT_OUT_EVENT_GROUP_CHAT(IntPtr ptr)
         {
-            // The group chat control gets the message synchronously on the meeting window's thread
-            // only while ShownGroupChat is false. The meeting view receives it in every case.
-            if (IApp.IResources.Conference.ShownGroupChat == false)
+            // The group chat control gets the message synchronously on the meeting window's thread.
+            // The meeting view receives it too.
+            WindowMeetingVideo.GetMeeting().Dispatcher.Invoke(new Action(() =>
             {
-                WindowMeetingVideo.GetMeeting().Dispatcher.Invoke(new Action(() =>
-                {
-                    UserControlGroupChat.ucGroupChat.VIDYO_CLIENT_OUT_EVENT_GROUP_CHAT(ptr);
-                }));
-            }
+                UserControlGroupChat.ucGroupChat?.VIDYO_CLIENT_OUT_EVENT_GROUP_CHAT(ptr);
+            }));
             Meeting.meeting?.RecivedGroupChatMSG(ptr);
         }
         /// <summary>

@@ -58,6 +58,7 @@ namespace ServiceAccess.VidyoPortalUser
         public string ownerID { get; set; }
         public string tenant { get; set; }
         public bool audio { get; set; }
+        public bool video { get; set; }
     }
 
     [XmlType(Namespace = VidyoPortalUserService.NS)]
