@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Media;
 
 namespace TELRELOR.View.UserControls
 {
@@ -36,5 +37,15 @@ namespace TELRELOR.View.UserControls
         {
             Content = labelTitle;
         }
+    }
+
+    /// <summary>
+    /// A text box that shows its label as its text.
+    /// </summary>
+    public class UserControlTextOK : TextBox
+    {
+        public string Label { get { return Text; } set { Text = value; } }
+
+        public Brush LabelBackground { get { return Background; } set { Background = value; } }
     }
 }
