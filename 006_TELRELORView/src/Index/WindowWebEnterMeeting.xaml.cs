@@ -122,7 +122,7 @@ namespace TELRELOR.View.Index
                             if (url.Contains("dummy?url=http://"))
                             {
                                 httpc.Response.StatusCode = 200;
-                                httpc.Response.Redirect("http://10.1.6.90/blank.png?id=002-0A0F323439363231-021C1E1B4AB82B89&version=TAG_VD_3_5_2_017&clientType=W");
+                                httpc.Response.Redirect(System.Configuration.ConfigurationManager.AppSettings["GUEST_LINK_REDIRECT"] ?? "http://10.1.6.90/blank.png?id=002-0A0F323439363231-021C1E1B4AB82B89&version=TAG_VD_3_5_2_017&clientType=W");
                                 using (StreamWriter writer = new StreamWriter(httpc.Response.OutputStream))
                                 {
                                     writer.Write(string.Empty);
