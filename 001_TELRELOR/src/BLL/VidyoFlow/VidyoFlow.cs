@@ -202,6 +202,8 @@ namespace TELRELOR.BLL.VidyoFlow
                 Main.main?.SetUserOnlineState(false);
             }
             UserControlTray.ucTray?.VIDYO_CLIENT_OUT_EVENT_SUBSCRIBING(ptr);
+            UserControlListContacts.ucListContacts?.VIDYO_CLIENT_OUT_EVENT_SUBSCRIBING(ptr);
+            WindowMainBoard.winMainBoard?.userControlMainBoard.VIDYO_CLIENT_OUT_EVENT_SUBSCRIBING(ptr);
         }
         /// <summary>
         /// 未知
