@@ -20,12 +20,10 @@ namespace TELRELOR
         // Other names for the same states.
         LoginSuccess = Login,
         onLine = Login,
-        Online = Login,
         StateOnline = Login,
         Offline = None,
         StateOffline = None,
         Leave = None,
-        Logout = None,
     }
 
     /// <summary>
