@@ -42,7 +42,6 @@ public class PortalTests : IDisposable
         var filter = new Filter { query = "car", EntityType = EntityType.USER, EntityTypeSpecified = true, limit = 200, limitSpecified = true };
         var contacts = SignIn("alice", "alice123").searchMyContacts(new SearchMyContactsRequest { Filter = filter }).Entity;
         Assert.Equal(new[] { "Carol Wang" }, contacts.Select(e => e.displayName));
-        Assert.Equal(MemberStatus.AVAILABLE, contacts[0].MemberStatus);
     }
 
     [Fact]

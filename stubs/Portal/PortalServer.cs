@@ -10,7 +10,7 @@ using System.Xml.Linq;
 
 namespace Portal
 {
-    public class PortalServer
+    public partial class PortalServer
     {
         static readonly XNamespace Soap = "http://schemas.xmlsoap.org/soap/envelope/", U = "http://portal.vidyo.com/user/v1_1",
             G = "http://portal.vidyo.com/guest", L = "http://service.telrelor/";
@@ -37,6 +37,11 @@ namespace Portal
         {
             int status = 200;
             XElement reply;
+            if (c.Request.Url.AbsolutePath.StartsWith("/engine/"))
+            {
+                Engine(c);
+                return;
+            }
             try
             {
                 XElement req = XElement.Load(c.Request.InputStream).Element(Soap + "Body").Elements().First();
@@ -163,8 +168,12 @@ namespace Portal
                     return Ok(U, "UpdatePasswordResponse");
                 case "JoinConferenceRequest":
                     string item = V(r, "entityID") ?? V(r, "extensionID");
-                    Join(data.Elements("entity").FirstOrDefault(e => A(e, "id") == item || A(e, "extension") == item) ?? throw new Fault("Unable to join the conference"),
-                        V(r, "PIN") ?? "", new XElement("participant", new XAttribute("entity", id), new XAttribute("audio", true)));
+                    XElement called = data.Elements("entity").FirstOrDefault(e => A(e, "id") == item || A(e, "extension") == item) ?? throw new Fault("Unable to join the conference");
+                    XElement joined = new XElement("participant", new XAttribute("entity", id), new XAttribute("audio", true));
+                    Join(called, V(r, "PIN") ?? "", joined);
+                    // a call: a signed-in user is invited into the personal room joined
+                    if (A(called, "type") == "USER" && called != me && sessions.Values.Any(s => s.Who == called))
+                        joined.Parent.Add(new XElement("invite", new XAttribute("who", A(called, "id")), new XAttribute("from", A(me, "display"))));
                     return Ok(U, "JoinConferenceResponse");
                 case "LeaveConferenceRequest":
                     participant().Remove();
@@ -179,7 +188,7 @@ namespace Portal
                     return new XElement(U + "GetLectureModeParticipantsResponse", Conference(V(r, "conferenceID")).Elements("participant")
                         .Where(p => A(p, "hand") == "true" || A(p, "presenter") == "true").Select(ParticipantXml));
                 case "InviteToConferenceRequest":
-                    Conference(V(r, "conferenceID")).Add(new XElement("invite", new XAttribute("who", V(r, "name") ?? V(r, "conferenceId") ?? A(Entity(V(r, "entityID")), "id"))));
+                    Conference(V(r, "conferenceID")).Add(new XElement("invite", new XAttribute("who", V(r, "name") ?? V(r, "conferenceId") ?? A(Entity(V(r, "entityID")), "id")), new XAttribute("from", A(me, "display"))));
                     return Ok(U, "InviteToConferenceResponse");
                 case "MuteAudioRequest":
                 case "UnmuteAudioRequest":

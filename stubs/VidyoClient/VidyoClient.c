@@ -1,39 +1,209 @@
 /* Stand-in of the native video engine library (libVidyoClientDll.so), for runs and tests without the engine.
  * Exports the functions ServiceAccess.Vidyo32 imports, with the struct layouts and enum values declared there.
  * It keeps the engine's settings and states, answers requests from them, and calls the out-event callback
- * synchronously, as the engine would: LOGIC_STARTED after start, LOGIN/SIGN_IN/SIGNED_IN/SUBSCRIBING after
- * a login, SIGNED_OUT after a logout or exit, MUTED_* with the new state after a mute event.
- * Build: gcc -shared -fPIC -o libVidyoClientDll.so VidyoClient.c */
+ * as the engine would: LOGIC_STARTED after start, MUTED_* with the new state after a mute event.
+ * What a real engine learns from its portal it learns from the portal stand-in (stubs/Portal), over that
+ * stand-in's plain-HTTP path /engine/ at the portal address of the login or room-link in-event: a login
+ * signs in there (LOGIN / SIGN_IN / SIGNED_IN / SUBSCRIBING, or LOGIN with 401), a room link joins as a guest
+ * (GUEST_LINK), and while signed in a thread polls it for the changes it raises: JOINING / JOIN_PROGRESS /
+ * CONFERENCE_ACTIVE, PARTICIPANTS_CHANGED, CONFERENCE_ENDED, INCOMING_CALL, MUTED_SERVER_*. Leave, answer,
+ * decline, cancel and logout are told to the portal; SIGNED_OUT follows a logout or exit.
+ * Build: gcc -shared -fPIC -pthread -o libVidyoClientDll.so VidyoClient.c */
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <unistd.h>
+#include <netdb.h>
+#include <pthread.h>
+#include <sys/socket.h>
 
 #define URI_LEN 256
+#define MAX_PARTICIPANTS 128
 typedef void (*OutEventCallback)(int event, void *param, unsigned size, void *data);
 
-enum { IN_LOGIN = 1, IN_LOGOUT = 2, IN_APP_EXIT = 5, IN_GUEST_LOGOUT = 14, IN_MUTE_VIDEO = 16, IN_MUTE_AUDIO_IN = 17,
-       IN_MUTE_AUDIO_OUT = 18, IN_LAYOUT = 19, IN_PREVIEW = 20, IN_PARTICIPANTS_LIMIT = 23 };
-enum { OUT_LOGIC_STARTED = 1, OUT_LOGIN = 2, OUT_SIGN_IN = 3, OUT_SIGNED_IN = 4, OUT_SIGNED_OUT = 6, OUT_SUBSCRIBING = 10,
-       OUT_MUTED_AUDIO_IN = 36, OUT_MUTED_AUDIO_OUT = 37, OUT_MUTED_VIDEO = 38 };
+enum { IN_LOGIN = 1, IN_LOGOUT = 2, IN_APP_EXIT = 5, IN_ANSWER = 7, IN_END_CALL = 8, IN_LEAVE = 9, IN_CANCEL_JOIN = 10,
+       IN_ROOM_LINK = 11, IN_GUEST_LOGOUT = 14, IN_MUTE_VIDEO = 16, IN_MUTE_AUDIO_IN = 17, IN_MUTE_AUDIO_OUT = 18,
+       IN_LAYOUT = 19, IN_PREVIEW = 20, IN_PARTICIPANTS_LIMIT = 23 };
+enum { OUT_LOGIC_STARTED = 1, OUT_LOGIN = 2, OUT_SIGN_IN = 3, OUT_SIGNED_IN = 4, OUT_SIGNED_OUT = 6, OUT_GUEST_LINK = 9,
+       OUT_SUBSCRIBING = 10, OUT_INCOMING_CALL = 13, OUT_END_INCOMING_CALL = 14, OUT_JOINING = 22, OUT_JOIN_PROGRESS = 23,
+       OUT_CONFERENCE_ACTIVE = 27, OUT_CONFERENCE_ENDED = 28, OUT_PARTICIPANTS_CHANGED = 29, OUT_MUTED_AUDIO_IN = 36,
+       OUT_MUTED_AUDIO_OUT = 37, OUT_MUTED_VIDEO = 38, OUT_MUTED_SERVER_AUDIO_IN = 39, OUT_MUTED_SERVER_VIDEO = 40 };
 enum { RQ_GET_CONFIGURATION = 1, RQ_SET_CONFIGURATION = 2, RQ_GET_CURRENT_USER = 3, RQ_PARTICIPANT_AT_INDEX = 4,
-       RQ_GET_PARTICIPANTS_LIMIT = 13, RQ_GET_MIC_VOLUME = 15, RQ_SET_MIC_VOLUME = 16, RQ_GET_SPEAKER_VOLUME = 17,
-       RQ_SET_SPEAKER_VOLUME = 18, RQ_GET_MUTE_AUDIO_IN = 19, RQ_GET_MUTE_AUDIO_OUT = 20, RQ_GET_MUTE_VIDEO = 21,
-       RQ_GET_LAYOUT = 43 };
+       RQ_SESSION_DISPLAY_INFO = 11, RQ_GET_PARTICIPANTS_LIMIT = 13, RQ_GET_MIC_VOLUME = 15, RQ_SET_MIC_VOLUME = 16,
+       RQ_GET_SPEAKER_VOLUME = 17, RQ_SET_SPEAKER_VOLUME = 18, RQ_GET_MUTE_AUDIO_IN = 19, RQ_GET_MUTE_AUDIO_OUT = 20,
+       RQ_GET_MUTE_VIDEO = 21, RQ_GET_MUTE_SERVER_AUDIO_IN = 22, RQ_GET_MUTE_SERVER_VIDEO = 23, RQ_CALL_STATE = 24,
+       RQ_GET_NUM_PARTICIPANTS = 27, RQ_GET_PARTICIPANTS = 28, RQ_GET_LAYOUT = 43 };
+enum { LINK_OK = 0, LINK_REFUSED = 2, LINK_STATE_NONE = 0, LINK_STATE_VALIDATED = 1 };
 
 typedef struct { char portalUri[URI_LEN], userName[URI_LEN], userPass[URI_LEN]; int clientType; } InEventLogIn;
+typedef struct { char portalUri[URI_LEN], roomKey[URI_LEN], displayName[URI_LEN], pin[URI_LEN]; int clientType; } InEventRoomLink;
 typedef struct { char text[8][URI_LEN]; unsigned hasPin, hasModeratorPin; } RequestCurrentUser;
 typedef struct { unsigned userLimit, manualLimit; } RequestParticipantsLimit;
+typedef struct { char name[URI_LEN], uri[URI_LEN], participantID[URI_LEN], entityID[URI_LEN]; } ParticipantDetails;
+typedef struct { unsigned index; ParticipantDetails details; } RequestParticipantDetailsAt;
+typedef struct { int context; char currentConference[URI_LEN]; } RequestSessionDisplayInfo;
+typedef struct { char invitingUser[URI_LEN]; unsigned onCallFlag; } OutEventIncomingCall;
+typedef struct { int error, state; } OutEventRoomLink;
 
 static OutEventCallback callback;
 static void *callbackData;
 static InEventLogIn user;
 static int signedIn, layout, lastEvent;
-static unsigned muted[3], volume[2], participantLimit;
+static unsigned muted[3], mutedServer[2], volume[2], participantLimit;
 static void *config, *lastParam;
 static int configSize, lastSize;
+/* the portal session: address, token, and what the portal last told of the conference */
+static char host[URI_LEN], port[16] = "80", session[64], conference[URI_LEN];
+static int inConference, polling;
+static unsigned participantCount;
+static ParticipantDetails participants[MAX_PARTICIPANTS];
+static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 
-static void send(int event, void *param, unsigned size)
+static void raiseEvent(int event, void *param, unsigned size)
 {
     if (callback) callback(event, param, size, callbackData);
+}
+
+static void copy(char *to, const char *from)
+{
+    strncpy(to, from ? from : "", URI_LEN - 1);
+    to[URI_LEN - 1] = 0;
+}
+
+/* "http://host:port/path" or "host:port" of an in-event: the portal to talk to. */
+static void setPortal(const char *uri)
+{
+    const char *start = strstr(uri, "://") ? strstr(uri, "://") + 3 : uri;
+    size_t n = strcspn(start, "/");
+    char *colon;
+    snprintf(host, sizeof host, "%.*s", (int)n, start);
+    strcpy(port, "80");
+    if ((colon = strchr(host, ':')) != NULL) {
+        *colon = 0;
+        snprintf(port, sizeof port, "%s", colon + 1);
+    }
+}
+
+/* POST /engine/<op> to the portal stand-in; the answer's body into reply. Returns the HTTP status, 0 if unreachable. */
+static int portal(const char *op, const char *body, char *reply, int size)
+{
+    struct addrinfo hints = { 0 }, *found;
+    char request[4096], answer[65536];
+    int fd, got = 0, n, status = 0;
+    char *text;
+    hints.ai_socktype = SOCK_STREAM;
+    if (getaddrinfo(host, port, &hints, &found) != 0) return 0;
+    fd = socket(found->ai_family, SOCK_STREAM, 0);
+    if (fd < 0 || connect(fd, found->ai_addr, found->ai_addrlen) != 0) {
+        if (fd >= 0) close(fd);
+        freeaddrinfo(found);
+        return 0;
+    }
+    freeaddrinfo(found);
+    n = snprintf(request, sizeof request, "POST /engine/%s?session=%s HTTP/1.0\r\nHost: %s:%s\r\nContent-Length: %d\r\n\r\n%s",
+                 op, session, host, port, (int)strlen(body), body);
+    if (write(fd, request, n) != n) n = 0;
+    while (n && got < (int)sizeof answer - 1 && (n = read(fd, answer + got, sizeof answer - 1 - got)) > 0) got += n;
+    close(fd);
+    answer[got] = 0;
+    sscanf(answer, "HTTP/%*s %d", &status);
+    text = strstr(answer, "\r\n\r\n");
+    if (reply) snprintf(reply, size, "%s", text ? text + 4 : "");
+    return status;
+}
+
+/* Splits line at each tab in place; returns the count of fields. */
+static int fields(char *line, char **field, int most)
+{
+    int n = 0;
+    field[n++] = line;
+    while (n < most && (line = strchr(line, '\t')) != NULL) {
+        *line++ = 0;
+        field[n++] = line;
+    }
+    return n;
+}
+
+/* One change the portal told: raised as the out-events a real engine raises for it. */
+static void portalEvent(char *line)
+{
+    char *field[1 + 4 * MAX_PARTICIPANTS];
+    int n = fields(line, field, 1 + 4 * MAX_PARTICIPANTS);
+    unsigned value = n > 1 ? (unsigned)atoi(field[1]) : 0;
+    if (!strcmp(field[0], "JOINED")) {
+        pthread_mutex_lock(&lock);
+        copy(conference, n > 1 ? field[1] : "");
+        inConference = 1;
+        pthread_mutex_unlock(&lock);
+        raiseEvent(OUT_JOINING, NULL, 0);
+        raiseEvent(OUT_JOIN_PROGRESS, NULL, 0);
+        raiseEvent(OUT_CONFERENCE_ACTIVE, NULL, 0);
+    } else if (!strcmp(field[0], "ENDED")) {
+        pthread_mutex_lock(&lock);
+        inConference = 0;
+        participantCount = mutedServer[0] = mutedServer[1] = 0;
+        conference[0] = 0;
+        pthread_mutex_unlock(&lock);
+        raiseEvent(OUT_CONFERENCE_ENDED, NULL, 0);
+    } else if (!strcmp(field[0], "PARTICIPANTS")) {
+        unsigned i;
+        pthread_mutex_lock(&lock);
+        participantCount = (n - 1) / 4;
+        for (i = 0; i < participantCount; i++) {
+            copy(participants[i].name, field[1 + 4 * i]);
+            copy(participants[i].uri, field[2 + 4 * i]);
+            copy(participants[i].participantID, field[3 + 4 * i]);
+            copy(participants[i].entityID, field[4 + 4 * i]);
+        }
+        value = participantCount;
+        pthread_mutex_unlock(&lock);
+        raiseEvent(OUT_PARTICIPANTS_CHANGED, &value, sizeof value);
+    } else if (!strcmp(field[0], "MUTED_SERVER_AUDIO_IN") || !strcmp(field[0], "MUTED_SERVER_VIDEO")) {
+        int video = !strcmp(field[0], "MUTED_SERVER_VIDEO");
+        mutedServer[video] = value;
+        raiseEvent(video ? OUT_MUTED_SERVER_VIDEO : OUT_MUTED_SERVER_AUDIO_IN, &value, sizeof value);
+    } else if (!strcmp(field[0], "INCOMING")) {
+        OutEventIncomingCall call = { { 0 }, inConference };
+        copy(call.invitingUser, n > 1 ? field[1] : "");
+        raiseEvent(OUT_INCOMING_CALL, &call, sizeof call);
+    }
+}
+
+/* While a session is open: asks the portal for its changes ten times a second. */
+static void *pollPortal(void *unused)
+{
+    static char reply[65536];
+    char *line, *next;
+    while (session[0]) {
+        if (portal("poll", "", reply, sizeof reply) == 200)
+            for (line = reply; line && *line; line = next) {
+                next = strchr(line, '\n');
+                if (next) *next++ = 0;
+                portalEvent(line);
+            }
+        usleep(100000);
+    }
+    polling = 0;
+    return unused;
+}
+
+/* A session token from the portal's answer; starts the poll thread. */
+static void openSession(const char *token)
+{
+    pthread_t thread;
+    snprintf(session, sizeof session, "%s", token);
+    if (!polling && pthread_create(&thread, NULL, pollPortal, NULL) == 0) {
+        polling = 1;
+        pthread_detach(thread);
+    }
+}
+
+static void closeSession(void)
+{
+    if (session[0]) portal("signout", "", NULL, 0);
+    session[0] = 0;
+    inConference = 0;
+    participantCount = 0;
 }
 
 unsigned char VidyoClientInitialize(OutEventCallback cb, void *data, void *logParams)
@@ -47,12 +217,13 @@ int VidyoClientStart(OutEventCallback cb, void *data, void *logParams, void *win
                      void *profileParams, int hideVideo)
 {
     VidyoClientInitialize(cb, data, logParams);
-    send(OUT_LOGIC_STARTED, NULL, 0);
+    raiseEvent(OUT_LOGIC_STARTED, NULL, 0);
     return 1;
 }
 
 void VidyoClientStop(void)
 {
+    closeSession();
     callback = NULL;
     signedIn = 0;
 }
@@ -72,6 +243,8 @@ static unsigned char needs(void *param, int size, int wanted)
 unsigned char VidyoClientSendEvent(int event, void *param, int size)
 {
     unsigned value;
+    char body[4 * URI_LEN], reply[URI_LEN];
+    int status;
     lastEvent = event;
     lastParam = realloc(lastParam, size > 0 ? size : 1);
     lastSize = param ? size : 0;
@@ -80,28 +253,54 @@ unsigned char VidyoClientSendEvent(int event, void *param, int size)
     case IN_LOGIN:
         if (!needs(param, size, sizeof(InEventLogIn))) return 0;
         memcpy(&user, param, sizeof user);
-        user.userName[URI_LEN - 1] = user.userPass[URI_LEN - 1] = 0;
-        value = user.userName[0] && user.userPass[0] ? 0 : 401;
-        send(OUT_LOGIN, &value, sizeof value);
+        user.portalUri[URI_LEN - 1] = user.userName[URI_LEN - 1] = user.userPass[URI_LEN - 1] = 0;
+        closeSession();
+        setPortal(user.portalUri);
+        snprintf(body, sizeof body, "%s\n%s", user.userName, user.userPass);
+        status = portal("signin", body, reply, sizeof reply);
+        value = status == 200 ? 0 : status ? (unsigned)status : 404;
+        raiseEvent(OUT_LOGIN, &value, sizeof value);
         if (value) return 1;
+        openSession(reply);
         signedIn = 1;
         value = 1;
-        send(OUT_SIGN_IN, &value, sizeof value);
-        send(OUT_SIGNED_IN, NULL, 0);
+        raiseEvent(OUT_SIGN_IN, &value, sizeof value);
+        raiseEvent(OUT_SIGNED_IN, NULL, 0);
         value = 2;
-        send(OUT_SUBSCRIBING, &value, sizeof value);
+        raiseEvent(OUT_SUBSCRIBING, &value, sizeof value);
         return 1;
+    case IN_ROOM_LINK: {
+        InEventRoomLink link;
+        OutEventRoomLink linked = { LINK_OK, LINK_STATE_VALIDATED };
+        if (!needs(param, size, sizeof link)) return 0;
+        if (session[0]) return 1; /* already linked */
+        memcpy(&link, param, sizeof link);
+        link.portalUri[URI_LEN - 1] = link.roomKey[URI_LEN - 1] = link.displayName[URI_LEN - 1] = link.pin[URI_LEN - 1] = 0;
+        setPortal(link.portalUri);
+        snprintf(body, sizeof body, "%s\n%s\n%s", link.roomKey, link.displayName, link.pin);
+        if (portal("guest", body, reply, sizeof reply) == 200) openSession(reply);
+        else linked = (OutEventRoomLink){ LINK_REFUSED, LINK_STATE_NONE };
+        raiseEvent(OUT_GUEST_LINK, &linked, sizeof linked);
+        return 1;
+    }
+    case IN_ANSWER: case IN_END_CALL:
+        if (portal(event == IN_ANSWER ? "answer" : "decline", "", NULL, 0) != 200) return 0;
+        if (event == IN_END_CALL) raiseEvent(OUT_END_INCOMING_CALL, NULL, 0);
+        return 1;
+    case IN_LEAVE: case IN_CANCEL_JOIN:
+        return portal("leave", "", NULL, 0) == 200;
     case IN_LOGOUT: case IN_APP_EXIT: case IN_GUEST_LOGOUT:
+        closeSession();
         if (signedIn) {
             signedIn = 0;
             value = 0; /* signed out at the user's request */
-            send(OUT_SIGNED_OUT, &value, sizeof value);
+            raiseEvent(OUT_SIGNED_OUT, &value, sizeof value);
         }
         return 1;
     case IN_MUTE_VIDEO: case IN_MUTE_AUDIO_IN: case IN_MUTE_AUDIO_OUT:
         if (!needs(param, size, 4)) return 0;
         muted[event - IN_MUTE_VIDEO] = *(unsigned *)param != 0;
-        send(event == IN_MUTE_VIDEO ? OUT_MUTED_VIDEO : event == IN_MUTE_AUDIO_IN ? OUT_MUTED_AUDIO_IN : OUT_MUTED_AUDIO_OUT,
+        raiseEvent(event == IN_MUTE_VIDEO ? OUT_MUTED_VIDEO : event == IN_MUTE_AUDIO_IN ? OUT_MUTED_AUDIO_IN : OUT_MUTED_AUDIO_OUT,
              &muted[event - IN_MUTE_VIDEO], sizeof(unsigned));
         return 1;
     case IN_LAYOUT:
@@ -122,6 +321,9 @@ unsigned VidyoClientSendRequest(int request, void *param, int size)
 {
     RequestCurrentUser *current = param;
     RequestParticipantsLimit *limit = param;
+    RequestParticipantDetailsAt *at = param;
+    RequestSessionDisplayInfo *display = param;
+    unsigned served = 1;
     if (param == NULL) return 1;
     if (size < 4) return 0; /* a flag such as the share session's local preview: accepted */
     switch (request) {
@@ -133,14 +335,43 @@ unsigned VidyoClientSendRequest(int request, void *param, int size)
     case RQ_GET_CONFIGURATION:
         if (config) memcpy(param, config, size < configSize ? size : configSize);
         return 0;
-    case RQ_GET_CURRENT_USER:
-        if (!signedIn || size < (int)sizeof *current) return 1;
+    case RQ_GET_CURRENT_USER: {
+        /* the portal's lines: name, display, entity id, extension, e-mail, room URL, PIN, moderator PIN, has PIN, has moderator PIN */
+        char reply[16 * URI_LEN], *field[10], *line = reply;
+        int i;
+        if (!signedIn || size < (int)sizeof *current || portal("user", "", reply, sizeof reply) != 200) return 1;
         memset(current, 0, sizeof *current);
-        strcpy(current->text[0], user.userName);
-        strcpy(current->text[1], user.userName);
+        for (i = 0; i < 10 && line; i++) {
+            field[i] = line;
+            if ((line = strchr(line, '\n')) != NULL) *line++ = 0;
+        }
+        for (; i < 10; i++) field[i] = "0";
+        for (i = 0; i < 8; i++) copy(current->text[i], field[i]);
+        current->hasPin = atoi(field[8]);
+        current->hasModeratorPin = atoi(field[9]);
         return 0;
+    }
     case RQ_PARTICIPANT_AT_INDEX:
-        return 1; /* not in a conference: no participant at any index */
+        if (size < (int)sizeof *at) return 1;
+        pthread_mutex_lock(&lock);
+        if (at->index < participantCount) {
+            at->details = participants[at->index];
+            served = 0;
+        }
+        pthread_mutex_unlock(&lock);
+        return served; /* no participant at that index */
+    case RQ_GET_NUM_PARTICIPANTS: case RQ_GET_PARTICIPANTS:
+        *(unsigned *)param = participantCount;
+        return 0;
+    case RQ_CALL_STATE: /* idle or connected */
+        *(int *)param = inConference;
+        return 0;
+    case RQ_SESSION_DISPLAY_INFO:
+        if (size < (int)sizeof *display) return 1;
+        pthread_mutex_lock(&lock);
+        copy(display->currentConference, conference);
+        pthread_mutex_unlock(&lock);
+        return 0;
     case RQ_GET_PARTICIPANTS_LIMIT:
         if (size < (int)sizeof *limit) return 1;
         limit->userLimit = limit->manualLimit = participantLimit;
@@ -153,6 +384,9 @@ unsigned VidyoClientSendRequest(int request, void *param, int size)
         return 0;
     case RQ_GET_MUTE_AUDIO_IN: case RQ_GET_MUTE_AUDIO_OUT: case RQ_GET_MUTE_VIDEO:
         *(unsigned *)param = muted[request == RQ_GET_MUTE_VIDEO ? 0 : request == RQ_GET_MUTE_AUDIO_IN ? 1 : 2];
+        return 0;
+    case RQ_GET_MUTE_SERVER_AUDIO_IN: case RQ_GET_MUTE_SERVER_VIDEO:
+        *(unsigned *)param = mutedServer[request == RQ_GET_MUTE_SERVER_VIDEO];
         return 0;
     case RQ_GET_LAYOUT:
         *(int *)param = layout;

@@ -1,0 +1,153 @@
+// Part of the portal stand-in (stubs/Portal): the plain-HTTP path through which the engine stand-in
+// (stubs/VidyoClient) learns what a real engine learns from its portal: sign-in and sign-out, the current
+// user, a guest's room link, joins, participants, invitations and calls, host mutes and the end of a conference.
+// POST /engine/<op>[?session=TOKEN], the body one argument a line; the answer is plain text. "poll" answers the
+// session's new events, one a line, fields split by tabs: what changed in the portal's data since the last poll.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Xml.Linq;
+
+namespace Portal
+{
+    public partial class PortalServer
+    {
+        /// <summary>One signed-in engine: the user or guest, and what it was last told.</summary>
+        class Session
+        {
+            public XElement Who;
+            public string Participant, Participants;
+            public bool AudioMuted, VideoMuted;
+            public readonly HashSet<XElement> Invites = new HashSet<XElement>();
+            public readonly List<string> Queue = new List<string>();
+        }
+
+        readonly Dictionary<string, Session> sessions = new Dictionary<string, Session>();
+
+        void Engine(HttpListenerContext c)
+        {
+            string[] args = new StreamReader(c.Request.InputStream).ReadToEnd().Split('\n');
+            string reply;
+            try
+            {
+                lock (gate)
+                    reply = EngineOp(c.Request.Url.AbsolutePath.Substring("/engine/".Length), c.Request.QueryString["session"], args, c.Request.Url.Authority);
+            }
+            catch (UnauthorizedAccessException)
+            {
+                (c.Response.StatusCode, reply) = (401, "");
+            }
+            catch (Exception ex)
+            {
+                (c.Response.StatusCode, reply) = (404, ex.Message);
+            }
+            byte[] body = Encoding.UTF8.GetBytes(reply);
+            c.Response.ContentType = "text/plain; charset=utf-8";
+            c.Response.OutputStream.Write(body, 0, body.Length);
+            c.Response.Close();
+        }
+
+        static string Arg(string[] args, int i) => i < args.Length ? args[i] : "";
+
+        string Open(XElement who)
+        {
+            string token = Guid.NewGuid().ToString("N");
+            sessions[token] = new Session { Who = who };
+            return token;
+        }
+
+        XElement Mine(Session s) => data.Descendants("participant").FirstOrDefault(p => s.Who.Name == "guest" ? A(p, "guest") == A(s.Who, "id") : A(p, "entity") == A(s.Who, "id"));
+
+        bool Invited(Session s, XElement invite) => s.Who.Name == "entity" && (A(invite, "who") == A(s.Who, "id") || A(invite, "who") == A(s.Who, "name"));
+
+        string EngineOp(string op, string token, string[] args, string authority)
+        {
+            switch (op)
+            {
+                case "signin":
+                    XElement user = UserByName(Arg(args, 0));
+                    if (user == null || A(user, "password") != Arg(args, 1)) throw new UnauthorizedAccessException();
+                    user.SetAttributeValue("status", "Online");
+                    return Open(user);
+                case "guest":
+                    XElement room = data.Elements("entity").FirstOrDefault(e => A(e, "key") == Arg(args, 0)) ?? throw new Fault("Invalid roomKey");
+                    XElement guest = new XElement("guest", new XAttribute("id", data.Elements("guest").Count() + 1), new XAttribute("room", A(room, "id")), new XAttribute("name", Arg(args, 1)));
+                    Join(room, Arg(args, 2), new XElement("participant", new XAttribute("guest", A(guest, "id")), new XAttribute("name", Arg(args, 1)), new XAttribute("audio", true)));
+                    data.Add(guest);
+                    return Open(guest);
+            }
+            Session s = token != null && sessions.TryGetValue(token, out Session found) ? found : throw new UnauthorizedAccessException();
+            XElement mine = Mine(s);
+            switch (op)
+            {
+                case "user":
+                    XElement me = s.Who;
+                    return string.Join("\n", A(me, "name"), A(me, "display"), A(me, "id"), A(me, "extension"), A(me, "email"),
+                        A(me, "key") == "" ? "" : $"http://{authority}/join/?key={A(me, "key")}", A(me, "pin"), A(me, "moderatorPin"),
+                        A(me, "pin") == "" ? 0 : 1, A(me, "moderatorPin") == "" ? 0 : 1);
+                case "poll":
+                    return string.Join("\n", Changes(s, authority));
+                case "leave":
+                    mine?.Remove();
+                    return "";
+                case "answer":
+                case "decline":
+                    XElement invite = data.Descendants("invite").FirstOrDefault(i => Invited(s, i)) ?? throw new Fault("No invitation");
+                    XElement invitedTo = Entity(A(invite.Parent, "id"));
+                    invite.Remove();
+                    if (op == "answer")
+                    {
+                        mine?.Remove();
+                        Join(invitedTo, A(invitedTo, "pin"), new XElement("participant", new XAttribute("entity", A(s.Who, "id")), new XAttribute("audio", true)));
+                    }
+                    return "";
+                case "signout":
+                    mine?.Remove();
+                    sessions.Remove(token);
+                    if (!sessions.Values.Any(other => other.Who == s.Who)) s.Who.SetAttributeValue("status", null);
+                    return "";
+            }
+            throw new Fault("Unknown operation " + op);
+        }
+
+        /// <summary>The session's events since its last poll: joined, ended, participants, server mutes, invitations.</summary>
+        List<string> Changes(Session s, string authority)
+        {
+            var events = s.Queue.ToList();
+            s.Queue.Clear();
+            XElement mine = Mine(s);
+            if (s.Participant != null && mine?.Attribute("id")?.Value != s.Participant)
+            {
+                events.Add("ENDED");
+                s.Participant = s.Participants = null;
+                s.AudioMuted = s.VideoMuted = false;
+            }
+            if (mine != null)
+            {
+                if (s.Participant == null)
+                {
+                    s.Participant = A(mine, "id");
+                    events.Add("JOINED\t" + A(Entity(A(mine.Parent, "id")), "display"));
+                }
+                string list = string.Join("\t", mine.Parent.Elements("participant").Select(p =>
+                    string.Join("\t", ParticipantName(p), ParticipantUri(p, authority), A(p, "id"), A(p, "entity"))));
+                if (list != s.Participants) events.Add("PARTICIPANTS\t" + (s.Participants = list));
+                bool audio = A(mine, "audio") == "false", video = A(mine, "video") == "false";
+                if (audio != s.AudioMuted) events.Add("MUTED_SERVER_AUDIO_IN\t" + ((s.AudioMuted = audio) ? 1 : 0));
+                if (video != s.VideoMuted) events.Add("MUTED_SERVER_VIDEO\t" + ((s.VideoMuted = video) ? 1 : 0));
+            }
+            foreach (XElement invite in data.Descendants("invite").Where(i => Invited(s, i) && s.Invites.Add(i)).ToList())
+                events.Add("INCOMING\t" + A(invite, "from"));
+            return events;
+        }
+
+        string ParticipantName(XElement p) => p.Attribute("name")?.Value ?? A(Entity(A(p, "entity")), "display");
+
+        /// <summary>name-conference-participant-app;portal: the form whose fourth part the client reads as the app id.</summary>
+        string ParticipantUri(XElement p, string authority) =>
+            $"{(p.Attribute("guest") != null ? "guest" + A(p, "guest") : A(Entity(A(p, "entity")), "name"))}-{A(p.Parent, "id")}-{A(p, "id")}-vidyo;{authority}";
+    }
+}
