@@ -18,14 +18,25 @@ using static ServiceAccess.Vidyo32;
 // VidyoPortalUserServiceWithAuthentication), with the out-events the engine raises recorded in order.
 public class ConferenceTests : IDisposable
 {
-    static readonly List<(VidyoClientOutEvent, IntPtr)> received = new List<(VidyoClientOutEvent, IntPtr)>();
+    static readonly List<(VidyoClientOutEvent, IntPtr)> received = new List<(VidyoClientOutEvent, IntPtr)>(), peerReceived = new List<(VidyoClientOutEvent, IntPtr)>();
+    static readonly VidyoClientOutEventCallback callback = Recorder(received), peerCallback = Recorder(peerReceived);
+
     // Each payload is copied, as it is valid only during the call.
-    static readonly VidyoClientOutEventCallback callback = (e, param, size, data) =>
+    static VidyoClientOutEventCallback Recorder(List<(VidyoClientOutEvent, IntPtr)> into) => (e, param, size, data) =>
     {
         IntPtr copy = Marshal.AllocCoTaskMem(Math.Max((int)size, 1));
         for (int i = 0; i < size; i++) Marshal.WriteByte(copy, i, Marshal.ReadByte(param, i));
-        lock (received) received.Add((e, copy));
+        lock (into) into.Add((e, copy));
     };
+
+    // A second engine (a copy of the engine stand-in under another name): the other participant.
+    const string PeerDll = "VidyoClientPeer";
+    [DllImport(PeerDll, CallingConvention = CallingConvention.Cdecl, EntryPoint = "VidyoClientInitialize")]
+    static extern byte PeerInitialize(VidyoClientOutEventCallback callback, IntPtr data, IntPtr logParams);
+    [DllImport(PeerDll, CallingConvention = CallingConvention.Cdecl, EntryPoint = "VidyoClientSendEvent")]
+    static extern byte PeerSendEvent(VidyoClientInEvent inEvent, IntPtr param, int paramSize);
+    [DllImport(PeerDll, CallingConvention = CallingConvention.Cdecl, EntryPoint = "VidyoClientSendRequest")]
+    static extern uint PeerSendRequest(VidyoClientRequest request, IntPtr param, int paramSize);
 
     readonly PortalServer portal = new PortalServer();
     readonly string address;
@@ -38,25 +49,29 @@ public class ConferenceTests : IDisposable
         probe.Stop();
         portal.Start(int.Parse(address.Split(':')[1]));
         VidyoClientInitialize(callback, IntPtr.Zero, IntPtr.Zero);
+        PeerInitialize(peerCallback, IntPtr.Zero, IntPtr.Zero);
         lock (received) received.Clear();
+        lock (peerReceived) peerReceived.Clear();
     }
 
     public void Dispose()
     {
         ClientApiHandler.InEventSignOff();
+        PeerSendEvent(VidyoClientInEvent.VIDYO_CLIENT_IN_EVENT_LOGOUT, IntPtr.Zero, 0);
         portal.Stop();
     }
 
     /// <summary>Waits for the event (raised by the engine's poll of the portal) and returns its payload.</summary>
-    static T Next<T>(VidyoClientOutEvent wanted)
+    static T Next<T>(VidyoClientOutEvent wanted, List<(VidyoClientOutEvent, IntPtr)> from = null)
     {
+        from = from ?? received;
         for (int wait = 0; wait < 100; wait++, Thread.Sleep(50))
-            lock (received)
+            lock (from)
             {
-                int at = received.FindIndex(r => r.Item1 == wanted);
+                int at = from.FindIndex(r => r.Item1 == wanted);
                 if (at < 0) continue;
-                IntPtr param = received[at].Item2;
-                received.RemoveRange(0, at + 1);
+                IntPtr param = from[at].Item2;
+                from.RemoveRange(0, at + 1);
                 return typeof(T) == typeof(IntPtr) ? (T)(object)param : MarshalConvert.PtrToInstance<T>(param);
             }
         throw new Xunit.Sdk.XunitException(wanted + " was not raised");
@@ -187,5 +202,84 @@ public class ConferenceTests : IDisposable
         Next<IntPtr>(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_CONFERENCE_ACTIVE);
         Assert.Equal(new[] { "Visitor" }, Participants().Select(p => p.Split('/')[0]));
         Assert.Equal("Team Room", ClientApiHandler.RequestSessionDisplayInfo().GetCurrentConference());
+    }
+
+    static T Peer<T>(VidyoClientRequest request, T value)
+    {
+        IntPtr ptr = MarshalConvert.InstanceToPtr(value, out int size);
+        Assert.Equal(0u, PeerSendRequest(request, ptr, size));
+        return MarshalConvert.PtrToInstance<T>(ptr);
+    }
+
+    static bool PeerEvent<T>(VidyoClientInEvent inEvent, T value)
+    {
+        IntPtr ptr = MarshalConvert.InstanceToPtr(value, out int size);
+        return PeerSendEvent(inEvent, ptr, size) == 1;
+    }
+
+    /// <summary>alice on the client's engine and bob on the second engine, both in the Team Room.</summary>
+    void BothInTheTeamRoom()
+    {
+        SignIn("alice", "alice123");
+        WSOperate.JoinConference(new JoinConferenceRequest { ItemElementName = ItemChoiceType1.entityID, Item = "10" }, out _);
+        var login = new VidyoClientInEventLogIn { portalUri = "http://" + address, userName = "bob", userPass = "bob123" };
+        Assert.True(PeerEvent(VidyoClientInEvent.VIDYO_CLIENT_INEVENT_LOGIN, login));
+        VidyoPortalUserServiceWithAuthentication.ConfigVPUS("bob", "bob123", address, false);
+        WSOperate.JoinConference(new JoinConferenceRequest { ItemElementName = ItemChoiceType1.entityID, Item = "10" }, out _);
+        Next<IntPtr>(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_CONFERENCE_ACTIVE, peerReceived);
+        Assert.Equal(2u, Next<VidyoClientOutEventParticipantsChanged>(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_PARTICIPANTS_CHANGED, peerReceived).participantCount);
+        while (Next<VidyoClientOutEventParticipantsChanged>(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_PARTICIPANTS_CHANGED).participantCount < 2) { }
+    }
+
+    static string UriOf(string name) => ClientApiHandler.RequestGetParticipants().Single(p => p.GetName() == name).GetUri();
+
+    [Fact]
+    public void ChatsReachTheOtherParticipantsWithTheSendersNameAndUri()
+    {
+        BothInTheTeamRoom();
+        Assert.True(ClientApiHandler.SendGroupChatMSG("hello\tall\nof you"));
+        var group = Next<VidyoClientOutEventGroupChat>(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_GROUP_CHAT, peerReceived);
+        Assert.Equal((UriOf("Alice Chen"), "Alice Chen", "hello\tall\nof you"), (group.uri, group.GetDisplayName(), group.GetMessage()));
+
+        Assert.True(PeerEvent(VidyoClientInEvent.VIDYO_CLIENT_INEVENT_PRIVATECHAT, new VidyoClientInEventPrivateChat { uri = UriOf("Alice Chen"), message = "hi alice" }));
+        var direct = Next<VidyoClientOutEventPrivateChat>(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_PRIVATE_CHAT);
+        Assert.Equal((UriOf("Bob Li"), "Bob Li", "hi alice"), (direct.GetUri(), direct.GetDisplayName(), direct.GetMessage()));
+        Assert.DoesNotContain(peerReceived, r => r.Item1 == VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_PRIVATE_CHAT);
+    }
+
+    [Fact]
+    public void ADesktopShareIsOfferedListedChosenAndRemovedAtTheOtherParticipant()
+    {
+        BothInTheTeamRoom();
+        var desktops = ClientApiHandler.GetWindowsAndDesktops();
+        Assert.Equal((0u, 1u), (desktops.numApplicationWindows, desktops.numSystemDesktops));
+        var share = new VidyoClientInEventShare { shareType = VidyoClientContentsShareType.VidyoClientContentsShareTypeSystemDesktop };
+        share.SetDesktopId(desktops.sysDesktopId[0].text);
+        Assert.True(ClientApiHandler.SetLocalShare(share));
+        string alice = UriOf("Alice Chen");
+        Assert.Equal(alice, Next<VidyoClientOutEventAddShare>(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_ADD_SHARE, peerReceived).GetURI());
+
+        var list = Peer(VidyoClientRequest.VIDYO_CLIENT_REQUEST_WINDOW_SHARES, new VidyoClientRequestWindowShares());
+        Assert.Equal(new[] { alice }, list.shareList.GetShareUserUri());
+        list.shareReqType = VidyoClientWindowShareRequestType.VIDYO_CLIENT_WINDOW_SHARE_REQUEST_TYPE_SHOW_SHARE_IN_SINGLE_MODE;
+        list.shareList.newApp = 1;
+        Peer(VidyoClientRequest.VIDYO_CLIENT_REQUEST_SET_WINDOW_SHARES, list);
+        Assert.Equal(1, Peer(VidyoClientRequest.VIDYO_CLIENT_REQUEST_WINDOW_SHARES, new VidyoClientRequestWindowShares()).shareList.newApp);
+
+        Assert.True(ClientApiHandler.StopLocalShare());
+        Assert.Equal(alice, Next<VidyoClientOutEventRemoveShare>(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_REMOVE_SHARE, peerReceived).GetURI());
+        Assert.Equal(0u, Peer(VidyoClientRequest.VIDYO_CLIENT_REQUEST_WINDOW_SHARES, new VidyoClientRequestWindowShares()).shareList.numApp);
+    }
+
+    [Fact]
+    public void DialTonesAreTheKeysCharactersAndUnservedRequestsAreRefused()
+    {
+        Assert.True(ClientApiHandler.PlayDone(100, ((int)'#').ToString()));
+        Assert.True(ClientApiHandler.PlayDone(100, ((int)'7').ToString()));
+        Assert.False(ClientApiHandler.PlayDone(100, ((int)'x').ToString()));
+
+        IntPtr energy = MarshalConvert.InstanceToPtr(new VidyoClientRequestAudioEnergyInfo(), out int size);
+        Assert.NotEqual(0u, VidyoClientSendRequest(VidyoClientRequest.REQUEST_AUDIO_ENERGY_INFO, energy, size));
+        Assert.NotEqual(0u, VidyoClientSendRequest(VidyoClientRequest.VIDYO_CLIENTREQUEST_GET_BANDWIDTH_INFO, energy, 2));
     }
 }

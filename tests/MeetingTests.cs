@@ -25,10 +25,6 @@ using static ServiceAccess.Vidyo32;
 public class MeetingTests
 {
     [DllImport(DllName)]
-    static extern VidyoClientInEvent VidyoClientStubLastEvent(out VidyoClientInEventPrivateChat chat, int size);
-    [DllImport(DllName)]
-    static extern VidyoClientInEvent VidyoClientStubLastEvent(out VidyoClientInEventGroupChat chat, int size);
-    [DllImport(DllName)]
     static extern VidyoClientInEvent VidyoClientStubLastEvent(out VidyoClientInEventGroupCommand command, int size);
 
     static readonly List<(VidyoClientOutEvent, uint)> received = new List<(VidyoClientOutEvent, uint)>();
@@ -70,18 +66,6 @@ public class MeetingTests
         Assert.True(ClientApiHandler.MuteAudioOut(true));
         Assert.Equal(new[] { (VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_MUTED_VIDEO, 1u), (VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_MUTED_AUDIO_IN, 0u),
             (VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_MUTED_AUDIO_OUT, 1u) }, received);
-    }
-
-    [Fact]
-    public void ChatTextsReachTheEngineWithTheirTarget()
-    {
-        Assert.True(ClientApiHandler.SendPrivateChatMSG("sip:bob@portal", "hello bob"));
-        Assert.Equal(VidyoClientInEvent.VIDYO_CLIENT_INEVENT_PRIVATECHAT, VidyoClientStubLastEvent(out VidyoClientInEventPrivateChat chat, Marshal.SizeOf(typeof(VidyoClientInEventPrivateChat))));
-        Assert.Equal(("sip:bob@portal", "hello bob"), (chat.uri, chat.message));
-
-        Assert.True(ClientApiHandler.SendGroupChatMSG("hello all"));
-        Assert.Equal(VidyoClientInEvent.VIDYO_CLIENT_INEVENT_GROUPCHAT, VidyoClientStubLastEvent(out VidyoClientInEventGroupChat group, Marshal.SizeOf(typeof(VidyoClientInEventGroupChat))));
-        Assert.Equal("hello all", group.message);
     }
 
     // CommandHandler is internal to the client, so it is reached by reflection.

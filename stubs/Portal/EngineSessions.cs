@@ -1,8 +1,9 @@
 // Part of the portal stand-in (stubs/Portal): the plain-HTTP path through which the engine stand-in
 // (stubs/VidyoClient) learns what a real engine learns from its portal: sign-in and sign-out, the current
-// user, a guest's room link, joins, participants, invitations and calls, host mutes and the end of a conference.
-// POST /engine/<op>[?session=TOKEN], the body one argument a line; the answer is plain text. "poll" answers the
-// session's new events, one a line, fields split by tabs: what changed in the portal's data since the last poll.
+// user, a guest's room link, joins, participants, invitations and calls, host mutes, chats, shares and the end
+// of a conference. POST /engine/<op>[?session=TOKEN], the body one argument a line; the answer is plain text.
+// "poll" answers the session's new events, one a line, fields split by tabs (a text's backslash, new line and
+// tab escaped): the chats sent to it and what changed in the portal's data since the last poll.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,6 +23,7 @@ namespace Portal
             public string Participant, Participants;
             public bool AudioMuted, VideoMuted;
             public readonly HashSet<XElement> Invites = new HashSet<XElement>();
+            public HashSet<string> Shares = new HashSet<string>();
             public readonly List<string> Queue = new List<string>();
         }
 
@@ -93,6 +95,16 @@ namespace Portal
                 case "leave":
                     mine?.Remove();
                     return "";
+                case "chat":
+                    // to the participant with that URI, or with none to all the others in the conference
+                    string text = string.Join("\n", args.Skip(1)), sender = ParticipantUri(mine ?? throw new Fault("Not in a conference"), authority);
+                    foreach (Session other in sessions.Values.Where(o => o != s && Mine(o)?.Parent == mine.Parent && (Arg(args, 0) == "" || ParticipantUri(Mine(o), authority) == Arg(args, 0))))
+                        other.Queue.Add(string.Join("\t", Arg(args, 0) == "" ? "GROUP_CHAT" : "PRIVATE_CHAT", sender, ParticipantName(mine), Escape(text)));
+                    return "";
+                case "share":
+                case "unshare":
+                    (mine ?? throw new Fault("Not in a conference")).SetAttributeValue("share", op == "share" ? Arg(args, 0) : null);
+                    return "";
                 case "answer":
                 case "decline":
                     XElement invite = data.Descendants("invite").FirstOrDefault(i => Invited(s, i)) ?? throw new Fault("No invitation");
@@ -113,7 +125,8 @@ namespace Portal
             throw new Fault("Unknown operation " + op);
         }
 
-        /// <summary>The session's events since its last poll: joined, ended, participants, server mutes, invitations.</summary>
+        /// <summary>The session's events since its last poll: chats sent to it, joined, ended, participants, server mutes,
+        /// shares of the others, invitations.</summary>
         List<string> Changes(Session s, string authority)
         {
             var events = s.Queue.ToList();
@@ -123,6 +136,7 @@ namespace Portal
             {
                 events.Add("ENDED");
                 s.Participant = s.Participants = null;
+                s.Shares.Clear();
                 s.AudioMuted = s.VideoMuted = false;
             }
             if (mine != null)
@@ -138,11 +152,18 @@ namespace Portal
                 bool audio = A(mine, "audio") == "false", video = A(mine, "video") == "false";
                 if (audio != s.AudioMuted) events.Add("MUTED_SERVER_AUDIO_IN\t" + ((s.AudioMuted = audio) ? 1 : 0));
                 if (video != s.VideoMuted) events.Add("MUTED_SERVER_VIDEO\t" + ((s.VideoMuted = video) ? 1 : 0));
+                var shares = new HashSet<string>(mine.Parent.Elements("participant").Where(p => p != mine && p.Attribute("share") != null)
+                    .Select(p => ParticipantUri(p, authority) + "\t" + Escape(A(p, "share"))));
+                events.AddRange(s.Shares.Except(shares).Select(share => "REMOVE_SHARE\t" + share).Concat(shares.Except(s.Shares).Select(share => "ADD_SHARE\t" + share)));
+                s.Shares = shares;
             }
             foreach (XElement invite in data.Descendants("invite").Where(i => Invited(s, i) && s.Invites.Add(i)).ToList())
                 events.Add("INCOMING\t" + A(invite, "from"));
             return events;
         }
+
+        /// <summary>A text as one field of a line: backslash, new line and tab escaped.</summary>
+        static string Escape(string text) => text.Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\t", "\\t");
 
         string ParticipantName(XElement p) => p.Attribute("name")?.Value ?? A(Entity(A(p, "entity")), "display");
 

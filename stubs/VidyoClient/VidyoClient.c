@@ -6,8 +6,11 @@
  * stand-in's plain-HTTP path /engine/ at the portal address of the login or room-link in-event: a login
  * signs in there (LOGIN / SIGN_IN / SIGNED_IN / SUBSCRIBING, or LOGIN with 401), a room link joins as a guest
  * (GUEST_LINK), and while signed in a thread polls it for the changes it raises: JOINING / JOIN_PROGRESS /
- * CONFERENCE_ACTIVE, PARTICIPANTS_CHANGED, CONFERENCE_ENDED, INCOMING_CALL, MUTED_SERVER_*. Leave, answer,
- * decline, cancel and logout are told to the portal; SIGNED_OUT follows a logout or exit.
+ * CONFERENCE_ACTIVE, PARTICIPANTS_CHANGED, CONFERENCE_ENDED, INCOMING_CALL, MUTED_SERVER_*, the others' chats
+ * (GROUP_CHAT, PRIVATE_CHAT) and shares (ADD_SHARE, REMOVE_SHARE). Leave, answer, decline, cancel, chats, a share's
+ * start and stop, and logout are told to the portal; SIGNED_OUT follows a logout or exit. It offers this
+ * machine's one desktop to share and no application windows, plays DTMF tones 0-9, * and #, and answers a
+ * request it doesn't serve with 1, as the engine does.
  * Build: gcc -shared -fPIC -pthread -o libVidyoClientDll.so VidyoClient.c */
 #include <stdio.h>
 #include <stdlib.h>
@@ -23,16 +26,21 @@ typedef void (*OutEventCallback)(int event, void *param, unsigned size, void *da
 
 enum { IN_LOGIN = 1, IN_LOGOUT = 2, IN_APP_EXIT = 5, IN_ANSWER = 7, IN_END_CALL = 8, IN_LEAVE = 9, IN_CANCEL_JOIN = 10,
        IN_ROOM_LINK = 11, IN_GUEST_LOGOUT = 14, IN_MUTE_VIDEO = 16, IN_MUTE_AUDIO_IN = 17, IN_MUTE_AUDIO_OUT = 18,
-       IN_LAYOUT = 19, IN_PREVIEW = 20, IN_PARTICIPANTS_LIMIT = 23 };
+       IN_LAYOUT = 19, IN_PREVIEW = 20, IN_PARTICIPANTS_LIMIT = 23, IN_SHARE = 24, IN_SHARE_STOP = 25, IN_DIAL_TONE = 26,
+       IN_PRIVATE_CHAT = 27, IN_GROUP_CHAT = 28 };
 enum { OUT_LOGIC_STARTED = 1, OUT_LOGIN = 2, OUT_SIGN_IN = 3, OUT_SIGNED_IN = 4, OUT_SIGNED_OUT = 6, OUT_GUEST_LINK = 9,
        OUT_SUBSCRIBING = 10, OUT_INCOMING_CALL = 13, OUT_END_INCOMING_CALL = 14, OUT_JOINING = 22, OUT_JOIN_PROGRESS = 23,
        OUT_CONFERENCE_ACTIVE = 27, OUT_CONFERENCE_ENDED = 28, OUT_PARTICIPANTS_CHANGED = 29, OUT_MUTED_AUDIO_IN = 36,
-       OUT_MUTED_AUDIO_OUT = 37, OUT_MUTED_VIDEO = 38, OUT_MUTED_SERVER_AUDIO_IN = 39, OUT_MUTED_SERVER_VIDEO = 40 };
+       OUT_MUTED_AUDIO_OUT = 37, OUT_MUTED_VIDEO = 38, OUT_MUTED_SERVER_AUDIO_IN = 39, OUT_MUTED_SERVER_VIDEO = 40,
+       OUT_PRIVATE_CHAT = 41, OUT_GROUP_CHAT = 42, OUT_ADD_SHARE = 43, OUT_REMOVE_SHARE = 44 };
 enum { RQ_GET_CONFIGURATION = 1, RQ_SET_CONFIGURATION = 2, RQ_GET_CURRENT_USER = 3, RQ_PARTICIPANT_AT_INDEX = 4,
-       RQ_SESSION_DISPLAY_INFO = 11, RQ_GET_PARTICIPANTS_LIMIT = 13, RQ_GET_MIC_VOLUME = 15, RQ_SET_MIC_VOLUME = 16,
+       RQ_SHARE_LOCAL_PREVIEW = 7, RQ_WINDOW_SHARES = 8, RQ_SET_WINDOW_SHARES = 9, RQ_WINDOWS_AND_DESKTOPS = 10,
+       RQ_SESSION_DISPLAY_INFO = 11, RQ_SET_LABEL = 12, RQ_GET_PARTICIPANTS_LIMIT = 13, RQ_GET_MIC_VOLUME = 15, RQ_SET_MIC_VOLUME = 16,
        RQ_GET_SPEAKER_VOLUME = 17, RQ_SET_SPEAKER_VOLUME = 18, RQ_GET_MUTE_AUDIO_IN = 19, RQ_GET_MUTE_AUDIO_OUT = 20,
        RQ_GET_MUTE_VIDEO = 21, RQ_GET_MUTE_SERVER_AUDIO_IN = 22, RQ_GET_MUTE_SERVER_VIDEO = 23, RQ_CALL_STATE = 24,
-       RQ_GET_NUM_PARTICIPANTS = 27, RQ_GET_PARTICIPANTS = 28, RQ_GET_LAYOUT = 43 };
+       RQ_ENABLE_APP_SHARE = 25, RQ_FECC_LIST = 26, RQ_GET_NUM_PARTICIPANTS = 27, RQ_GET_PARTICIPANTS = 28, RQ_GET_LAYOUT = 43 };
+enum { SHARE_LIST = 0, SHARE_OPEN = 1, SHARE_APP_UPDATE = 2, SHARE_DECOMPRESS_FEED = 3, SHARE_SINGLE_MODE = 4, SHARE_UNSHARE = 5,
+       MAX_SHARES = 8, MAX_APPS = 16, MAX_DESKTOPS = 4, SHARE_DESKTOP = 1 };
 enum { LINK_OK = 0, LINK_REFUSED = 2, LINK_STATE_NONE = 0, LINK_STATE_VALIDATED = 1 };
 
 typedef struct { char portalUri[URI_LEN], userName[URI_LEN], userPass[URI_LEN]; int clientType; } InEventLogIn;
@@ -43,6 +51,18 @@ typedef struct { char name[URI_LEN], uri[URI_LEN], participantID[URI_LEN], entit
 typedef struct { unsigned index; ParticipantDetails details; } RequestParticipantDetailsAt;
 typedef struct { int context; char currentConference[URI_LEN]; } RequestSessionDisplayInfo;
 typedef struct { char invitingUser[URI_LEN]; unsigned onCallFlag; } OutEventIncomingCall;
+typedef struct { char uri[URI_LEN], displayName[URI_LEN], message[URI_LEN]; } OutEventChat;
+typedef struct { char uri[URI_LEN], message[URI_LEN]; } InEventPrivateChat;
+typedef struct { int shareType; void *window; char desktopId[URI_LEN]; int rect[4]; } InEventShare;
+typedef struct { unsigned duration; unsigned char tone; } InEventDialTone;
+typedef struct { int x, y; unsigned width, height; } Rect;
+typedef struct { int shareReqType; unsigned numApp; int newApp; char remoteAppUri[MAX_SHARES][URI_LEN],
+                 remoteAppName[MAX_SHARES][URI_LEN], remoteUserUri[MAX_SHARES][URI_LEN]; } RequestWindowShares;
+typedef struct { unsigned numApplicationWindows; char appWindowName[MAX_APPS][URI_LEN], appWindowAppName[MAX_APPS][URI_LEN];
+                 unsigned appWindowId[MAX_APPS]; Rect appWindowRect[MAX_APPS]; unsigned numSystemDesktops;
+                 char sysDesktopName[MAX_DESKTOPS][URI_LEN], sysDesktopId[MAX_DESKTOPS][URI_LEN]; Rect sysDesktopRect[MAX_DESKTOPS];
+                 int sysDesktopIsPrimary[MAX_DESKTOPS]; } RequestWindowsAndDesktops;
+typedef struct { int labelID; char label[URI_LEN]; } RequestSetLabel;
 typedef struct { int error, state; } OutEventRoomLink;
 
 static OutEventCallback callback;
@@ -57,6 +77,12 @@ static char host[URI_LEN], port[16] = "80", session[64], conference[URI_LEN];
 static int inConference, polling;
 static unsigned participantCount;
 static ParticipantDetails participants[MAX_PARTICIPANTS];
+/* the others' shares, as (user URI, shared window's name), and the one shown (1-based, 0 none) */
+static unsigned shareCount;
+static int shareShown;
+static char shareUser[MAX_SHARES][URI_LEN], shareName[MAX_SHARES][URI_LEN];
+static int localPreview, appShareEnabled;
+static char label[URI_LEN];
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 
 static void raiseEvent(int event, void *param, unsigned size)
@@ -124,6 +150,16 @@ static int fields(char *line, char **field, int most)
     return n;
 }
 
+/* A text field of the portal's line: its escaped backslash, new line and tab back, in place. */
+static char *unescape(char *text)
+{
+    char *from = text, *to = text;
+    for (; *from; from++)
+        *to++ = *from != '\\' || !from[1] ? *from : *++from == 'n' ? '\n' : *from == 't' ? '\t' : *from;
+    *to = 0;
+    return text;
+}
+
 /* One change the portal told: raised as the out-events a real engine raises for it. */
 static void portalEvent(char *line)
 {
@@ -141,7 +177,7 @@ static void portalEvent(char *line)
     } else if (!strcmp(field[0], "ENDED")) {
         pthread_mutex_lock(&lock);
         inConference = 0;
-        participantCount = mutedServer[0] = mutedServer[1] = 0;
+        participantCount = mutedServer[0] = mutedServer[1] = shareCount = shareShown = 0;
         conference[0] = 0;
         pthread_mutex_unlock(&lock);
         raiseEvent(OUT_CONFERENCE_ENDED, NULL, 0);
@@ -162,6 +198,30 @@ static void portalEvent(char *line)
         int video = !strcmp(field[0], "MUTED_SERVER_VIDEO");
         mutedServer[video] = value;
         raiseEvent(video ? OUT_MUTED_SERVER_VIDEO : OUT_MUTED_SERVER_AUDIO_IN, &value, sizeof value);
+    } else if ((!strcmp(field[0], "GROUP_CHAT") || !strcmp(field[0], "PRIVATE_CHAT")) && n == 4) {
+        OutEventChat chat;
+        copy(chat.uri, field[1]);
+        copy(chat.displayName, field[2]);
+        copy(chat.message, unescape(field[3]));
+        raiseEvent(field[0][0] == 'G' ? OUT_GROUP_CHAT : OUT_PRIVATE_CHAT, &chat, sizeof chat);
+    } else if ((!strcmp(field[0], "ADD_SHARE") || !strcmp(field[0], "REMOVE_SHARE")) && n == 3) {
+        char uri[URI_LEN];
+        unsigned i;
+        pthread_mutex_lock(&lock);
+        for (i = 0; i < shareCount && strcmp(shareUser[i], field[1]); i++);
+        if (field[0][0] == 'A' && i == shareCount && shareCount < MAX_SHARES) shareCount++;
+        if (field[0][0] == 'A' && i < shareCount) {
+            copy(shareUser[i], field[1]);
+            copy(shareName[i], unescape(field[2]));
+        } else if (field[0][0] == 'R' && i < shareCount) {
+            shareShown = shareShown == (int)i + 1 ? 0 : shareShown > (int)i + 1 ? shareShown - 1 : shareShown;
+            memmove(shareUser[i], shareUser[i + 1], (shareCount - i - 1) * URI_LEN);
+            memmove(shareName[i], shareName[i + 1], (shareCount - i - 1) * URI_LEN);
+            shareCount--;
+        }
+        pthread_mutex_unlock(&lock);
+        copy(uri, field[1]);
+        raiseEvent(field[0][0] == 'A' ? OUT_ADD_SHARE : OUT_REMOVE_SHARE, uri, sizeof uri);
     } else if (!strcmp(field[0], "INCOMING")) {
         OutEventIncomingCall call = { { 0 }, inConference };
         copy(call.invitingUser, n > 1 ? field[1] : "");
@@ -203,7 +263,7 @@ static void closeSession(void)
     if (session[0]) portal("signout", "", NULL, 0);
     session[0] = 0;
     inConference = 0;
-    participantCount = 0;
+    participantCount = shareCount = shareShown = 0;
 }
 
 unsigned char VidyoClientInitialize(OutEventCallback cb, void *data, void *logParams)
@@ -289,6 +349,25 @@ unsigned char VidyoClientSendEvent(int event, void *param, int size)
         return 1;
     case IN_LEAVE: case IN_CANCEL_JOIN:
         return portal("leave", "", NULL, 0) == 200;
+    case IN_PRIVATE_CHAT: case IN_GROUP_CHAT: {
+        InEventPrivateChat chat = { "", "" };
+        if (!needs(param, size, event == IN_GROUP_CHAT ? URI_LEN : (int)sizeof chat)) return 0;
+        if (event == IN_GROUP_CHAT) memcpy(chat.message, param, URI_LEN);
+        else memcpy(&chat, param, sizeof chat);
+        chat.uri[URI_LEN - 1] = chat.message[URI_LEN - 1] = 0;
+        snprintf(body, sizeof body, "%s\n%s", chat.uri, chat.message);
+        return portal("chat", body, NULL, 0) == 200;
+    }
+    case IN_SHARE: {
+        InEventShare *share = param;
+        if (!needs(param, size, sizeof *share) || share->shareType != SHARE_DESKTOP || strcmp(share->desktopId, "0")) return 0;
+        return portal("share", "Desktop", NULL, 0) == 200;
+    }
+    case IN_SHARE_STOP:
+        return portal("unshare", "", NULL, 0) == 200;
+    case IN_DIAL_TONE: /* the DTMF keys: the character of the key pressed */
+        return needs(param, size, sizeof(InEventDialTone)) && ((InEventDialTone *)param)->tone &&
+               strchr("0123456789*#", ((InEventDialTone *)param)->tone) != NULL;
     case IN_LOGOUT: case IN_APP_EXIT: case IN_GUEST_LOGOUT:
         closeSession();
         if (signedIn) {
@@ -324,15 +403,57 @@ unsigned VidyoClientSendRequest(int request, void *param, int size)
     RequestParticipantDetailsAt *at = param;
     RequestSessionDisplayInfo *display = param;
     unsigned served = 1;
-    if (param == NULL) return 1;
-    if (size < 4) return 0; /* a flag such as the share session's local preview: accepted */
+    RequestWindowShares *shares = param;
+    RequestWindowsAndDesktops *desktops = param;
+    unsigned i;
+    if (param == NULL || size < (request == RQ_SHARE_LOCAL_PREVIEW || request == RQ_ENABLE_APP_SHARE ? 1 : 4)) return 1;
     switch (request) {
+    case RQ_SHARE_LOCAL_PREVIEW: case RQ_ENABLE_APP_SHARE: /* flags of one byte */
+        *(request == RQ_SHARE_LOCAL_PREVIEW ? &localPreview : &appShareEnabled) = *(unsigned char *)param != 0;
+        return 0;
+    case RQ_WINDOW_SHARES: case RQ_SET_WINDOW_SHARES: /* the others' shares; a choice of the one shown is kept */
+        if (size < (int)sizeof *shares) return 1;
+        pthread_mutex_lock(&lock);
+        if (shares->shareReqType == SHARE_APP_UPDATE || shares->shareReqType == SHARE_SINGLE_MODE)
+            served = shares->newApp >= 0 && shares->newApp <= (int)shareCount ? (shareShown = shares->newApp, 0) : 1;
+        else if (shares->shareReqType == SHARE_UNSHARE)
+            served = shareShown = 0;
+        else
+            served = shares->shareReqType == SHARE_LIST || shares->shareReqType == SHARE_OPEN || shares->shareReqType == SHARE_DECOMPRESS_FEED ? 0 : 1;
+        if (!served) {
+            shares->numApp = shareCount;
+            shares->newApp = shareShown;
+            for (i = 0; i < MAX_SHARES; i++) {
+                copy(shares->remoteUserUri[i], i < shareCount ? shareUser[i] : "");
+                copy(shares->remoteAppName[i], i < shareCount ? shareName[i] : "");
+                snprintf(shares->remoteAppUri[i], URI_LEN, "%s%s", i < shareCount ? shareUser[i] : "", i < shareCount ? "/share" : "");
+            }
+        }
+        pthread_mutex_unlock(&lock);
+        return served;
+    case RQ_WINDOWS_AND_DESKTOPS: /* no application windows; this machine's desktop */
+        if (size < (int)sizeof *desktops) return 1;
+        memset(desktops, 0, sizeof *desktops);
+        desktops->numSystemDesktops = 1;
+        copy(desktops->sysDesktopName[0], "Desktop");
+        copy(desktops->sysDesktopId[0], "0");
+        desktops->sysDesktopRect[0] = (Rect){ 0, 0, 1920, 1080 };
+        desktops->sysDesktopIsPrimary[0] = 1;
+        return 0;
+    case RQ_SET_LABEL:
+        if (size < (int)sizeof(RequestSetLabel)) return 1;
+        copy(label, ((RequestSetLabel *)param)->label);
+        return 0;
+    case RQ_FECC_LIST: /* no participant offers its camera to control */
+        memset(param, 0, size);
+        return 0;
     case RQ_SET_CONFIGURATION:
         config = realloc(config, size);
         memcpy(config, param, size);
         configSize = size;
         return 0;
-    case RQ_GET_CONFIGURATION:
+    case RQ_GET_CONFIGURATION: /* no devices until a configuration is set */
+        memset(param, 0, size);
         if (config) memcpy(param, config, size < configSize ? size : configSize);
         return 0;
     case RQ_GET_CURRENT_USER: {
@@ -392,5 +513,5 @@ unsigned VidyoClientSendRequest(int request, void *param, int size)
         *(int *)param = layout;
         return 0;
     }
-    return 0;
+    return 1;
 }
