@@ -663,6 +663,13 @@ namespace TELRELOR.BLL.VidyoFlow
             string uri = msg.GetUri();
             string disname = msg.GetDisplayName();
             string sendmsg = msg.GetMessage();
+            // Commands sent to one participant travel as private-chat text; like the group chat's,
+            // they are carried out and not shown.
+            if (Handler.CommandHandler.CheckCommand(uri, sendmsg))
+            {
+                Handler.CommandHandler.ReceiveZSTCommand(uri, sendmsg, false);
+                return;
+            }
             List<string> keys = new List<string>();
             foreach (var item in IApp.IResources.Conference.PrivateChatWinList)
             {
@@ -686,9 +693,9 @@ namespace TELRELOR.BLL.VidyoFlow
             }
             try
             {
-                // A sender not in the participant list makes the indexer throw. That is swallowed
+                // A sender not in the participant list makes First throw. That is swallowed
                 // here, so the message is still saved below.
-                IApp.IResources.Conference.DicParticipants[uri].PrivateChatRecived = true;
+                IApp.IResources.Conference.ListParticipants.First(x => x.Url == uri).PrivateChatRecived = true;
             }
             catch (Exception) { }
             var selectedChat = IApp.IResources.ChatFactory.Select(disname, ChatRoomType.Private);
