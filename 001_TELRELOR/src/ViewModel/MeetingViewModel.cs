@@ -367,6 +367,14 @@ namespace TELRELOR.ViewModel
                 }
                 value.SetLocalShare();
                 LocalSharePopupIsOpen = false;
+                // Sharing one's own content shrinks the meeting into the small top-most video
+                // window; WindowSuspension.ReduShareWindow puts it back.
+                WindowMeetingVideo wmv = WindowMeetingVideo.Instance();
+                wmv.fromhost.RemoveViewPanel();
+                wmv.wmc.Hide();
+                wmv.Hide();
+                WindowSuspension.Instance().Show();
+                WindowSuspension.Instance().AddVideoPanel();
             }
         }
 
