@@ -56,6 +56,17 @@ public class PortalTests : IDisposable
     }
 
     [Fact]
+    // ParticipantHandler marks a participant "video stopped" from the video flag of getParticipants.
+    public void ParticipantsCarryTheirVideoStateStopVideoClearsIt()
+    {
+        var vpus = SignIn("carol", "carol123");
+        var request = new GetParticipantsRequest { conferenceID = "3", Filter = new Filter { limit = 200, limitSpecified = true } };
+        Assert.True(vpus.getParticipants(request).Entity.Single().video);
+        vpus.stopVideo(new StopVideoRequest { conferenceID = "3", participantID = "301" });
+        Assert.False(vpus.getParticipants(request).Entity.Single().video);
+    }
+
+    [Fact]
     public void WrongPasswordIsRefused() =>
         Assert.Throws<WebException>(() => SignIn("alice", "wrong").myAccount(new MyAccountRequest()));
 

@@ -94,7 +94,8 @@ namespace Portal
         }
 
         XElement ParticipantXml(XElement p) => new XElement(U + "Entity", new XElement(U + "entityID", A(p, "entity")), new XElement(U + "participantID", A(p, "id")),
-            new XElement(U + "displayName", p.Attribute("name")?.Value ?? A(Entity(A(p, "entity")), "display")), new XElement(U + "audio", A(p, "audio") == "true"));
+            new XElement(U + "displayName", p.Attribute("name")?.Value ?? A(Entity(A(p, "entity")), "display")), new XElement(U + "audio", A(p, "audio") == "true"),
+            new XElement(U + "video", A(p, "video") != "false"));
 
         static XElement Ok(XNamespace ns, string element) => new XElement(ns + element, new XElement(ns + "OK", "OK"));
 
