@@ -19,6 +19,8 @@ namespace TELRELOR.View.Config
             InitializeComponent();
             configVM = TELRELOR.ViewModel.ConfigViewModel.Instance(true);
             this.DataContext = configVM;
+            // WPF raises RequestNavigate only when NavigateUri is set: the official site from the language table.
+            website.NavigateUri = new Uri("http://" + TELRELOR.Interface.Constant.GetResource("OfficialWebsite"));
         }
 
         /// <summary>
