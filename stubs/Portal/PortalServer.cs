@@ -1,11 +1,13 @@
 // Stand-in for the meeting portal's web services (not the real portal): answers over HttpListener on 127.0.0.1 the
-// SOAP operations the client calls (user service, guest service, the login service's loginJson) from portal-data.xml.
+// SOAP operations the client calls (user service, guest service, the login service's loginJson) from portal-data.xml,
+// and a company's live list at /live.
 using System;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
+using System.Web.Script.Serialization;
 using System.Xml.Linq;
 
 namespace Portal
@@ -35,6 +37,11 @@ namespace Portal
 
         void Handle(HttpListenerContext c)
         {
+            if (c.Request.Url.AbsolutePath == "/live")
+            {
+                LiveList(c);
+                return;
+            }
             int status = 200;
             XElement reply;
             try
@@ -246,6 +253,23 @@ namespace Portal
             throw new Fault("Unknown operation " + op);
         }
 
+        /// <summary>GET /live?coId=ID: the company's live broadcasts as a JSON array; timestamp is the milliseconds left until the start.</summary>
+        void LiveList(HttpListenerContext c)
+        {
+            string json;
+            lock (gate)
+                json = new JavaScriptSerializer().Serialize(data.Elements("live").Where(l => A(l, "company") == c.Request.QueryString["coId"]).Select(l => new
+                {
+                    liveId = A(l, "id"), liveName = A(l, "name"), liveRemark = A(l, "remark"), liveStart = A(l, "start"), liveEnd = A(l, "end"),
+                    liveImgs = A(l, "imgs").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries),
+                    timestamp = (long)(DateTime.Parse(A(l, "start")) - DateTime.Now).TotalMilliseconds, rtmpAddress = A(l, "rtmp")
+                }).ToArray());
+            byte[] body = Encoding.UTF8.GetBytes(json);
+            c.Response.ContentType = "application/json; charset=utf-8";
+            c.Response.OutputStream.Write(body, 0, body.Length);
+            c.Response.Close();
+        }
+
         /// <summary>loginJson(desktopInfo, user, password, address), the last three Base64: the login result as JSON.</summary>
         XElement Login(XElement r, string authority)
         {
@@ -253,7 +277,7 @@ namespace Portal
             XElement user = UserByName(Unbase64(args[1]));
             bool ok = user != null && A(user, "password") == Unbase64(args[2]);
             string json = ok
-                ? $"{{\"result\":[{{\"msg\":\"\",\"msgType\":\"0\",\"portal\":\"{authority}\",\"Agrees\":false,\"IsShare\":true,\"roleUrl\":\"http://{authority}/admin/\",\"AppUserRole\":{{\"IsEnterpriserAdmin\":false,\"HasContactRole\":true}}}}]}}"
+                ? $"{{\"result\":[{{\"msg\":\"\",\"msgType\":\"0\",\"portal\":\"{authority}\",\"Agrees\":false,\"IsShare\":true,\"roleUrl\":\"http://{authority}/admin/\",\"coId\":\"{A(user, "company")}\",\"AppUserRole\":{{\"IsEnterpriserAdmin\":false,\"HasContactRole\":true}}}}]}}"
                 : "{\"result\":[{\"msg\":\"Wrong user name or password\",\"msgType\":\"1\"}]}";
             return new XElement(L + "loginJsonResponse", new XElement(L + "loginJsonResult", json));
         }
