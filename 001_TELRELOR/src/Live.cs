@@ -1,5 +1,10 @@
 using System;
+using System.Configuration;
+using System.Net;
+using System.Text;
+using System.Threading;
 using System.Windows;
+using Newtonsoft.Json;
 using TELRELOR.Interface;
 using TELRELOR.Interface.ClassCyrinix;
 using TELRELOR.View.Live;
@@ -37,15 +42,52 @@ namespace TELRELOR
         /// </summary>
         public string CoId { get; set; }
 
+        private Timer liveTimer;
+
         /// <summary>
-        /// true when the main board opens: puts the list on the live preview; false at logout:
-        /// empties it. No address of the live list is named, so no list is fetched and it stays empty.
+        /// true when the main board opens: takes the company's list from the LIVE_LIST_SITE setting
+        /// now and every minute after, and puts it on the live preview; false at logout: stops and
+        /// empties it.
         /// </summary>
         public void StartGetLiveList(bool start)
         {
+            liveTimer?.Dispose();
+            liveTimer = start ? new Timer(_ => ShowLiveList(LiveList.GetLiveList(ConfigurationManager.AppSettings["LIVE_LIST_SITE"], CoId)), null, 0, 1000 * 60) : null;
+            if (!start)
+                ShowLiveList(new GetLiveListRequest[0]);
+        }
+
+        private void ShowLiveList(GetLiveListRequest[] list)
+        {
             LastWebUpdateTime = DateTime.Now;
-            if (UserControlPreviewLive.ucPreviewLive != null)
-                UserControlPreviewLive.ucPreviewLive.LiveRequest = new GetLiveListRequest[0];
+            Application.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                if (UserControlPreviewLive.ucPreviewLive != null)
+                    UserControlPreviewLive.ucPreviewLive.LiveRequest = list;
+            }));
+        }
+    }
+
+    /// <summary>
+    /// The live list of a company: site?coId=ID answers a JSON array of broadcasts.
+    /// </summary>
+    public static class LiveList
+    {
+        /// <summary>
+        /// Empty when the site can't be reached or answers no list; the failure is only logged.
+        /// </summary>
+        public static GetLiveListRequest[] GetLiveList(string site, string coId)
+        {
+            try
+            {
+                using (var web = new WebClient { Encoding = Encoding.UTF8 })
+                    return JsonConvert.DeserializeObject<GetLiveListRequest[]>(web.DownloadString(site + "?coId=" + Uri.EscapeDataString(coId)));
+            }
+            catch (Exception ex)
+            {
+                Tools.Log4Net.Warn("get live list error:", ex);
+                return new GetLiveListRequest[0];
+            }
         }
     }
 }

@@ -28,6 +28,7 @@ namespace TELRELOR.BO
             IApp.IResources.User = new LoginUser();
             IApp.IResources.Conference = new TELRELOR.Conference();
             LoginValue = new AppBackParam();
+            IApp.IResources.Live.CoId = null;
         }
     }
 
@@ -42,6 +43,10 @@ namespace TELRELOR.BO
         public bool Agrees { get; set; }
         public bool IsShare { get; set; }
         public string roleUrl { get; set; }
+        /// <summary>
+        /// The company whose live broadcasts are listed.
+        /// </summary>
+        public string coId { get; set; }
         public UserRole AppUserRole { get; set; } = new UserRole();
 
         public class UserRole

@@ -98,6 +98,7 @@ namespace TELRELOR.Handler
         {
             var result = true;
             Resource.LoginValue = response;
+            Resource.Live.CoId = response.coId;
             if (!string.IsNullOrEmpty(Resource.LoginValue.msg))
             {
                 result = false;
