@@ -103,7 +103,6 @@ namespace TELRELOR.BLL.VidyoFlow
             // Set before the UI work is queued, so VidyoExit's wait loop sees the signed-in state
             // as soon as this event fires.
             TELRELOR.Interface.IApp.IVidyoFlow.VidyoSignedIn = true;
-            Handler.LoginHandler.Instance().ClientOutEventSignedIn();
             Application.Current.Dispatcher.BeginInvoke((Action)(() =>
             {
                 VidyoClientRequestCurrentUser request = new VidyoClientRequestCurrentUser();
@@ -128,6 +127,7 @@ namespace TELRELOR.BLL.VidyoFlow
                     IApp.IResources.User.ModeratorPin = responseCurrentUser.GetModeratorPin();
                 }
             }));
+            Handler.LoginHandler.Instance().ClientOutEventSignedIn();
             // Marks sign-in as complete while the current-user fetch above may still be pending on
             // the dispatcher, so user fields can be unset for a short time after this.
             loginSuccess = 0;
@@ -388,9 +388,9 @@ namespace TELRELOR.BLL.VidyoFlow
             {
                 if (WindowCalling.winCalling != null) WindowCalling.winCalling.Close();
                 WindowMeetingVideo.GetMeeting().Show();
-                if (WindowMain.windowMain != null)
+                if (WindowMainBoard.winMainBoard != null)
                 {
-                    WindowMain.windowMain.WindowState = WindowState.Minimized;
+                    WindowMainBoard.winMainBoard.WindowState = WindowState.Minimized;
                 }
             }));
             VidyoClientInEventPreview preViewEvnet = new VidyoClientInEventPreview();
