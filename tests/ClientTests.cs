@@ -4,9 +4,14 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.ServiceModel;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Portal;
 using ServiceAccess;
+using ServiceAccess.TELRELOR.Service;
 using TELRELOR;
+using TELRELOR.BO;
 using TELRELOR.BLL;
 using TELRELOR.BLL.AppFlow;
 using TELRELOR.DAO;
@@ -66,8 +71,12 @@ public class ClientTests : IDisposable
         Assert.Null(next.UserPass);
     }
 
+    // The login answer as LoginHandler.LoginStart reads it, landing where its check (which names WPF types) puts it.
+    static void KeepOnLogin(string json) =>
+        Resource.LoginValue = JsonConvert.DeserializeObject<AppBackParam>(JObject.Parse(json)["result"][0].ToString());
+
     [Fact]
-    public void ARoomsShareLinkPassesTheQrCheckWithItsKeyAndPortal()
+    public void ARoomsShareLinkLivesTheLoginsSharePeriodAndPassesTheQrCheckWithItsKeyPortalAndPin()
     {
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
@@ -77,15 +86,23 @@ public class ClientTests : IDisposable
         portal.Start(port);
         try
         {
-            VidyoPortalUserServiceWithAuthentication.ConfigVPUS("alice", "alice123", "127.0.0.1:" + port, false);
             Constant.LOGIN_FILE_PATH = folder;
-            IApp.IResources = new LoginResources { LoginData = Data.GetData(), User = new LoginUser { SharePeriod = 24 } };
+            IApp.IResources = new LoginResources { LoginData = Data.GetData(), User = new LoginUser() };
+            var service = new UserWebServiceClient(new BasicHttpBinding(), new EndpointAddress("http://127.0.0.1:" + port + "/webservice/UserService"));
+            void Login() => KeepOnLogin(service.loginJson("desktop", Base64.StringToBase64("bob"), Base64.StringToBase64("bob123"), Base64.StringToBase64("127.0.0.1")));
+            Login();
+            Assert.False(IApp.IResources.User.IsShareQRCode);
+            portal.MarkCurrent("bob", 24);
+            Login();
+            Assert.True(IApp.IResources.User.IsShareQRCode);
+            VidyoPortalUserServiceWithAuthentication.ConfigVPUS("bob", "bob123", "127.0.0.1:" + port, false);
 
-            string link = BLL.GetTELRELORRoomUriAndPin("1")[0];
+            string link = BLL.GetTELRELORRoomUriAndPin("2")[0];
 
             Assert.Equal(ParamType.Success, Check(link));
             UriHelper.ParseUrl(link, out string url, out Dictionary<string, string> parameters);
-            Assert.Equal("AliceKey01", Base64.Base64ToString(parameters["key"]));
+            Assert.Equal("BobKey02", Base64.Base64ToString(parameters["key"]));
+            Assert.Equal("4321", Base64.Base64ToString(parameters["pin"]));
             Assert.Equal("127.0.0.1:" + port, Base64.Base64ToString(parameters["portal"]));
         }
         finally

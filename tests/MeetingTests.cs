@@ -162,7 +162,7 @@ public class MeetingTests
     }
 
     [Fact]
-    public void JoinConferenceChecksTheRoomPinAndPassesOnThePortalsMessage()
+    public void JoinConferenceChecksTheRoomPinExceptForTheOwnerAndPassesOnThePortalsMessage()
     {
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
@@ -177,6 +177,9 @@ public class MeetingTests
             Assert.Equal("Wrong PIN", wrong?.Message);
             WSOperate.JoinConference(new JoinConferenceRequest { ItemElementName = ItemChoiceType1.entityID, Item = "2", PIN = "4321" }, out Exception none);
             Assert.Null(none);
+            VidyoPortalUserServiceWithAuthentication.ConfigVPUS("bob", "bob123", "127.0.0.1:" + port, false);
+            WSOperate.JoinConference(new JoinConferenceRequest { ItemElementName = ItemChoiceType1.entityID, Item = "2" }, out Exception owner);
+            Assert.Null(owner);
         }
         finally { server.Stop(); }
     }

@@ -50,6 +50,7 @@ public class PortalTests : IDisposable
     {
         var vpus = SignIn("alice", "alice123");
         vpus.createRoomPIN(new CreateRoomPINRequest { roomID = "10", PIN = "2468" });
+        vpus = SignIn("carol", "carol123"); // the owner joins without it
         var wrong = Assert.Throws<SoapException>(() => vpus.joinConference(new JoinConferenceRequest { ItemElementName = ItemChoiceType1.roomID, Item = "10", PIN = "1111" }));
         Assert.Equal("Wrong PIN", wrong.Message);
         Assert.Equal(ServiceAccess.VidyoPortalUser.OK.OK, vpus.joinConference(new JoinConferenceRequest { ItemElementName = ItemChoiceType1.conferenceID, Item = "10", PIN = "2468" }).OK);

@@ -17,6 +17,7 @@ namespace Portal
         readonly XElement data;
         readonly object gate = new object();
         HttpListener listener;
+        readonly System.Collections.Generic.Dictionary<string, int> current = new System.Collections.Generic.Dictionary<string, int>();
 
         public PortalServer(string dataFile = null) =>
             data = XElement.Load(dataFile ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "portal-data.xml"));
@@ -30,6 +31,9 @@ namespace Portal
         }
 
         public void Stop() => listener?.Close();
+
+        /// <summary>Marks the account current: its login answers IsShare true with links living sharePeriod hours; any other is expired.</summary>
+        public void MarkCurrent(string user, int sharePeriod) { lock (gate) current[user] = sharePeriod; }
 
         class Fault : Exception { public Fault(string m) : base(m) { } }
 
@@ -112,7 +116,7 @@ namespace Portal
         void Join(XElement room, string pin, XElement participant)
         {
             if (A(room, "locked") == "true") throw new Fault("Room is locked");
-            if (A(room, "pin") != "" && A(room, "pin") != pin) throw new Fault("Wrong PIN");
+            if (A(room, "pin") != "" && A(room, "pin") != pin && A(participant, "entity") != (room.Attribute("owner")?.Value ?? A(room, "id"))) throw new Fault("Wrong PIN");
             XElement conference = data.Elements("conference").FirstOrDefault(c => A(c, "id") == A(room, "id"));
             if (conference == null) data.Add(conference = new XElement("conference", new XAttribute("id", A(room, "id"))));
             int next = data.Descendants("participant").Select(p => int.Parse(A(p, "id"))).DefaultIfEmpty(100).Max() + 1;
@@ -150,7 +154,7 @@ namespace Portal
                 case "GetInviteContentRequest":
                     XElement room = Entity(V(r, "roomID"));
                     return new XElement(U + "GetInviteContentResponse", new XElement(U + "content", $"Click http://{authority}/join/?key={A(room, "key")}\n, select this invite to join {A(room, "display")}.\n"
-                        + (A(room, "pin") == "" ? "" : $"Room PIN: {A(room, "pin")} ({A(room, "display")})\n")));
+                        + (A(room, "pin") == "" ? "" : $"{A(room, "display")} (Room PIN: {A(room, "pin")})\n")));
                 case "AddToMyContactsRequest":
                 case "RemoveFromMyContactsRequest":
                     string other = A(Entity(V(r, "entityID")), "id");
@@ -251,9 +255,9 @@ namespace Portal
         {
             string[] args = r.Elements().Select(e => e.Value).ToArray();
             XElement user = UserByName(Unbase64(args[1]));
-            bool ok = user != null && A(user, "password") == Unbase64(args[2]);
+            bool ok = user != null && A(user, "password") == Unbase64(args[2]), share = current.TryGetValue(Unbase64(args[1]), out int period) && ok;
             string json = ok
-                ? $"{{\"result\":[{{\"msg\":\"\",\"msgType\":\"0\",\"portal\":\"{authority}\",\"Agrees\":false,\"IsShare\":true,\"roleUrl\":\"http://{authority}/admin/\",\"AppUserRole\":{{\"IsEnterpriserAdmin\":false,\"HasContactRole\":true}}}}]}}"
+                ? $"{{\"result\":[{{\"msg\":\"\",\"msgType\":\"0\",\"portal\":\"{authority}\",\"Agrees\":false,\"IsShare\":{(share ? "true" : "false")},\"SharePeriod\":{period},\"roleUrl\":\"http://{authority}/admin/\",\"AppUserRole\":{{\"IsEnterpriserAdmin\":false,\"HasContactRole\":true}}}}]}}"
                 : "{\"result\":[{\"msg\":\"Wrong user name or password\",\"msgType\":\"1\"}]}";
             return new XElement(L + "loginJsonResponse", new XElement(L + "loginJsonResult", json));
         }

@@ -16,9 +16,19 @@ namespace TELRELOR.BO
         public static ILive Live => IApp.IResources.Live;
 
         /// <summary>
-        /// What the login web service answered for the signed-in account.
+        /// What the login web service answered for the signed-in account; its share flag and period go on the user.
         /// </summary>
-        public static AppBackParam LoginValue { get; set; } = new AppBackParam();
+        public static AppBackParam LoginValue
+        {
+            get => loginValue;
+            set
+            {
+                loginValue = value;
+                User.IsShareQRCode = value.IsShare;
+                User.SharePeriod = value.SharePeriod;
+            }
+        }
+        static AppBackParam loginValue = new AppBackParam();
 
         /// <summary>
         /// Forgets the signed-in account and its meeting, so the next login starts clean.
@@ -41,6 +51,7 @@ namespace TELRELOR.BO
         public string portal { get; set; }
         public bool Agrees { get; set; }
         public bool IsShare { get; set; }
+        public int SharePeriod { get; set; }
         public string roleUrl { get; set; }
         public UserRole AppUserRole { get; set; } = new UserRole();
 
