@@ -69,6 +69,12 @@ namespace TELRELOR.View.Index
             TELRELOR.BLL.HwndSourceHandler.AddHook(this);
         }
 
+        private void Window_Drop(object sender, DragEventArgs e)
+        {
+            // A dropped QR image joins its meeting, as a pasted one does.
+            TELRELOR.BLL.HwndSourceHandler.DropQRCodeDispose(((string[])e.Data.GetData(DataFormats.FileDrop))?[0]);
+        }
+
         private void LabelLogin_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             LabelLoginMSG.Visibility = Visibility.Visible;

@@ -94,6 +94,12 @@ namespace TELRELOR.View.Index
             TELRELOR.BO.Resource.Live.StartGetLiveList(true);
             TELRELOR.BLL.HwndSourceHandler.AddHook(this);
         }
+
+        private void Window_Drop(object sender, System.Windows.DragEventArgs e)
+        {
+            // A dropped QR image joins its meeting, as a pasted one does.
+            TELRELOR.BLL.HwndSourceHandler.DropQRCodeDispose(((string[])e.Data.GetData(System.Windows.DataFormats.FileDrop))?[0]);
+        }
         /// <summary>
         /// 选择退出
         /// </summary>
