@@ -81,6 +81,8 @@ namespace TELRELOR
             new UserControlTray();
             //渲染完之后对象初始化，启动app需要进行的工作
             IAppFlow.AppStart();
+            //启动访客链接监听（会议网页探测本机端口）
+            WindowWebEnterMeeting.RunWindowGuestLogin();
 
             #region 启动后打开登录页面
             if (e.Args.Length == 0)
