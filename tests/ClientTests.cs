@@ -103,6 +103,8 @@ public class ClientTests : IDisposable
             UriHelper.ParseUrl(link, out string url, out Dictionary<string, string> parameters);
             Assert.Equal("BobKey02", Base64.Base64ToString(parameters["key"]));
             Assert.Equal("4321", Base64.Base64ToString(parameters["pin"]));
+            string period = Base64.Base64ToString(parameters["period"].Substring(0, parameters["period"].Length - 2));
+            Assert.True(long.Parse(period) > (long)(DateTime.UtcNow.AddHours(12) - new DateTime(1970, 1, 1)).TotalMilliseconds);
             Assert.Equal("127.0.0.1:" + port, Base64.Base64ToString(parameters["portal"]));
         }
         finally
