@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.ServiceModel;
 using Newtonsoft.Json;
@@ -78,10 +76,7 @@ public class ClientTests : IDisposable
     [Fact]
     public void ARoomsShareLinkLivesTheLoginsSharePeriodAndPassesTheQrCheckWithItsKeyPortalAndPin()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        int port = ConfigTests.FreePort();
         var portal = new PortalServer();
         portal.Start(port);
         try

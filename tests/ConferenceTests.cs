@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Portal;
@@ -43,11 +41,9 @@ public class ConferenceTests : IDisposable
 
     public ConferenceTests()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        address = "127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        portal.Start(int.Parse(address.Split(':')[1]));
+        int port = ConfigTests.FreePort();
+        address = "127.0.0.1:" + port;
+        portal.Start(port);
         VidyoClientInitialize(callback, IntPtr.Zero, IntPtr.Zero);
         PeerInitialize(peerCallback, IntPtr.Zero, IntPtr.Zero);
         lock (received) received.Clear();

@@ -15,7 +15,8 @@ using Xunit;
 // The settings window's jobs below the screens: password change, update check, diagnostics zip.
 public class ConfigTests
 {
-    static int FreePort()
+    /// <summary>A port on 127.0.0.1 that nothing listens on, for a stand-in started by a test.</summary>
+    internal static int FreePort()
     {
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using Newtonsoft.Json;
 using Portal;
@@ -18,10 +16,7 @@ public class LiveTests
     [Fact]
     public void TheLoginsCompanyListsItsBroadcastsAndAnAddressPointingNowhereListsNone()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        int port = ConfigTests.FreePort();
         var portal = new PortalServer();
         portal.Start(port);
         try

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Portal;
@@ -148,10 +146,7 @@ public class MeetingTests
     [Fact]
     public void JoinConferenceChecksTheRoomPinExceptForTheOwnerAndPassesOnThePortalsMessage()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        int port = ConfigTests.FreePort();
         var server = new PortalServer();
         server.Start(port);
         try

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using System.Text;
 using System.Web.Services.Protocols;
@@ -20,10 +19,7 @@ public class PortalTests : IDisposable
 
     public PortalTests()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        int port = ConfigTests.FreePort();
         server.Start(port);
         address = "127.0.0.1:" + port;
     }
