@@ -185,6 +185,20 @@ public class ConferenceTests : IDisposable
         Assert.Equal(2u, Next<VidyoClientOutEventParticipantsChanged>(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_PARTICIPANTS_CHANGED).participantCount);
     }
 
+    // A web guest link's room as WindowWebEnterMeeting enters it for a signed-in user: found by the link's key,
+    // and, having no PIN, joined as a contact card's room is.
+    [Fact]
+    public void ASignedInUserJoinsAWebLinksRoomFoundByItsKey()
+    {
+        SignIn("alice", "alice123");
+        Entity room = MyVidyoPortalUserService.GetMyVidyoPortalUserService().getEntityByRoomKey(new GetEntityByRoomKeyRequest { roomKey = "CarolKey03" }).Entity;
+        Assert.False(room.RoomMode.hasPIN);
+        WSOperate.JoinConference(new JoinConferenceRequest { ItemElementName = ItemChoiceType1.entityID, Item = room.entityID }, out Exception none);
+        Assert.Null(none);
+        Next<IntPtr>(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_CONFERENCE_ACTIVE);
+        Assert.Equal("Carol Wang", ClientApiHandler.RequestSessionDisplayInfo().GetCurrentConference());
+    }
+
     [Fact]
     public void AGuestJoinsWithAGoodRoomKeyAndIsRefusedWithABadOne()
     {

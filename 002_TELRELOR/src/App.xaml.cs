@@ -76,9 +76,8 @@ namespace TELRELOR
             Interface.IApp.IAppFlow = new BLL.AppFlow.AppFlow();
             //根据注册表判断当前语言并设置
             SettingAppLanguage();
-            // SettingAppLanguage runs before the tray exists, so the null check in LoadLanguage
-            // skips the tray menu update at startup.
-            new UserControlTray();
+            // SettingAppLanguage runs before the tray exists, so the tray menu takes the language here.
+            new UserControlTray().UpdateLanguage();
             //渲染完之后对象初始化，启动app需要进行的工作
             IAppFlow.AppStart();
             //启动访客链接监听（会议网页探测本机端口）

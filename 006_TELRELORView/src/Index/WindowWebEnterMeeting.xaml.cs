@@ -73,7 +73,7 @@ namespace TELRELOR.View.Index
                 if (!hasShown)
                     this.Dispatcher.Invoke(new Action(delegate { this.Show(); }));
                 hasShown = true;
-                if (IApp.IResources.User != null)
+                if (IApp.IResources.User.State == UserState.Login)
                 {
                     this.Dispatcher.Invoke(new Action(delegate { 
                         
@@ -158,9 +158,9 @@ namespace TELRELOR.View.Index
 
         private void LabelLogin_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if (IApp.IResources.User != null)
+            if (IApp.IResources.User.State == UserState.Login)
             {
-                if (portalAddress == IApp.IResources.User.Address)
+                if (portalAddress == TELRELOR.BO.Resource.LoginValue.portal)
                 {
                     //获取room
                     VidyoPortalUserServiceWithAuthentication bs = ServiceAccess.MyVidyoPortalUserService.GetMyVidyoPortalUserService();
@@ -174,12 +174,19 @@ namespace TELRELOR.View.Index
                         win.User = resRoom.Entity;
                         win.Show();
                     }
+                    else
+                        new UserControlConnectRoom { User = resRoom.Entity }.Connect();
                 }
                 else
                 {
                     this.Dispatcher.Invoke(new Action(delegate { this.labelWelcome.Content = "该会议室不在该账户所属的服务器，请重新登录"; }));
                     return;
                 }
+            }
+            else
+            {
+                TELRELOR.BO.Resource.Conference.IsGuest = true;
+                TELRELOR.Handler.ClientApiHandler.GuestJoinConferences(this.textBoxGuestName.Text, portalAddress, roomKey, string.Empty);
             }
             this.hasShown = false;
             this.Hide();

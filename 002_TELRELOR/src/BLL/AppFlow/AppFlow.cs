@@ -125,6 +125,8 @@ namespace TELRELOR.BLL.AppFlow
                 }
                 Resource.ClearUserData();
                 WindowLogin.ShowLogin();
+                // The guest-link listener's hidden window was closed above with the rest.
+                WindowWebEnterMeeting.RunWindowGuestLogin();
                 WindowMainBoard.winMainBoard?.Close();
                 // A failing engine logout is only logged, because the UI has already switched to
                 // the login window.

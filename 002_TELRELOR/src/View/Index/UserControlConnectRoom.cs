@@ -33,7 +33,7 @@ namespace TELRELOR.View.Index
         /// </summary>
         public bool IsCreatedRoom { get; set; }
 
-        private void Connect()
+        internal void Connect()
         {
             if (BO.Resource.Conference.InMeeting)
             {
