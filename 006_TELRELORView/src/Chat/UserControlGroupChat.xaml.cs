@@ -217,7 +217,7 @@ namespace TELRELOR.View.Chat
         //关闭聊天窗口
         private void ButtonClose_Click(object sender, RoutedEventArgs e)
         {
-            IsShowGroupChat = false;
+            Model.Meeting.meeting?.IsShowGroupChat(false);
         }
 
         //保存聊天记录
