@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Portal;
@@ -16,7 +18,8 @@ using static ServiceAccess.Vidyo32;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // The meeting's handlers below its screens: ClientApiHandler events, the in-meeting command strings
-// (CommandHandler, RoomCommandHandler, XmppCmd) and the portal join, against stubs/VidyoClient and stubs/Portal.
+// (CommandHandler, RoomCommandHandler, XmppCmd) and the portal join, against stubs/VidyoClient and stubs/Portal;
+// and the chat store the chat screens keep their history in.
 // Under Mono TELRELOR.Conference cannot load (a field holds WPF windows), so nothing that reads
 // Resource.Conference runs here: SendZSTCommand, RoomCommandHandler's targeted path, and the replies
 // ReceiveZSTCommand sends; nor the local pinning, which ends in the WPF meeting window.
@@ -161,5 +164,26 @@ public class MeetingTests
             Assert.Null(owner);
         }
         finally { server.Stop(); }
+    }
+
+    [Fact]
+    public void ASavedPrivateChatIsReadBackWholeByTheNextStartsChatStore()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "chat-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+        Constant.CHAT_FILE_PATH = folder;
+        try
+        {
+            IChat chat = new TELRELOR.Chat.Chat().CreateChat();
+            chat.ChatId = "bob";
+            chat.RoomType = ChatRoomType.Private;
+            chat.Add("bob", "hello");
+            chat.Add("alice", "two" + Environment.NewLine + "lines");
+            chat.Save();
+
+            IChat read = new TELRELOR.Chat.Chat().Select("bob", ChatRoomType.Private);
+            Assert.Equal(new[] { ("bob", "hello"), ("alice", "two" + Environment.NewLine + "lines") }, read.Messages.Select(m => (m.UserName, m.Context)));
+            Assert.Null(new TELRELOR.Chat.Chat().Select("carol", ChatRoomType.Private));
+        }
+        finally { Directory.Delete(folder, true); }
     }
 }
