@@ -69,6 +69,7 @@ namespace TELRELOR.Handler
                     try
                     {
                         x.IsTerminal = feccURIs.Contains(x.Url);
+                        x.PrivateChatRecived = oParticipants.Any(p => p.Url == x.Url && p.PrivateChatRecived);
                         Tools.Log4Net.Debug($"participant:{x.Name} {x.ParticipantID} {x.Url}");
                     }
                     catch (Exception ex)
