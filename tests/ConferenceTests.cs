@@ -146,6 +146,20 @@ public class ConferenceTests : IDisposable
     }
 
     [Fact]
+    public void AMeetingAnotherEndpointOfTheUserHoldsIsNotJoinedAtSignInButHerOwnJoinIs()
+    {
+        // the portal's data holds carol in her own room's conference from another endpoint
+        SignIn("carol", "carol123");
+        Assert.DoesNotContain(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_JOINING, Events());
+
+        WSOperate.JoinConference(new JoinConferenceRequest { ItemElementName = ItemChoiceType1.entityID, Item = "10" }, out Exception none);
+        Assert.Null(none);
+        Next<IntPtr>(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_JOINING);
+        Next<IntPtr>(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_CONFERENCE_ACTIVE);
+        Assert.Equal("Team Room", ClientApiHandler.RequestSessionDisplayInfo().GetCurrentConference());
+    }
+
+    [Fact]
     public void TheHostEndingTheMeetingEndsItForEachParticipant()
     {
         SignIn("bob", "bob123");

@@ -16,10 +16,10 @@ namespace Portal
 {
     public partial class PortalServer
     {
-        /// <summary>One signed-in engine: the user or guest, and what it was last told.</summary>
+        /// <summary>One signed-in engine: the user or guest, the participant its own join, answer or room link made, and what it was last told.</summary>
         class Session
         {
-            public XElement Who;
+            public XElement Who, Own;
             public string Participant, Participants;
             public bool AudioMuted, VideoMuted;
             public readonly HashSet<XElement> Invites = new HashSet<XElement>();
@@ -54,14 +54,15 @@ namespace Portal
 
         static string Arg(string[] args, int i) => i < args.Length ? args[i] : "";
 
-        string Open(XElement who)
+        string Open(XElement who, XElement own = null)
         {
             string token = Guid.NewGuid().ToString("N");
-            sessions[token] = new Session { Who = who };
+            sessions[token] = new Session { Who = who, Own = own };
             return token;
         }
 
-        XElement Mine(Session s) => data.Descendants("participant").FirstOrDefault(p => s.Who.Name == "guest" ? A(p, "guest") == A(s.Who, "id") : A(p, "entity") == A(s.Who, "id"));
+        /// <summary>The session's own participant while it is in the conference; not one another endpoint of the same user holds.</summary>
+        XElement Mine(Session s) => s.Own?.Parent != null ? s.Own : null;
 
         bool Invited(Session s, XElement invite) => s.Who.Name == "entity" && (A(invite, "who") == A(s.Who, "id") || A(invite, "who") == A(s.Who, "name"));
 
@@ -73,13 +74,16 @@ namespace Portal
                     XElement user = UserByName(Arg(args, 0));
                     if (user == null || A(user, "password") != Arg(args, 1)) throw new UnauthorizedAccessException();
                     user.SetAttributeValue("status", "Online");
-                    return Open(user);
+                    // the user's endpoint: the portal's joins of this user go to it
+                    user.SetAttributeValue("endpoint", Open(user));
+                    return A(user, "endpoint");
                 case "guest":
                     XElement room = data.Elements("entity").FirstOrDefault(e => A(e, "key") == Arg(args, 0)) ?? throw new Fault("Invalid roomKey");
                     XElement guest = new XElement("guest", new XAttribute("id", data.Elements("guest").Count() + 1), new XAttribute("room", A(room, "id")), new XAttribute("name", Arg(args, 1)));
-                    Join(room, Arg(args, 2), new XElement("participant", new XAttribute("guest", A(guest, "id")), new XAttribute("name", Arg(args, 1)), new XAttribute("audio", true)));
+                    XElement linked = new XElement("participant", new XAttribute("guest", A(guest, "id")), new XAttribute("name", Arg(args, 1)), new XAttribute("audio", true));
+                    Join(room, Arg(args, 2), linked);
                     data.Add(guest);
-                    return Open(guest);
+                    return Open(guest, linked);
             }
             Session s = token != null && sessions.TryGetValue(token, out Session found) ? found : throw new UnauthorizedAccessException();
             XElement mine = Mine(s);
@@ -113,7 +117,7 @@ namespace Portal
                     if (op == "answer")
                     {
                         mine?.Remove();
-                        Join(invitedTo, A(invitedTo, "pin"), new XElement("participant", new XAttribute("entity", A(s.Who, "id")), new XAttribute("audio", true)));
+                        Join(invitedTo, A(invitedTo, "pin"), s.Own = new XElement("participant", new XAttribute("entity", A(s.Who, "id")), new XAttribute("audio", true)));
                     }
                     return "";
                 case "signout":

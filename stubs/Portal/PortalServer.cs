@@ -183,6 +183,7 @@ namespace Portal
                     XElement called = data.Elements("entity").FirstOrDefault(e => A(e, "id") == item || A(e, "extension") == item) ?? throw new Fault("Unable to join the conference");
                     XElement joined = new XElement("participant", new XAttribute("entity", id), new XAttribute("audio", true));
                     Join(called, V(r, "PIN") ?? "", joined);
+                    if (sessions.TryGetValue(A(me, "endpoint"), out Session endpoint)) endpoint.Own = joined;
                     // a call: a signed-in user is invited into the personal room joined
                     if (A(called, "type") == "USER" && called != me && sessions.Values.Any(s => s.Who == called))
                         joined.Parent.Add(new XElement("invite", new XAttribute("who", A(called, "id")), new XAttribute("from", A(me, "display"))));
