@@ -282,6 +282,35 @@ public class ConferenceTests : IDisposable
     }
 
     [Fact]
+    public void TheStatisticsWindowsRequestsAnswerTheCapsSetTheConfiguredQualityAndEachParticipant()
+    {
+        BothInTheTeamRoom();
+        ClientApiHandler.GetConfiguration(out VidyoClientRequestConfiguration config);
+        config.videoPreferences = VidyoClientVideoPreferences.resolution_720p_15fps;
+        Assert.Equal(0u, ClientApiHandler.SetConfiguration(config));
+
+        // as the conference status window asks
+        Assert.Equal(0u, ClientApiHandler.RequestStatisticsEnable());
+        Assert.Equal((0u, 0u), (ClientApiHandler.RequestSetSendMaxKbps(600), ClientApiHandler.RequestSetRecvMaxKbps(600)));
+        ClientApiHandler.RequestGetSendMaxKbps(out int send);
+        ClientApiHandler.RequestGetRecvMaxKbps(out int recv);
+        Assert.Equal(0u, ClientApiHandler.RequestGetBandwidthInfo(out VidyoClientRequestBandwidthInfo bandwidth));
+        Assert.Equal((600, 600, 600u, 600u, 0u), (send, recv, bandwidth.AvailSendBwMax, bandwidth.AvailRecvBwMax, bandwidth.ActualSendBwVideo));
+        Assert.Equal(0u, ClientApiHandler.RequestGetVideoEncodeResolution(out VidyoRect encode));
+        Assert.Equal(0u, ClientApiHandler.RequestGetVideoFrameRateInfo(out VidyoClientRequestFrameRateInfo rate));
+        Assert.Equal((1280u, 720u, 15u), (encode.width, encode.height, rate.encodeFrameRate));
+        ClientApiHandler.RequestGetNumParticipants(out uint count);
+        var names = new List<string>();
+        for (int i = 0; i < count; i++)
+        {
+            Assert.Equal(0u, ClientApiHandler.RequestGetParticipantStatisticsAt(out VidyoClientRequestParticipantStatisticsAt at, i));
+            names.Add(at.statistics.Getname());
+        }
+        Assert.Equal(new[] { "Alice Chen", "Bob Li" }, names.OrderBy(n => n));
+        Assert.Equal(0u, ClientApiHandler.RequestStatisticsDisable());
+    }
+
+    [Fact]
     public void DialTonesAreTheKeysCharactersAndUnservedRequestsAreRefused()
     {
         Assert.True(ClientApiHandler.PlayDone(100, ((int)'#').ToString()));

@@ -10,7 +10,10 @@
  * (GROUP_CHAT, PRIVATE_CHAT) and shares (ADD_SHARE, REMOVE_SHARE). Leave, answer, decline, cancel, chats, a share's
  * start and stop, and logout are told to the portal; SIGNED_OUT follows a logout or exit. It offers this
  * machine's one desktop to share and no application windows, plays DTMF tones 0-9, * and #, and answers a
- * request it doesn't serve with 1, as the engine does.
+ * request it doesn't serve with 1, as the engine does. Its statistics: the send and receive caps as set (the
+ * available bandwidth follows them), the encode resolution and frame rate of the configured video preference, this
+ * process's measured CPU use, and while statistics are on each participant's name and URI; the figures of media,
+ * which it neither sends nor receives, are 0.
  * Build: gcc -shared -fPIC -pthread -o libVidyoClientDll.so VidyoClient.c */
 #include <stdio.h>
 #include <stdlib.h>
@@ -18,6 +21,7 @@
 #include <unistd.h>
 #include <netdb.h>
 #include <pthread.h>
+#include <time.h>
 #include <sys/socket.h>
 
 #define URI_LEN 256
@@ -33,14 +37,17 @@ enum { OUT_LOGIC_STARTED = 1, OUT_LOGIN = 2, OUT_SIGN_IN = 3, OUT_SIGNED_IN = 4,
        OUT_CONFERENCE_ACTIVE = 27, OUT_CONFERENCE_ENDED = 28, OUT_PARTICIPANTS_CHANGED = 29, OUT_MUTED_AUDIO_IN = 36,
        OUT_MUTED_AUDIO_OUT = 37, OUT_MUTED_VIDEO = 38, OUT_MUTED_SERVER_AUDIO_IN = 39, OUT_MUTED_SERVER_VIDEO = 40,
        OUT_PRIVATE_CHAT = 41, OUT_GROUP_CHAT = 42, OUT_ADD_SHARE = 43, OUT_REMOVE_SHARE = 44 };
-enum { RQ_GET_CONFIGURATION = 1, RQ_SET_CONFIGURATION = 2, RQ_GET_CURRENT_USER = 3, RQ_PARTICIPANT_AT_INDEX = 4,
+enum { RQ_GET_CONFIGURATION = 1, RQ_SET_CONFIGURATION = 2, RQ_GET_CURRENT_USER = 3, RQ_PARTICIPANT_AT_INDEX = 4, RQ_BANDWIDTH_INFO = 6,
        RQ_SHARE_LOCAL_PREVIEW = 7, RQ_WINDOW_SHARES = 8, RQ_SET_WINDOW_SHARES = 9, RQ_WINDOWS_AND_DESKTOPS = 10,
        RQ_SESSION_DISPLAY_INFO = 11, RQ_SET_LABEL = 12, RQ_GET_PARTICIPANTS_LIMIT = 13, RQ_GET_MIC_VOLUME = 15, RQ_SET_MIC_VOLUME = 16,
        RQ_GET_SPEAKER_VOLUME = 17, RQ_SET_SPEAKER_VOLUME = 18, RQ_GET_MUTE_AUDIO_IN = 19, RQ_GET_MUTE_AUDIO_OUT = 20,
        RQ_GET_MUTE_VIDEO = 21, RQ_GET_MUTE_SERVER_AUDIO_IN = 22, RQ_GET_MUTE_SERVER_VIDEO = 23, RQ_CALL_STATE = 24,
-       RQ_ENABLE_APP_SHARE = 25, RQ_FECC_LIST = 26, RQ_GET_NUM_PARTICIPANTS = 27, RQ_GET_PARTICIPANTS = 28, RQ_GET_LAYOUT = 43 };
+       RQ_ENABLE_APP_SHARE = 25, RQ_FECC_LIST = 26, RQ_GET_NUM_PARTICIPANTS = 27, RQ_GET_PARTICIPANTS = 28, RQ_RATESHAPER_INFO = 31,
+       RQ_GET_RECV_KBPS_MAX = 32, RQ_SET_RECV_KBPS_MAX = 33, RQ_GET_SEND_KBPS_MAX = 34, RQ_SET_SEND_KBPS_MAX = 35,
+       RQ_VIDEO_ENCODE_RESOLUTION = 36, RQ_MEDIA_INFO = 37, RQ_FRAME_RATE_INFO = 38, RQ_PARTICIPANT_STATISTICS_AT = 39,
+       RQ_STATISTICS_ENABLE = 41, RQ_STATISTICS_DISABLE = 42, RQ_GET_LAYOUT = 43, RQ_CURRENT_CPU = 44 };
 enum { SHARE_LIST = 0, SHARE_OPEN = 1, SHARE_APP_UPDATE = 2, SHARE_DECOMPRESS_FEED = 3, SHARE_SINGLE_MODE = 4, SHARE_UNSHARE = 5,
-       MAX_SHARES = 8, MAX_APPS = 16, MAX_DESKTOPS = 4, SHARE_DESKTOP = 1 };
+       MAX_SHARES = 8, MAX_APPS = 16, MAX_DESKTOPS = 4, SHARE_DESKTOP = 1, MAX_DEVICES = 8 };
 enum { LINK_OK = 0, LINK_REFUSED = 2, LINK_STATE_NONE = 0, LINK_STATE_VALIDATED = 1 };
 
 typedef struct { char portalUri[URI_LEN], userName[URI_LEN], userPass[URI_LEN]; int clientType; } InEventLogIn;
@@ -64,6 +71,17 @@ typedef struct { unsigned numApplicationWindows; char appWindowName[MAX_APPS][UR
                  int sysDesktopIsPrimary[MAX_DESKTOPS]; } RequestWindowsAndDesktops;
 typedef struct { int labelID; char label[URI_LEN]; } RequestSetLabel;
 typedef struct { int error, state; } OutEventRoomLink;
+/* the configuration up to its video preference: cameras, microphones, speakers, user, router, ports, proxy */
+typedef struct { struct { unsigned number, current; char names[MAX_DEVICES][URI_LEN]; } devices[3];
+                 char userID[URI_LEN], vidyoRouter[URI_LEN]; unsigned mediaLowPort, mediaHighPort, proxySettings;
+                 int videoPreferences; } Configuration;
+typedef struct { unsigned index; char uri[URI_LEN], name[URI_LEN]; Rect videoResolution;
+                 unsigned figures[7]; } RequestParticipantStatisticsAt; /* the figures: kbps, FIRs, NACKs, frame rates */
+/* width, height and frame rate encoded for each video preference: high quality, high frame rate, high resolution,
+ * limited bandwidth, customized (not known here), then 180p 15/30, 270p 15/30, 360p 15/30, 450p 30, 720p 15/30, 1080p 30 */
+static const unsigned qualities[][3] = { { 1280, 720, 30 }, { 640, 360, 30 }, { 1920, 1080, 15 }, { 320, 180, 15 }, { 0, 0, 0 },
+    { 320, 180, 15 }, { 320, 180, 30 }, { 480, 270, 15 }, { 480, 270, 30 }, { 640, 360, 15 }, { 640, 360, 30 }, { 800, 450, 30 },
+    { 1280, 720, 15 }, { 1280, 720, 30 }, { 1920, 1080, 30 } };
 
 static OutEventCallback callback;
 static void *callbackData;
@@ -81,7 +99,8 @@ static ParticipantDetails participants[MAX_PARTICIPANTS];
 static unsigned shareCount;
 static int shareShown;
 static char shareUser[MAX_SHARES][URI_LEN], shareName[MAX_SHARES][URI_LEN];
-static int localPreview, appShareEnabled;
+static int localPreview, appShareEnabled, statistics;
+static unsigned kbpsMax[2]; /* the receive and send caps */
 static char label[URI_LEN];
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 
@@ -295,6 +314,14 @@ int VidyoClientStubLastEvent(void *buf, int size)
     return lastEvent;
 }
 
+/* Seconds of the clock: CLOCK_MONOTONIC, or CLOCK_PROCESS_CPUTIME_ID for this process's CPU time. */
+static double seconds(clockid_t clock)
+{
+    struct timespec t;
+    clock_gettime(clock, &t);
+    return t.tv_sec + t.tv_nsec / 1e9;
+}
+
 static unsigned char needs(void *param, int size, int wanted)
 {
     return param != NULL && size >= wanted;
@@ -405,7 +432,13 @@ unsigned VidyoClientSendRequest(int request, void *param, int size)
     unsigned served = 1;
     RequestWindowShares *shares = param;
     RequestWindowsAndDesktops *desktops = param;
+    RequestParticipantStatisticsAt *stats = param;
+    const unsigned *quality = qualities[0];
     unsigned i;
+    if (request == RQ_STATISTICS_ENABLE || request == RQ_STATISTICS_DISABLE) { /* no payload */
+        statistics = request == RQ_STATISTICS_ENABLE;
+        return 0;
+    }
     if (param == NULL || size < (request == RQ_SHARE_LOCAL_PREVIEW || request == RQ_ENABLE_APP_SHARE ? 1 : 4)) return 1;
     switch (request) {
     case RQ_SHARE_LOCAL_PREVIEW: case RQ_ENABLE_APP_SHARE: /* flags of one byte */
@@ -512,6 +545,52 @@ unsigned VidyoClientSendRequest(int request, void *param, int size)
     case RQ_GET_LAYOUT:
         *(int *)param = layout;
         return 0;
+    case RQ_GET_RECV_KBPS_MAX: case RQ_GET_SEND_KBPS_MAX:
+        *(unsigned *)param = kbpsMax[request == RQ_GET_SEND_KBPS_MAX];
+        return 0;
+    case RQ_SET_RECV_KBPS_MAX: case RQ_SET_SEND_KBPS_MAX:
+        kbpsMax[request == RQ_SET_SEND_KBPS_MAX] = *(unsigned *)param;
+        return 0;
+    case RQ_BANDWIDTH_INFO: /* available: the send and receive caps; no media is sent or received */
+        if (size < 16 * 4) return 1;
+        memset(param, 0, 16 * 4);
+        ((unsigned *)param)[3] = kbpsMax[1];
+        ((unsigned *)param)[11] = kbpsMax[0];
+        return 0;
+    case RQ_RATESHAPER_INFO: case RQ_MEDIA_INFO: /* no media is sent or received */
+        memset(param, 0, size);
+        return 0;
+    case RQ_VIDEO_ENCODE_RESOLUTION: case RQ_FRAME_RATE_INFO: /* of the configured video preference; nothing captured or sent */
+        if (size < (request == RQ_FRAME_RATE_INFO ? 12 : (int)sizeof(Rect))) return 1;
+        if (config && configSize >= (int)sizeof(Configuration) && ((Configuration *)config)->videoPreferences >= 0 &&
+            ((Configuration *)config)->videoPreferences < (int)(sizeof qualities / sizeof *qualities))
+            quality = qualities[((Configuration *)config)->videoPreferences];
+        if (request == RQ_FRAME_RATE_INFO) {
+            unsigned rates[3] = { 0, quality[2], 0 }; /* capture, encode, send */
+            memcpy(param, rates, sizeof rates);
+        } else
+            *(Rect *)param = (Rect){ 0, 0, quality[0], quality[1] };
+        return 0;
+    case RQ_PARTICIPANT_STATISTICS_AT: /* while statistics are on: who the participant is; nothing received from it */
+        if (size < (int)sizeof *stats) return 1;
+        pthread_mutex_lock(&lock);
+        if (statistics && stats->index < participantCount) {
+            memset(stats->uri, 0, sizeof *stats - sizeof stats->index);
+            copy(stats->uri, participants[stats->index].uri);
+            copy(stats->name, participants[stats->index].name);
+            served = 0;
+        }
+        pthread_mutex_unlock(&lock);
+        return served;
+    case RQ_CURRENT_CPU: { /* this process's CPU time over the time since the last request, in percent of all processors */
+        static double wallBefore, cpuBefore;
+        double wall = seconds(CLOCK_MONOTONIC), cpu = seconds(CLOCK_PROCESS_CPUTIME_ID);
+        *(unsigned *)param = wallBefore > 0 && wall > wallBefore
+            ? (unsigned)(100 * (cpu - cpuBefore) / (wall - wallBefore) / sysconf(_SC_NPROCESSORS_ONLN) + 0.5) : 0;
+        wallBefore = wall;
+        cpuBefore = cpu;
+        return 0;
+    }
     }
     return 1;
 }
