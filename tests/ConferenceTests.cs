@@ -146,6 +146,20 @@ public class ConferenceTests : IDisposable
     }
 
     [Fact]
+    public void AMeetingAnotherEndpointOfTheUserHoldsIsNotJoinedAtSignInButHerOwnJoinIs()
+    {
+        // the portal's data holds carol in her own room's conference from another endpoint
+        SignIn("carol", "carol123");
+        Assert.DoesNotContain(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_JOINING, Events());
+
+        WSOperate.JoinConference(new JoinConferenceRequest { ItemElementName = ItemChoiceType1.entityID, Item = "10" }, out Exception none);
+        Assert.Null(none);
+        Next<IntPtr>(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_JOINING);
+        Next<IntPtr>(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_CONFERENCE_ACTIVE);
+        Assert.Equal("Team Room", ClientApiHandler.RequestSessionDisplayInfo().GetCurrentConference());
+    }
+
+    [Fact]
     public void TheHostEndingTheMeetingEndsItForEachParticipant()
     {
         SignIn("bob", "bob123");
@@ -279,6 +293,35 @@ public class ConferenceTests : IDisposable
         Assert.True(ClientApiHandler.StopLocalShare());
         Assert.Equal(alice, Next<VidyoClientOutEventRemoveShare>(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_REMOVE_SHARE, peerReceived).GetURI());
         Assert.Equal(0u, Peer(VidyoClientRequest.VIDYO_CLIENT_REQUEST_WINDOW_SHARES, new VidyoClientRequestWindowShares()).shareList.numApp);
+    }
+
+    [Fact]
+    public void TheStatisticsWindowsRequestsAnswerTheCapsSetTheConfiguredQualityAndEachParticipant()
+    {
+        BothInTheTeamRoom();
+        ClientApiHandler.GetConfiguration(out VidyoClientRequestConfiguration config);
+        config.videoPreferences = VidyoClientVideoPreferences.resolution_720p_15fps;
+        Assert.Equal(0u, ClientApiHandler.SetConfiguration(config));
+
+        // as the conference status window asks
+        Assert.Equal(0u, ClientApiHandler.RequestStatisticsEnable());
+        Assert.Equal((0u, 0u), (ClientApiHandler.RequestSetSendMaxKbps(600), ClientApiHandler.RequestSetRecvMaxKbps(600)));
+        ClientApiHandler.RequestGetSendMaxKbps(out int send);
+        ClientApiHandler.RequestGetRecvMaxKbps(out int recv);
+        Assert.Equal(0u, ClientApiHandler.RequestGetBandwidthInfo(out VidyoClientRequestBandwidthInfo bandwidth));
+        Assert.Equal((600, 600, 600u, 600u, 0u), (send, recv, bandwidth.AvailSendBwMax, bandwidth.AvailRecvBwMax, bandwidth.ActualSendBwVideo));
+        Assert.Equal(0u, ClientApiHandler.RequestGetVideoEncodeResolution(out VidyoRect encode));
+        Assert.Equal(0u, ClientApiHandler.RequestGetVideoFrameRateInfo(out VidyoClientRequestFrameRateInfo rate));
+        Assert.Equal((1280u, 720u, 15u), (encode.width, encode.height, rate.encodeFrameRate));
+        ClientApiHandler.RequestGetNumParticipants(out uint count);
+        var names = new List<string>();
+        for (int i = 0; i < count; i++)
+        {
+            Assert.Equal(0u, ClientApiHandler.RequestGetParticipantStatisticsAt(out VidyoClientRequestParticipantStatisticsAt at, i));
+            names.Add(at.statistics.Getname());
+        }
+        Assert.Equal(new[] { "Alice Chen", "Bob Li" }, names.OrderBy(n => n));
+        Assert.Equal(0u, ClientApiHandler.RequestStatisticsDisable());
     }
 
     [Fact]
