@@ -157,6 +157,8 @@ public class ConferenceTests : IDisposable
         Next<IntPtr>(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_JOINING);
         Next<IntPtr>(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_CONFERENCE_ACTIVE);
         Assert.Equal("Team Room", ClientApiHandler.RequestSessionDisplayInfo().GetCurrentConference());
+        // as the meeting window asks for the conference it opens on
+        Assert.Equal("10", VidyoPortalUserServiceWithAuthentication.VPUS.getConferenceID(new GetConferenceIDRequest()).conferenceID);
     }
 
     [Fact]

@@ -141,7 +141,8 @@ namespace Portal
         {
             string op = r.Name.LocalName, id = A(me, "id");
             var contacts = A(me, "contacts").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).ToList();
-            XElement mine = data.Descendants("participant").FirstOrDefault(p => A(p, "entity") == id);
+            // the user's participant: the one of the user's signed-in engine, else any the user holds
+            XElement mine = (sessions.TryGetValue(A(me, "endpoint"), out Session own) ? Mine(own) : null) ?? data.Descendants("participant").FirstOrDefault(p => A(p, "entity") == id);
             Func<XElement> participant = () => Participant(V(r, "conferenceID"), V(r, "participantID"));
             Func<XElement, XElement> owned = room => Owns(me, room) ? room : throw new Fault("Not the room's owner");
             switch (op)
