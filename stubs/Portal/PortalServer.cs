@@ -142,7 +142,7 @@ namespace Portal
             string op = r.Name.LocalName, id = A(me, "id");
             var contacts = A(me, "contacts").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).ToList();
             // the user's participant: the one of the user's signed-in engine, else any the user holds
-            XElement mine = (sessions.TryGetValue(A(me, "endpoint"), out Session own) ? Mine(own) : null) ?? data.Descendants("participant").FirstOrDefault(p => A(p, "entity") == id);
+            XElement mine = (sessions.TryGetValue(A(me, "endpoint"), out Session endpoint) ? Mine(endpoint) : null) ?? data.Descendants("participant").FirstOrDefault(p => A(p, "entity") == id);
             Func<XElement> participant = () => Participant(V(r, "conferenceID"), V(r, "participantID"));
             Func<XElement, XElement> owned = room => Owns(me, room) ? room : throw new Fault("Not the room's owner");
             switch (op)
@@ -184,7 +184,7 @@ namespace Portal
                     XElement called = data.Elements("entity").FirstOrDefault(e => A(e, "id") == item || A(e, "extension") == item) ?? throw new Fault("Unable to join the conference");
                     XElement joined = new XElement("participant", new XAttribute("entity", id), new XAttribute("audio", true));
                     Join(called, V(r, "PIN") ?? "", joined);
-                    if (sessions.TryGetValue(A(me, "endpoint"), out Session endpoint)) endpoint.Own = joined;
+                    if (endpoint != null) endpoint.Own = joined;
                     // a call: a signed-in user is invited into the personal room joined
                     if (A(called, "type") == "USER" && called != me && sessions.Values.Any(s => s.Who == called))
                         joined.Parent.Add(new XElement("invite", new XAttribute("who", A(called, "id")), new XAttribute("from", A(me, "display"))));

@@ -175,7 +175,7 @@ namespace TELRELOR.View.Index
                         win.Show();
                     }
                     else
-                        new UserControlConnectRoom { User = resRoom.Entity }.Connect();
+                        UserControlConnectRoom.Connect(resRoom.Entity);
                 }
                 else
                 {

@@ -19,7 +19,7 @@ namespace TELRELOR.View.Index
         public UserControlConnectRoom()
         {
             Content = label;
-            MouseLeftButtonUp += (s, e) => Connect();
+            MouseLeftButtonUp += (s, e) => Connect(user);
         }
 
         public Entity User
@@ -33,7 +33,7 @@ namespace TELRELOR.View.Index
         /// </summary>
         public bool IsCreatedRoom { get; set; }
 
-        internal void Connect()
+        internal static void Connect(Entity user)
         {
             if (BO.Resource.Conference.InMeeting)
             {
