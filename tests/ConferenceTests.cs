@@ -201,6 +201,18 @@ public class ConferenceTests : IDisposable
         Assert.Equal(2u, Next<VidyoClientOutEventParticipantsChanged>(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_PARTICIPANTS_CHANGED).participantCount);
     }
 
+    [Fact]
+    public void AnInvitationOfAMeetingEndedForAllDoesNotRingAtTheInviteesLaterSignIn()
+    {
+        VidyoPortalUserServiceWithAuthentication.ConfigVPUS("alice", "alice123", address, false);
+        WSOperate.JoinConference(new JoinConferenceRequest { ItemElementName = ItemChoiceType1.entityID, Item = "10" }, out _);
+        VidyoPortalUserServiceWithAuthentication.VPUS.inviteToConference(new InviteToConferenceRequest { conferenceID = "10", ItemElementName = ItemChoiceType.entityID, Item = "3" });
+        Assert.True(WSOperate.KickAll("10"));
+
+        SignIn("carol", "carol123");
+        Assert.DoesNotContain(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_INCOMING_CALL, Events());
+    }
+
     // A web guest link's room as WindowWebEnterMeeting enters it for a signed-in user: found by the link's key,
     // and, having no PIN, joined as a contact card's room is.
     [Fact]

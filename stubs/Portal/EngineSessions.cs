@@ -64,7 +64,8 @@ namespace Portal
         /// <summary>The session's own participant while it is in the conference; not one another endpoint of the same user holds.</summary>
         XElement Mine(Session s) => s.Own?.Parent != null ? s.Own : null;
 
-        bool Invited(Session s, XElement invite) => s.Who.Name == "entity" && (A(invite, "who") == A(s.Who, "id") || A(invite, "who") == A(s.Who, "name"));
+        /// <summary>An invitation of the session's user into a conference that still has participants.</summary>
+        bool Invited(Session s, XElement invite) => invite.Parent.Elements("participant").Any() && s.Who.Name == "entity" && (A(invite, "who") == A(s.Who, "id") || A(invite, "who") == A(s.Who, "name"));
 
         string EngineOp(string op, string token, string[] args, string authority)
         {

@@ -186,6 +186,15 @@ namespace TELRELOR.View.Index
             else
             {
                 TELRELOR.BO.Resource.Conference.IsGuest = true;
+                // Kept as a launcher link carries them, for the guest window shown when the meeting ends.
+                TELRELOR.BO.Resource.Conference.DicUrlParams = new System.Collections.Generic.Dictionary<string, string>
+                {
+                    { "portal", Tools.Base64.StringToBase64(portalAddress) },
+                    { "key", Tools.Base64.StringToBase64(roomKey) },
+                    { "pin", Tools.Base64.StringToBase64(string.Empty) }
+                };
+                if (WindowLogin.winLogin != null)
+                    WindowLogin.CloseLogin();
                 TELRELOR.Handler.ClientApiHandler.GuestJoinConferences(this.textBoxGuestName.Text, portalAddress, roomKey, string.Empty);
             }
             this.hasShown = false;

@@ -247,6 +247,7 @@ namespace TELRELOR.BLL.VidyoFlow
                             w.Close();
                         }
                         WindowLogin.ShowLogin();
+                        WindowWebEnterMeeting.RunWindowGuestLogin();
                         WindowMainBoard.winMainBoard?.Close();
                     }));
                 }
@@ -278,6 +279,7 @@ namespace TELRELOR.BLL.VidyoFlow
                             w.Close();
                         }
                         WindowLogin.ShowLogin();
+                        WindowWebEnterMeeting.RunWindowGuestLogin();
                         WindowMainBoard.winMainBoard?.Close();
                     }));
                 }
