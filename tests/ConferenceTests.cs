@@ -211,6 +211,10 @@ public class ConferenceTests : IDisposable
 
         SignIn("carol", "carol123");
         Assert.DoesNotContain(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_INCOMING_CALL, Events());
+        // nor when the room holds a new meeting
+        WSOperate.JoinConference(new JoinConferenceRequest { ItemElementName = ItemChoiceType1.entityID, Item = "10" }, out _);
+        Next<IntPtr>(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_CONFERENCE_ACTIVE);
+        Assert.DoesNotContain(VidyoClientOutEvent.VIDYO_CLIENT_OUT_EVENT_INCOMING_CALL, Events());
     }
 
     // A web guest link's room as WindowWebEnterMeeting enters it for a signed-in user: found by the link's key,

@@ -132,6 +132,8 @@ namespace Portal
             if (A(room, "pin") != "" && A(room, "pin") != pin && A(participant, "entity") != (room.Attribute("owner")?.Value ?? A(room, "id"))) throw new Fault("Wrong PIN");
             XElement conference = data.Elements("conference").FirstOrDefault(c => A(c, "id") == A(room, "id"));
             if (conference == null) data.Add(conference = new XElement("conference", new XAttribute("id", A(room, "id"))));
+            // a new meeting in the room: the invitations of the one that ended there go with it
+            if (!conference.Elements("participant").Any()) conference.Elements("invite").Remove();
             int next = data.Descendants("participant").Select(p => int.Parse(A(p, "id"))).DefaultIfEmpty(100).Max() + 1;
             participant.SetAttributeValue("id", next);
             conference.Add(participant);
