@@ -75,6 +75,7 @@ namespace TELRELOR.BLL
                 // later invitations are ignored.
                 if (isResponse)
                     return;
+                string roomKey = Base64.Base64ToString(IApp.IResources.Conference.DicUrlParams["key"]);
                 isResponse = true;
 
                 //通过二维码获取会议室ID
@@ -82,7 +83,7 @@ namespace TELRELOR.BLL
                     new ServiceAccess.VidyoPortalUser.getEntityByRoomKeyCompletedEventHandler(VPUS_getEntityByRoomKeyCompleted);
                 ServiceAccess.VidyoPortalUserServiceWithAuthentication.VPUS.getEntityByRoomKeyAsync(new ServiceAccess.VidyoPortalUser.GetEntityByRoomKeyRequest
                 {
-                    roomKey = Base64.Base64ToString(IApp.IResources.Conference.DicUrlParams["key"]),
+                    roomKey = roomKey,
                 });
             }
         }

@@ -118,10 +118,11 @@ namespace TELRELOR.BLL
             {
                 if (isResponse)
                     return;
+                string roomKey = Tools.Base64.Base64ToString(Conference.DicUrlParams["key"]);
                 isResponse = true;
 
                 ServiceAccess.VidyoPortalUserServiceWithAuthentication.VPUS.getEntityByRoomKeyCompleted += new ServiceAccess.VidyoPortalUser.getEntityByRoomKeyCompletedEventHandler(VPUS_getEntityByRoomKeyCompleted);
-                ServiceAccess.VidyoPortalUserServiceWithAuthentication.VPUS.getEntityByRoomKeyAsync(new ServiceAccess.VidyoPortalUser.GetEntityByRoomKeyRequest() { roomKey = Tools.Base64.Base64ToString(Conference.DicUrlParams["key"]) });
+                ServiceAccess.VidyoPortalUserServiceWithAuthentication.VPUS.getEntityByRoomKeyAsync(new ServiceAccess.VidyoPortalUser.GetEntityByRoomKeyRequest() { roomKey = roomKey });
             }
         }
 
