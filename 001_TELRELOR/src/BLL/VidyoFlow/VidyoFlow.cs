@@ -479,10 +479,12 @@ namespace TELRELOR.BLL.VidyoFlow
                 if (VidyoClientSendRequest(VidyoClientRequest.VIDYO_CLIENT_REQUEST_GET_PARTICIPANT_AT_INDEX, requestptr,
                     length) != 0)
                 {
+                    Marshal.FreeCoTaskMem(requestptr);
                     return;
                 }
                 request = (VidyoClientRequestParticipantDetailsAt)Marshal.PtrToStructure(requestptr,
                     typeof(VidyoClientRequestParticipantDetailsAt));
+                Marshal.FreeCoTaskMem(requestptr);
                 ConferenceParticipant newUser = new ConferenceParticipant(request.details.GetName(), request.details.GetUri(),
                     request.details.GetParticipantID(), request.details.GetEntityID());
                 // Keys are participant URIs. A duplicate URI makes Add throw, and the list is not
