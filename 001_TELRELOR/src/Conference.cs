@@ -41,7 +41,13 @@ namespace TELRELOR
         /// <summary>
         /// vidyo screen panel control handle
         /// </summary>
-        private IntPtr panelhandle = new System.Windows.Forms.Panel().Handle;
+        private System.Windows.Forms.Panel panel = new System.Windows.Forms.Panel();
+        private IntPtr panelhandle;
+
+        public Conference()
+        {
+            panelhandle = panel.Handle;
+        }
         /// <summary>
         /// current conference participants
         /// </summary>
