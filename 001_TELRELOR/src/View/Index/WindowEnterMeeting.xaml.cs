@@ -194,7 +194,7 @@ namespace TELRELOR.View.Index
 
                     GuestJoinConferenceReq = new GuestJoinConferenceRequest();
                     GuestJoinConferenceReq.guestID = resp.guestID;
-                    GuestJoinConferenceReq.pin = Base64.Base64ToString(IResources.Conference.DicUrlParams["pin"]);
+                    GuestJoinConferenceReq.pin = IResources.Conference.DicUrlParams.ContainsKey("pin") ? Base64.Base64ToString(IResources.Conference.DicUrlParams["pin"]) : "";
                     vpgs.guestJoinConferenceCompleted += Vpgs_guestJoinConferenceCompleted;
                     vpgs.guestJoinConferenceAsync(GuestJoinConferenceReq);
                 }
