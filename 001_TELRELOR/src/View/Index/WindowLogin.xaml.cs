@@ -201,7 +201,7 @@ namespace TELRELOR.View.Index
                     this.WindowState = WindowState.Minimized;
                     break;
                 case UserControls.UserControlTitleButton.Button_Type.close:
-                    this.Close();
+                    CloseLogin();
                     break;
                 case UserControls.UserControlTitleButton.Button_Type.setting:
                     WindowManager.ShowConfigWindow().Show();
