@@ -110,7 +110,10 @@ namespace TELRELOR.View.Index
         {
             // Stops the view model's user refresh once the window is gone and clears the static
             // field so GetWindowMain makes a fresh window.
-            mainVM.RefreshUserEntity = false;
+            if (mainVM != null)
+            {
+                mainVM.RefreshUserEntity = false;
+            }
             windowMain = null;
         }
         
