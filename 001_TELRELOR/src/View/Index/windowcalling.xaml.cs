@@ -129,6 +129,11 @@ namespace TELRELOR.View.Index
                     Thread.Sleep(1000);
                 }
             }
+            if (!joinSuccess)
+            {
+                this.LabelCall.Content = "连接失败,";
+                this.LabelName.Content = "请稍后重试";
+            }
         }
 
         public void SetProgressBarLoadingValue(bool up)
