@@ -78,9 +78,12 @@ namespace TELRELOR.Handler
         public static uint EnableAppShare()
         {
             int lenght;
-            // The integer 1 is marshalled as the request payload, and its length is passed as the
-            // literal 1, not as the measured size.
-            return VidyoClientSendRequest(VidyoClientRequest.VIDYO_CLIENTREQUEST_ENABLEAPPSHARE, Tools.MarshalConvert.InstanceToPtr(1, out lenght), 1);
+            // The integer 1 is marshalled as the request payload, and its measured size is passed
+            // as the length.
+            IntPtr ptr = Tools.MarshalConvert.InstanceToPtr(1, out lenght);
+            var result = VidyoClientSendRequest(VidyoClientRequest.VIDYO_CLIENTREQUEST_ENABLEAPPSHARE, ptr, lenght);
+            Marshal.FreeCoTaskMem(ptr);
+            return result;
         }
         #endregion
 
