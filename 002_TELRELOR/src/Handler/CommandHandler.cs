@@ -543,8 +543,11 @@ namespace TELRELOR.Handler
                         var puriList = new List<string>();
                         int count = 1;
                         // A missing or non-numeric layoutNumber makes TryParse set count to 0, so
-                        // the 1 set above never applies and Take(0) pins an empty list.
-                        int.TryParse(xmppCmd.layoutNumber, out count);
+                        // the default of 1 is set again in that case.
+                        if (!int.TryParse(xmppCmd.layoutNumber, out count))
+                        {
+                            count = 1;
+                        }
                         puriList = uris.Take(count).ToList();
                         RoomCommandHandler.SpecifiedParticipant(new List<Poll> { new Poll { ScreenIndex = "1", ScreenPartipantsUri = puriList, SreeenPartipantCount = puriList.Count.ToString() } }, lecureURI);
                     }
