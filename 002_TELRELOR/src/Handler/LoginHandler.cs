@@ -191,9 +191,14 @@ namespace TELRELOR.Handler
 
                     ClientApiHandler.ClientLogin(Resource.User.Username, Resource.User.Password, cloudPortal);
                 }
+                catch (ThreadAbortException)
+                {
+                    ServiceAccess.Vidyo32.VidyoClientSendEvent(ServiceAccess.Vidyo32.VidyoClientInEvent.VIDYO_CLIENT_IN_EVENT_LOG_OUT, (IntPtr)0, 0);
+                }
                 catch (Exception)
                 {
                     IsLoging = false;
+                    SetLoginFeedBack(LoginFeedback.ErrorVidyoPortalAddress);
                     ServiceAccess.Vidyo32.VidyoClientSendEvent(ServiceAccess.Vidyo32.VidyoClientInEvent.VIDYO_CLIENT_IN_EVENT_LOG_OUT, (IntPtr)0, 0);
                 }
             })
