@@ -166,7 +166,11 @@ namespace TELRELOR.Handler
             {
                 if (!Conference.IsGuest)//用户举手;
                 {
-                    ServiceAccess.VidyoPortalUserServiceWithAuthentication.VPUS.raiseHand("");
+                    ResultCode rc = ServiceAccess.VidyoPortalUserServiceWithAuthentication.VPUS.raiseHand("").OK;
+                    if (rc == ResultCode.OK)
+                    {
+                        isSucc = true;
+                    }
                 }
                 else//游客举手
                 {
