@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using ServiceAccess.Vidyo32;
+using static ServiceAccess.Vidyo32;
 using TELRELOR.BO;
 using TELRELOR.BO.Resource;
 using TELRELOR.Handler;
