@@ -257,7 +257,15 @@ namespace TELRELOR.View.Chat
         /// </summary>
         private void BaseWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            this.chatNote = IApp.IResources.ChatFactory.Select(this.displayName, ChatRoomType.Private);
+            // A note the ChatNote getter built before the window loaded is kept, and the messages
+            // shown so far are redrawn from it.
+            if (this.chatNote == null)
+                this.chatNote = IApp.IResources.ChatFactory.Select(this.displayName, ChatRoomType.Private);
+            else
+            {
+                this.stackPanelPrivateChat.Children.Clear();
+                this.previousMSG = null;
+            }
             if (this.chatNote != null&&this.chatNote.Messages!=null)
             {
                 List<IMessage> imgList = new List<IMessage>();

@@ -304,9 +304,17 @@ namespace TELRELOR.View.Chat
         /// <param name="e"></param>
         private void BaseWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            // Loaded re-reads the note from the factory, replacing any note the ChatNote getter
-            // may have built before the window loaded.
-            chatNote = Resource.ChatFactory.Select(displayName, ChatRoomType.PrivateChat);
+            // Loaded reads the note from the factory unless the ChatNote getter already built it
+            // before the window loaded; then the messages shown so far are redrawn from that note.
+            if (chatNote == null)
+            {
+                chatNote = Resource.ChatFactory.Select(displayName, ChatRoomType.PrivateChat);
+            }
+            else
+            {
+                this.stackPanelPrivateChat.Children.Clear();
+                previousMSG = null;
+            }
             if (chatNote != null && chatNote.Messages != null)
             {
                 List<Message> holder = new List<Message>();
