@@ -346,13 +346,13 @@ namespace TELRELOR.View.Index
                     // enabled, in which case the alert entry is shown below instead.
                     stackPanelSearch.Visibility = Constant.isUnsealExternalContact ? Visibility.Collapsed : Visibility.Visible;
                     labelNoSearchResult.Visibility = Visibility.Visible;
+                    stackPanelSearchContacts.Children.Clear();
                 }
                 else
                 {
                     stackPanelSearch.Visibility = Visibility.Visible;
                     labelNoSearchResult.Visibility = Visibility.Collapsed;
-                    // The results panel is cleared only when there are hits, so on no results the
-                    // old rows stay inside the panel.
+                    // The results panel is cleared before the new hits are added.
                     stackPanelSearchContacts.Children.Clear();
                     entitys = entitys.OrderByDescending(x => x.MemberStatus == MemberStatus.ACTIVE)
                                    .ThenBy(s => s.MemberStatus == MemberStatus.PENDING).ToArray();
