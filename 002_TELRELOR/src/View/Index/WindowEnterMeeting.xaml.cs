@@ -216,6 +216,13 @@ namespace TELRELOR.View.Index
                 if (enterMeetingWindow == null)
                 {
                     enterMeetingWindow = new WindowEnterMeeting();
+                    enterMeetingWindow.Closed += (s, args) =>
+                    {
+                        if (ReferenceEquals(enterMeetingWindow, s))
+                        {
+                            enterMeetingWindow = null;
+                        }
+                    };
                 }
                 enterMeetingWindow.Show();
             }));
