@@ -303,7 +303,9 @@ namespace TELRELOR.View.Index
                     // Stopping the clock removes the animation's hold on Top, so later code and
                     // the user can move the window again. Topmost is only cleared when the sender
                     // is an AnimationClock.
+                    double finalTop = this.Top;
                     animationClock.Controller.Stop();
+                    this.Top = finalTop;
                     this.Topmost = false;
                 }
             }
