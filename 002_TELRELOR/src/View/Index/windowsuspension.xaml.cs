@@ -160,12 +160,12 @@ namespace TELRELOR.View.Index
                         ws.borderLeft.Margin = new Thickness
                         {
                             Left = 2,
-                            Top = ws.ActualHeight - (ws.pTarget.Y) * pt + 15//原本的位置加上窗口的移动距离 再加上opacity的高度
+                            Top = pFrom.Y / pt - ws.pTarget.Y + 15//原本的位置加上窗口的移动距离 再加上opacity的高度
                         };
                         ws.borderRight.Margin = new Thickness
                         {
                             Right = 2,
-                            Top = ws.ActualHeight - (ws.pTarget.Y) * pt + 15//原本的位置加上窗口的移动距离 再加上opacity的高度
+                            Top = pFrom.Y / pt - ws.pTarget.Y + 15//原本的位置加上窗口的移动距离 再加上opacity的高度
                         };
                         ws.WinSusMoving(10);
                     }
