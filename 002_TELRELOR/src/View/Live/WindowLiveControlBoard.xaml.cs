@@ -241,6 +241,7 @@ namespace TELRELOR.View.Live
                 #region 倒计时
                 Timer timerCountDown = new Timer(1000);
                 timerCountDown.Elapsed += TimerForCountDown_Elapsed;
+                Owner.Closed += (s, ev) => { timerCountDown.Stop(); timerCountDown.Dispose(); };
                 timerCountDown.Start();
                 #endregion
             }
@@ -258,7 +259,10 @@ namespace TELRELOR.View.Live
                 {
                     CountDownBoard.Visibility = Visibility.Hidden;
                     //尝试播放
-                    Ellipse_MouseLeftButtonUp(null, null);
+                    if (!play)
+                    {
+                        Ellipse_MouseLeftButtonUp(null, null);
+                    }
                     if (sender is Timer)
                     {
                         (sender as Timer).Stop();
