@@ -462,6 +462,7 @@ namespace TELRELOR.View.Meeting
             // whenever the keyword changes.
             ContactsList.Clear();
             selectEntityidList.Clear();
+            InviteCountChange(selectEntityidList.Count);
             // An empty keyword reloads the full contact list instead of querying the portal.
             if (string.IsNullOrEmpty(Keyword))
             {
@@ -566,6 +567,10 @@ namespace TELRELOR.View.Meeting
                 request.conferenceID = Resource.Conference.CurrentConferenceID;
 
                 EntityModel em = ContactsList.Where(x => x.entityID == id).FirstOrDefault();
+                if (em == null)
+                {
+                    continue;
+                }
                 // UNKNOWN entries are typed-in text rather than portal contacts, so they are
                 // invited by name. Every other entry is invited by entity ID.
                 if (em.MemberStatus == MemberStatus.UNKNOWN)
