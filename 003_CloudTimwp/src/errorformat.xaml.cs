@@ -38,7 +38,9 @@ namespace CloudTimwp {
     
     private void Window_MouseDown(object sender, MouseButtonEventArgs e) {
       // With WindowStyle None there is no title bar, so dragging anywhere moves the window.
-      DragMove();
+      if (e.ChangedButton == MouseButton.Left && e.LeftButton == MouseButtonState.Pressed) {
+        DragMove();
+      }
     }
     
     private void Grid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
