@@ -39,6 +39,9 @@ public class ConfigTests
             Assert.Equal(OK.YES, new VidyoPortalUserServiceWithAuthentication("carol", "carol123", address, false).updatePassword(change).OK);
             Assert.Throws<WebException>(() => new VidyoPortalUserServiceWithAuthentication("carol", "carol123", address, false).myAccount(new MyAccountRequest()));
             Assert.NotNull(new VidyoPortalUserServiceWithAuthentication("carol", "carol456", address, false).myAccount(new MyAccountRequest()));
+            // a password beyond ASCII signs in with the same characters it was set with
+            Assert.Equal(OK.YES, new VidyoPortalUserServiceWithAuthentication("carol", "carol456", address, false).updatePassword(new UpdatePasswordRequest { password = "密码456" }).OK);
+            Assert.NotNull(new VidyoPortalUserServiceWithAuthentication("carol", "密码456", address, false).myAccount(new MyAccountRequest()));
         }
         finally { server.Stop(); }
     }

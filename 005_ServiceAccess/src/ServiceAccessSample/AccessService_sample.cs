@@ -51,10 +51,10 @@ namespace ServiceAccess
         {
             System.Net.WebRequest w = base.GetWebRequest(uri);
             // Both parts of the header come from the stored strings, so a null username or
-            // password goes in as empty text and still sends a header. Any non-ASCII character
-            // turns into '?' before Base64 encoding, because the bytes come from ASCII encoding.
+            // password goes in as empty text and still sends a header. The text is turned into
+            // UTF-8 bytes before Base64 encoding.
             w.Headers.Add("Authorization", "Basic " +
-                Convert.ToBase64String(UTF8Encoding.ASCII.GetBytes(_username + ":" + _password)));
+                Convert.ToBase64String(Encoding.UTF8.GetBytes(_username + ":" + _password)));
             return w;
         }
     }
