@@ -428,7 +428,8 @@ namespace TELRELOR.View
                     {
                         foreach (Inline i in (inline as Span).Inlines)
                         {
-                            str += (i as Run).Text;
+                            if (i is Run)
+                                str += (i as Run).Text;
                         }
                     }
                     else if (inline is InlineUIContainer)//容器类
