@@ -69,9 +69,9 @@ namespace TELRELOR.View.Config
                 }
                 else
                 {
-                    // An index above 50 falls back to the first entry. For example, with 3
-                    // microphones and currentmic 60, entry 0 is selected.
-                    if (currentmic > 50) currentmic = 0;
+                    // An index above 50 or past the last device falls back to the first entry. For
+                    // example, with 3 microphones and currentmic 60 or 3, entry 0 is selected.
+                    if (currentmic > 50 || currentmic >= nummic) currentmic = 0;
                     // Selecting an item raises SelectionChanged, which writes this index back into
                     // Config.strucConfig.currentMicrophone.
                     q[currentmic].IsSelected = true;
@@ -100,7 +100,7 @@ namespace TELRELOR.View.Config
                 }
                 else
                 {
-                    if (currentspeaker > 50) currentspeaker = 0;
+                    if (currentspeaker > 50 || currentspeaker >= numspeaker) currentspeaker = 0;
                     q[currentspeaker].IsSelected = true;
                 }
             }
@@ -127,7 +127,7 @@ namespace TELRELOR.View.Config
                 }
                 else
                 {
-                    if (currentcamera > 50) currentcamera = 0;
+                    if (currentcamera > 50 || currentcamera >= numcamera) currentcamera = 0;
                     q[currentcamera].IsSelected = true;
                 }
             }
