@@ -122,6 +122,7 @@ namespace TELRELOR.View.Config
             Task.Factory.StartNew(new Action(() =>
                 {
                     System.Threading.Thread.Sleep(2000);
+                    bool succeeded = true;
 
                     try
                     {
@@ -132,11 +133,11 @@ namespace TELRELOR.View.Config
                         ZipClass zc = new ZipClass();
                         zc.ZipFileFromDirectory(exceptionlog, targetPath, 5);
                     }
-                    catch { }
+                    catch { succeeded = false; }
 
                     this.Dispatcher.Invoke(new Action(() =>
                         {
-                            labelwaiting.Content = "已在桌面生成诊断报告，请查收！";
+                            labelwaiting.Content = succeeded ? "已在桌面生成诊断报告，请查收！" : "生成诊断报告失败！";
                         }));
                 }));
 
