@@ -61,8 +61,8 @@ namespace TELRELOR.View.Index
         private void BaseUserControl_Unloaded(object sender, RoutedEventArgs e)
         {
             ucListContacts = null;
-            // Once the timer is stopped and nulled, TimerForListStart does nothing. The timer
-            // cannot be restarted for this instance.
+            // Once the timer is stopped and nulled, TimerForListStart does nothing until setting
+            // LoadListRun to true creates a new timer.
             if (timerForList != null)
             {
                 timerForList.Stop();
@@ -154,6 +154,12 @@ namespace TELRELOR.View.Index
                 {
                     LoadContactsList("");
                     LoadMyselfRoomList("");
+                    if (timerForList == null)
+                    {
+                        timerForList = new System.Timers.Timer();
+                        timerForList.Interval = 10000;
+                        timerForList.Elapsed += new System.Timers.ElapsedEventHandler(timerForList_Elapsed);
+                    }
                     timerForList.Start();
                 }
             }
@@ -210,6 +216,8 @@ namespace TELRELOR.View.Index
             }
             // The chained assignment runs the Mylist setter first, then stores the same array in
             // MyRooms.
+            if (serByEidRes.Entity == null)
+                return;
             IApp.IResources.User.MyRooms = Mylist = serByEidRes.Entity;
             Dispatcher.BeginInvoke(new Action(() =>
             {
