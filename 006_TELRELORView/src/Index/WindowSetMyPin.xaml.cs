@@ -57,7 +57,15 @@ namespace TELRELOR.View.Index
             {
                 var removeRoomPIN_Request = new VidyoPortalUser.RemoveRoomPINRequest();
                 removeRoomPIN_Request.roomID = user.entityID;
-                var removeRoomPINResponse = service.removeRoomPIN(removeRoomPIN_Request);
+                try
+                {
+                    var removeRoomPINResponse = service.removeRoomPIN(removeRoomPIN_Request);
+                }
+                catch (Exception)
+                {
+                    labelNotice.Content = "保存密码失败！";
+                    return;
+                }
 
                 // The room list is reloaded so it shows the new PIN state.
                 Interaction("LoadMyselfRoomList", "");
@@ -67,9 +75,17 @@ namespace TELRELOR.View.Index
                 var createRoomPIN_Request = new VidyoPortalUser.CreateRoomPINRequest();
                 createRoomPIN_Request.roomID = user.entityID;
                 createRoomPIN_Request.PIN = textboxMyPin.Text;
-                var createRoomPIN_Response = service.createRoomPIN(createRoomPIN_Request);
-                var myAccount_Request = new VidyoPortalUser.MyAccountRequest();
-                var myAccount_Response = service.myAccount(myAccount_Request);
+                try
+                {
+                    var createRoomPIN_Response = service.createRoomPIN(createRoomPIN_Request);
+                    var myAccount_Request = new VidyoPortalUser.MyAccountRequest();
+                    var myAccount_Response = service.myAccount(myAccount_Request);
+                }
+                catch (Exception)
+                {
+                    labelNotice.Content = "保存密码失败！";
+                    return;
+                }
                 Interaction("LoadMyselfRoomList", "");
             }
             else
