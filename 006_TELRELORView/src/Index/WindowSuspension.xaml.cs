@@ -207,6 +207,7 @@ namespace TELRELOR.View.Index
             ws.UIElement = _ui;
             if (ws.isShow)
             {
+                ws.IsAdd = (_ui as UserControlUserItem).Isadd;
                 ws.WinSusMoving(0);
             }
             else
