@@ -56,9 +56,17 @@ namespace TELRELOR.View.Live
                     int.Parse(time[3]),
                     int.Parse(time[4]), 0);
 
-                // Both labels compare only the start time; a start exactly equal to now hides
-                // both, and the end time plays no part.
-                labelLiving.Visibility = st < DateTime.Now ? Visibility.Visible : Visibility.Collapsed;
+                string[] endTime = value.liveEnd.Replace(' ', '-').Replace(':', '-').Split('-');
+                DateTime et = new DateTime(
+                    int.Parse(endTime[0]),
+                    int.Parse(endTime[1]),
+                    int.Parse(endTime[2]),
+                    int.Parse(endTime[3]),
+                    int.Parse(endTime[4]), 0);
+
+                // An upcoming stream shows the not-started label and a running one the living label;
+                // a start exactly equal to now, or an end that has passed, hides both.
+                labelLiving.Visibility = st < DateTime.Now && DateTime.Now < et ? Visibility.Visible : Visibility.Collapsed;
                 labelLiveEnded.Visibility = st > DateTime.Now ? Visibility.Visible : Visibility.Collapsed;
                 
                 // Downloads run off the UI thread so a slow site does not freeze the list;
@@ -96,8 +104,8 @@ namespace TELRELOR.View.Live
 
         private void UserControlLiveItem_Loaded(object sender, RoutedEventArgs e)
         {
-            // The rotation timer is created on every Loaded event, so each reload adds another
-            // running timer.
+            // The rotation timer is created on Loaded and released on Unloaded.
+            if (TImageChange != null) return;
             TImageChange = new Timer(5000);
             TImageChange.Elapsed += TImageChange_Elapsed;
             TImageChange.Start();
@@ -115,7 +123,13 @@ namespace TELRELOR.View.Live
 
         private void UserControlLiveItem_Unloaded(object sender, RoutedEventArgs e)
         {
-
+            if (TImageChange != null)
+            {
+                TImageChange.Stop();
+                TImageChange.Elapsed -= TImageChange_Elapsed;
+                TImageChange.Dispose();
+                TImageChange = null;
+            }
         }
 
         #endregion
@@ -168,15 +182,15 @@ namespace TELRELOR.View.Live
                 string s = "http://www.liveimages.example" + site;
 
                 WebRequest HttpWReq = WebRequest.Create(s);
-                WebResponse HttpWResp = HttpWReq.GetResponse();
-
-                Stream stream = HttpWResp.GetResponseStream();
-                System.Drawing.Bitmap image = new System.Drawing.Bitmap(stream);
-
-                // An existing file is never overwritten, so a changed image under the same name
-                // keeps the cached copy.
-                if (!File.Exists(IApp.IResources.Live.PreviewImagePath + path))
-                    image.Save(IApp.IResources.Live.PreviewImagePath + path);
+                using (WebResponse HttpWResp = HttpWReq.GetResponse())
+                using (Stream stream = HttpWResp.GetResponseStream())
+                using (System.Drawing.Bitmap image = new System.Drawing.Bitmap(stream))
+                {
+                    // An existing file is never overwritten, so a changed image under the same name
+                    // keeps the cached copy.
+                    if (!File.Exists(IApp.IResources.Live.PreviewImagePath + path))
+                        image.Save(IApp.IResources.Live.PreviewImagePath + path);
+                }
 
                 return path;
             }
