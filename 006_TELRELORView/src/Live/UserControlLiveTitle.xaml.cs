@@ -132,6 +132,7 @@ namespace TELRELOR.View.Live
         {
             // Keeps the buttons right when the state changes from outside, such as the system or
             // the full-screen setter.
+            if (!canMaximized) return;
             if (PWindow.WindowState == WindowState.Normal)
             {
                 buttonMax.Visibility = Visibility.Visible;
