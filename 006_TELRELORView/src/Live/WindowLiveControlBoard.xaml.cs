@@ -182,6 +182,7 @@ namespace TELRELOR.View.Live
                 LiveStartTime = DateTime.Now + ts;
                 System.Timers.Timer timer = new System.Timers.Timer(1000);
                 timer.Elapsed += TimerForCountDown_Elapsed;
+                Owner.Closed += (s, ev) => { timer.Stop(); timer.Dispose(); };
                 timer.Start();
             }
         }
@@ -196,9 +197,9 @@ namespace TELRELOR.View.Live
                 if (!(ts.Ticks > 0))
                 {
                     CountDownBoard.Visibility = Visibility.Hidden;
-                    // Relies on play being false here, so the toggle starts playback rather than
+                    // Toggles only while play is false, so the toggle starts playback rather than
                     // stopping it.
-                    Ellipse_MouseLeftButtonUp(null, null);
+                    if (!play) Ellipse_MouseLeftButtonUp(null, null);
                     if (sender is System.Timers.Timer)
                     {
                         (sender as System.Timers.Timer).Stop();
