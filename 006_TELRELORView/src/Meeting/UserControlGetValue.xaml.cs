@@ -108,15 +108,14 @@ namespace TELRELOR.View.Meeting
             // Logs every set attempt together with the SDK result code.
             string str = "set:" + _Type.ToString() + ": " + vcrvSet.volume.ToString() + "error:" + i.ToString();
             Interaction("PrintLog", new Object[] { str });
+            UInt32 result = 0;
             if (i == 0)
             {
-                return ((VidyoClientRequestVolume)System.Runtime.InteropServices.Marshal.PtrToStructure(vcrvSetPtr, typeof(VidyoClientRequestVolume))).volume;
+                result = ((VidyoClientRequestVolume)System.Runtime.InteropServices.Marshal.PtrToStructure(vcrvSetPtr, typeof(VidyoClientRequestVolume))).volume;
 
             }
-            else
-            {
-                return 0;
-            }
+            System.Runtime.InteropServices.Marshal.FreeCoTaskMem(vcrvSetPtr);
+            return result;
         }
         public override void FillLanguageToObject(ILanguage Language)
         {
