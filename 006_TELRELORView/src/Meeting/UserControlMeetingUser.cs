@@ -306,6 +306,8 @@ namespace TELRELOR.View.Meeting
                 Thread.Sleep(10);
             }
             updateMeetingUsersLock = true;
+            try
+            {
             Dictionary<string, UserControlUserItem> uiUser = new Dictionary<string, UserControlUserItem>();
             //筛选出会议中有而UI没有的
             foreach (UserControlUserItem item in StackPanelUsers.Children)
@@ -349,7 +351,11 @@ namespace TELRELOR.View.Meeting
             {
                 ((TELRELOR.View.Chat.WindowPrivateChat)IApp.IResources.Conference.PrivateChatWinList[name]).UserOnLine = namelist.Contains(name);
             }
-            updateMeetingUsersLock = false;
+            }
+            finally
+            {
+                updateMeetingUsersLock = false;
+            }
         }
 
         public void PrivateChatReceived(IntPtr ptr)
