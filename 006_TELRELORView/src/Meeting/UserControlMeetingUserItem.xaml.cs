@@ -232,6 +232,7 @@ namespace TELRELOR.View.Meeting
             }
             catch
             {
+                return;
             }
             imageMuteAudio.Visibility = Visibility.Hidden;
             imageUnMuteAudio.Visibility = Visibility.Visible;
@@ -255,6 +256,7 @@ namespace TELRELOR.View.Meeting
             }
             catch
             {
+                return;
             }
             imageUnMuteAudio.Visibility = Visibility.Hidden;
             imageMuteAudio.Visibility = Visibility.Visible;
