@@ -234,9 +234,9 @@ namespace TELRELOR.View.UserControls
             if (this.WindowState == WindowState.Maximized)
                 return IntPtr.Zero;
 
-            mousePoint.X = (short)(lParam.ToInt32() & 0xffff);
+            mousePoint.X = (short)(lParam.ToInt64() & 0xffff);
             mousePoint.X *= DpiMultiple;
-            mousePoint.Y = (short)(lParam.ToInt32() >> 16);
+            mousePoint.Y = (short)(lParam.ToInt64() >> 16);
             mousePoint.Y *= DpiMultiple;
 
             handled = true;
