@@ -166,7 +166,7 @@ namespace TELRELOR.View.UserControls
             }
             // Inverse of the setter's mapping. Tag 13 gives the full range (100 by default), and
             // tag 0 gives 0, which mutes.
-            VolumeValue = (maxvol - minVol) * index / 13;
+            VolumeValue = ((maxvol - minVol) * index + 12) / 13;
         }
         /// <summary>
         /// 鼠标滚轮事件，修改音量大小
