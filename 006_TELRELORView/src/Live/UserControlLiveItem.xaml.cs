@@ -67,7 +67,7 @@ namespace TELRELOR.View.Live
                 // An upcoming stream shows the not-started label and a running one the living label;
                 // a start exactly equal to now, or an end that has passed, hides both.
                 labelLiving.Visibility = st < DateTime.Now && DateTime.Now < et ? Visibility.Visible : Visibility.Collapsed;
-                labelLiveEnded.Visibility = st > DateTime.Now ? Visibility.Visible : Visibility.Collapsed;
+                labelNotStarted.Visibility = st > DateTime.Now ? Visibility.Visible : Visibility.Collapsed;
                 
                 // Downloads run off the UI thread so a slow site does not freeze the list;
                 // listImage is swapped whole when done.
