@@ -106,6 +106,7 @@ public class ClientTests : IDisposable
         {
             portal.Stop();
         }
+        Assert.Null(BLL.GetEmailContent("2"));
     }
 
     [Fact]

@@ -101,14 +101,14 @@ namespace TELRELOR
                     IntPtr ptr = Marshal.AllocCoTaskMem(size);
 
                     Marshal.StructureToPtr(logIn, ptr, true);
-                    ServiceAccess.Vidyo32.VidyoClientSendEvent(ServiceAccess.Vidyo32.VidyoClientInEvent.VidyoClientInEventLogIn, ptr, size);
+                    result = ServiceAccess.Vidyo32.VidyoClientSendEvent(ServiceAccess.Vidyo32.VidyoClientInEvent.VidyoClientInEventLogIn, ptr, size) == 1 ? 0 : -1;
 
                     ServiceAccess.Vidyo32.VidyoClientInEventLogIn login = (ServiceAccess.Vidyo32.VidyoClientInEventLogIn)Marshal.PtrToStructure(ptr, typeof(ServiceAccess.Vidyo32.VidyoClientInEventLogIn));
                     while (result == -10)
                     {
                         Thread.Sleep(10);
                     }
-                    // Zero means the login succeeded. The native client is then told that the
+                    // Zero means the native client took the login. It is then told that the
                     // network link is up.
                     if (result == 0)
                     {

@@ -18,17 +18,19 @@ namespace TELRELOR.View
         #region 获取联动的邮件内容
 
         /// <summary>
-        /// Builds the HTML body of the invitation. The link and the pin come from two separate
-        /// calls to GetTELRELORRoomUriAndPin. Each call makes its own portal request and builds its
-        /// own period value.
+        /// Builds the HTML body of the invitation. The link and the pin come from one call to
+        /// GetTELRELORRoomUriAndPin; null when it returns none.
         /// </summary>
         public static string GetEmailContent(string entityid)
         {
-            string yspurl = GetTELRELORRoomUriAndPin(entityid)[0];
+            string[] uriAndPin = GetTELRELORRoomUriAndPin(entityid);
+            if (uriAndPin == null)
+                return null;
+            string yspurl = uriAndPin[0];
             string emailHTML;
 
             #region 被叫发送邮件 有YSPURL、密码、客户端查找的内容
-            string pin = GetTELRELORRoomUriAndPin(entityid)[1];
+            string pin = uriAndPin[1];
             
             string SharePeriod = TELRELOR.Interface.IApp.IResources.User.SharePeriod.ToString();
             // The link's lifetime is SharePeriod hours from now. The same span is added to the
@@ -192,8 +194,8 @@ namespace TELRELOR.View
         /// <summary>
         /// Runs on a background task so Outlook start-up and the portal request don't block the
         /// caller. The mail is only displayed, with an empty recipient, for the user to fill in and
-        /// send. Any exception, including one from building the content, ends in the same Outlook
-        /// message.
+        /// send. Without the room's link, the user is told the server was not reached; any
+        /// exception ends in the same Outlook message.
         /// </summary>
         public static void SendEmail(string entityid)
         {
@@ -207,7 +209,13 @@ namespace TELRELOR.View
                     _mail.To = "";
                     _mail.Subject = "会议邀请"+DateTime.Now.ToString("yyyyMMdd");
                     _mail.BodyFormat = Microsoft.Office.Interop.Outlook.OlBodyFormat.olFormatHTML;
-                    _mail.HTMLBody = GetEmailContent(entityid);
+                    string content = GetEmailContent(entityid);
+                    if (content == null)
+                    {
+                        System.Windows.MessageBox.Show("未能连接到服务器，请重试", "错误", MessageBoxButton.OK, MessageBoxImage.Error);
+                        return;
+                    }
+                    _mail.HTMLBody = content;
                     _mail.Display();
                     _mail = null;
                     _app = null;

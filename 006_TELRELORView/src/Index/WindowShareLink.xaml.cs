@@ -36,7 +36,7 @@ namespace TELRELOR.View.Index
                     {
                         // Element 0 is the room URI. It is encoded in the QR code and is also what
                         // Copy puts on the clipboard.
-                        string strURI = BLL.GetTELRELORRoomUriAndPin(user.entityID)[0];
+                        string strURI = uriAndPin[0];
                         qrcode.Text = (strURI);
                         string sharePeriod = IApp.IResources.User.SharePeriod.ToString();
                         // SharePeriod is in hours, and expiry is the current local time plus that

@@ -239,7 +239,7 @@ namespace TELRELOR.View.Index
             //Fourth: GuestJoinConference
             VidyoPortalGuest.GuestJoinConferenceRequest joinReq = new VidyoPortalGuest.GuestJoinConferenceRequest();
             joinReq.guestID = loginAsGuestRes.guestID;
-            joinReq.pin = "123";
+            joinReq.pin = pin;
             VidyoPortalGuest.GuestJoinConferenceResponse joinRes = myGuestService.guestJoinConference(joinReq);
         }
 
